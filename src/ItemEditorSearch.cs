@@ -1,0 +1,9 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class ItemEditorSearch : MonoBehaviour
+{
+
+}
