@@ -33,7 +33,7 @@ public class Admin_Control : MonoBehaviour
     {
         ins = this;
         // Turned off when not in admin mode; Update also checks the flag in case it changes later.
-        if (StoreManeger.Switch_Mode.isAdmin)
+        if (Switch_Mode.isAdmin)
             this.enabled = true;
         else
             this.enabled = false;

@@ -3,7 +3,7 @@ using Unity.XR.CoreUtils;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.XR.Interaction.Toolkit;
-using static Player_references;
+using static StoreManeger.Player_references;
 
 namespace StoreManeger
 {
