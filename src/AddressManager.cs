@@ -473,3 +473,48 @@ public class AddressManager : MonoBehaviour {
     }
 
 }
+
+[System.Serializable]
+public class CityObj
+{
+    public int id;
+    public string name;
+    public string status;
+    public AreaObj[] area;
+}
+
+[System.Serializable]
+public class AreaObj
+{
+    public int id;
+    public string city_id;
+    public string area;
+    public string status;
+    public StreetObj[] streets;
+}
+
+[System.Serializable]
+public class StreetObj
+{
+    public int id;
+    public string area_id;
+    public string street;
+}
+
+[System.Serializable]
+public class CityWrapper
+{
+    public CityObj[] cities;
+}
+
+[System.Serializable]
+public class AreaWrapper
+{
+    public AreaObj[] areas;
+}
+
+[System.Serializable]
+public class StreetWrapper
+{
+    public StreetObj[] streets;
+}
