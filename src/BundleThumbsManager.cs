@@ -116,8 +116,8 @@ public class BundleThumbsManager : MonoBehaviour
             {
                 Debug.Log("Uploading Image complete! " + www.downloadHandler.text);
 
-                // Save a local copy of the image
-                File.WriteAllBytes(StoreManeger.StoreDirectory.LocalAssetItemsThumpPath + imageFileName, imageBytes);
+                // Save a local copy of the image where the store reads it
+                File.WriteAllBytes(StoreManeger.StoreDirectory.LocalAssetBundlesImgPath + imageFileName, imageBytes);
 
                 status = true;
             }

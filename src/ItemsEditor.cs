@@ -400,14 +400,15 @@ public class ItemsEditor : MonoBehaviour
     }
 
     /// <summary>
-    /// The index is that of dropdownItemsSort. FetchItems skips store items with a null info or
-    /// empty name, so after a skip the dropdown index no longer matches storeItems.
+    /// The index is that of dropdownItemsSort, which lists only the store items with an info and a
+    /// name (see FetchItems).
     /// </summary>
     void UpdateFields2(int index)
     {
-        if (index < 0 || index >= StoreData.ins.storeItems.Length)
+        var listedItems = StoreData.ins.storeItems.Where(item => item.info != null && !string.IsNullOrEmpty(item.info.nam)).ToArray();
+        if (index < 0 || index >= listedItems.Length)
             return;
-        var selectedItem = StoreData.ins.storeItems[index];
+        var selectedItem = listedItems[index];
 
         inputCode2.text = selectedItem.code;
         inputP_D.text = selectedItem.p_d;
@@ -421,10 +422,7 @@ public class ItemsEditor : MonoBehaviour
         inputLayer.text = selectedItem.layers;
 
 
-        // Type comes from the general items list at the same index as the store item. This only
-        // lines up while both lists hold the same items in the same order. If items is shorter
-        // than storeItems, this throws.
-        var selectedItemType = items[index]; //dropdown Type: cannot be edited by user, but reed from : items[index].type 
+        var selectedItemType = selectedItem.info; //dropdown Type: cannot be edited by user, but read from the item's own info.type
         for (int i = 0; i < dropdownType.options.Count; i++)
         {
             if (dropdownType.options[i].text == selectedItemType.type)
@@ -893,8 +891,7 @@ public class ItemsEditor : MonoBehaviour
         {
             case "0":
                 print("Uploading 3D Model, Type 0");
-                // bundleFilePath is null if the last dialog was cancelled. It is also the last
-                // file picked, whether thumbnail or bundle.
+                // bundleFilePath is null if the last dialog was cancelled.
                 yield return StartCoroutine(BundleThumbsManager.ins.UploadBundle(bundleFilePath, inputCode.text, bundleCustomPath));
                 break;
 
@@ -1047,7 +1044,7 @@ public class ItemsEditor : MonoBehaviour
 
     public void ClearInputs2()
     {
-        inputCode.text = "";
+        inputCode2.text = "";
         inputP_D.text = "";
         inputE_D.text = "";
         inputPrice.text = "";
@@ -1106,10 +1103,10 @@ public class ItemsEditor : MonoBehaviour
         FileBrowser.ShowLoadDialog(
             (paths) =>
             {
-                // The dialog allows a single file, so only the first path is used. The path is
-                // also kept for the bundle upload, even for thumbnails.
+                // The dialog allows a single file, so only the first path is used. A bundle pick is
+                // kept for the bundle upload; a thumbnail pick is not.
                 OpenPreviewImage(paths[0]);
-                bundleFilePath = paths[0];
+                if (dialogType == "Bundle") bundleFilePath = paths[0];
             },
             () =>
             {

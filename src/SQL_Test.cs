@@ -15,7 +15,7 @@ public class SQL_Test: MonoBehaviour
         form.AddField("order_items", "[{\"ItemName\":\"Coffee -Ex C\",\"quantity\":1,\"price\":3.35}]"); // Add JSON string
 
         // Send the POST request
-        string url = "https://demo-shop.example/res/PHPScripts/InsertOrder.php";
+        string url = StoreManeger.StoreDirectory.PhpPath + "InsertOrder.php";
         print(url);
         UnityWebRequest request = UnityWebRequest.Post(url, form);
         yield return request.SendWebRequest();

@@ -5,8 +5,8 @@ using UnityEngine.Networking;
 
 public class ServerTest : MonoBehaviour
 {
-    // API base URL
-    private const string BaseUrl = "https://data.demo-shop.example";
+    // API base URL (StoreDirectory builds it from its API_domain setting)
+    private static string BaseUrl => StoreManeger.StoreDirectory.API_Path;
 
     // API endpoints
     private const string StoreEndpoint = "/api/store";
@@ -90,7 +90,7 @@ public class ServerTest : MonoBehaviour
 
     IEnumerator Upload()
     {
-        string url = "https://data.demo-shop.example/api/store";
+        string url = BaseUrl + StoreEndpoint;
         byte[] bytes = storeJson.bytes;
 
         List<IMultipartFormSection> formData = new List<IMultipartFormSection>();
