@@ -1,0 +1,392 @@
+// Stands in for Unity's core services: Debug, Time, Application, PlayerPrefs, Input, Screen, Cursor, LayerMask,
+// QualitySettings, RenderSettings, Resources, the inspector attributes, SceneManagement, Profiling and Android permissions.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Debug
+    {
+        static string S(object m) => m?.ToString() ?? "Null";
+        public static void Log(object message) => Player.Log(LogType.Log, S(message));
+        public static void Log(object message, Object context) => Log(message);
+        public static void LogWarning(object message) => Player.Log(LogType.Warning, S(message));
+        public static void LogWarning(object message, Object context) => LogWarning(message);
+        public static void LogError(object message) => Player.Log(LogType.Error, S(message));
+        public static void LogError(object message, Object context) => LogError(message);
+        public static void LogException(Exception exception) => Player.LogException(exception);
+        public static void LogException(Exception exception, Object context) => Player.LogException(exception);
+        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
+        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
+        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
+        public static void Assert(bool condition) { if (!condition) Player.Log(LogType.Assert, "Assertion failed"); }
+        public static void Assert(bool condition, object message) { if (!condition) Player.Log(LogType.Assert, S(message)); }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
+        public static bool isDebugBuild => true;
+    }
+
+    /// <summary>Simulated time: every frame lasts Player.FrameTime.</summary>
+    public static class Time
+    {
+        public static float time => (float)Player.Now;
+        public static double timeAsDouble => Player.Now;
+        public static float deltaTime => Player.FrameCount == 0 ? 0f : Player.FrameTime * timeScale;
+        public static float unscaledDeltaTime => Player.FrameCount == 0 ? 0f : Player.FrameTime;
+        public static float unscaledTime => (float)Player.Now;
+        public static float realtimeSinceStartup => (float)Player.Now;
+        public static float timeSinceLevelLoad => (float)(Player.Now - Player.SceneStart);
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedTime => (float)Player.Now;
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount => Player.FrameCount;
+    }
+
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public static class Application
+    {
+        public static string persistentDataPath { get { Directory.CreateDirectory(Player.PersistentDataPath); return Player.PersistentDataPath.Replace('\\', '/'); } }
+        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
+        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
+        public static string temporaryCachePath => Path.GetTempPath().TrimEnd('/', '\\');
+        public static RuntimePlatform platform => Player.Platform;
+        public static bool isMobilePlatform => Player.Platform == RuntimePlatform.Android || Player.Platform == RuntimePlatform.IPhonePlayer;
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static bool isFocused => true;
+        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static string version { get; set; } = "1.0";
+        public static string productName => "Supermarket";
+        public static string companyName => "";
+        public static string unityVersion => "2022.3.0f1";
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+        public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
+        public static void Quit() => Quit(0);
+        public static void Quit(int exitCode) { Debug.Log("Application.Quit"); Player.QuitRequested = true; }
+        public static event Action quitting;
+    }
+
+    /// <summary>Kept in a JSON file (playerprefs.json) under persistentDataPath, written at every change.</summary>
+    public static class PlayerPrefs
+    {
+        sealed class Store { public Dictionary<string, int> ints = new(); public Dictionary<string, float> floats = new(); public Dictionary<string, string> strings = new(); }
+        static Store store; static string loadedFrom;
+        static string FilePath => Path.Combine(Application.persistentDataPath, "playerprefs.json");
+        static Store S
+        {
+            get
+            {
+                if (store == null || loadedFrom != FilePath)
+                {
+                    loadedFrom = FilePath;
+                    store = File.Exists(loadedFrom) ? JsonConvert.DeserializeObject<Store>(File.ReadAllText(loadedFrom)) ?? new Store() : new Store();
+                }
+                return store;
+            }
+        }
+        static void Remove(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
+        public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; Save(); }
+        public static void SetFloat(string key, float value) { Remove(key); S.floats[key] = value; Save(); }
+        public static void SetString(string key, string value) { Remove(key); S.strings[key] = value ?? ""; Save(); }
+        public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0f) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
+        public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
+        public static void DeleteKey(string key) { Remove(key); Save(); }
+        public static void DeleteAll() { store = new Store(); loadedFrom = FilePath; Save(); }
+        public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(S, Formatting.Indented));
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchType { Direct, Indirect, Stylus }
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 rawPosition { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+        public TouchType type { get; set; }
+    }
+
+    /// <summary>Input as the host feeds it through Player (keys, mouse buttons, axes, touches).</summary>
+    public static class Input
+    {
+        internal static readonly HashSet<KeyCode> held = new(), down = new(), up = new();
+        internal static readonly bool[] mouseHeld = new bool[7], mouseDown = new bool[7], mouseUp = new bool[7];
+        internal static readonly Dictionary<string, float> axes = new();
+        internal static Vector3 mouse;
+        static readonly List<Touch> touches = new();
+        static readonly List<(GameObject go, string msg)> mouseMessages = new();
+        static GameObject pressed;
+
+        internal static void Press(int b, bool isDown)
+        {
+            if (isDown) { mouseHeld[b] = true; mouseDown[b] = true; } else { mouseHeld[b] = false; mouseUp[b] = true; }
+            if (b != 0) return;
+            var target = Player.PointedAt;
+            if (isDown)
+            {
+                pressed = target != null && target.GetComponent<Collider>() != null ? target : null;
+                if (pressed != null) mouseMessages.Add((pressed, "OnMouseDown"));
+            }
+            else if (pressed != null)
+            {
+                mouseMessages.Add((pressed, "OnMouseUp"));
+                if (pressed == target) mouseMessages.Add((pressed, "OnMouseUpAsButton"));
+                pressed = null;
+            }
+        }
+        internal static void DispatchMouse()
+        {
+            var l = mouseMessages.ToArray(); mouseMessages.Clear();
+            foreach (var (go, msg) in l) if (go != null && go.activeInHierarchy) Player.SendMessage(go, msg);
+        }
+        internal static void SetTouches(Vector2[] positions)
+        {
+            if (positions.Length == 0) { for (int i = 0; i < touches.Count; i++) touches[i] = With(touches[i], TouchPhase.Ended, touches[i].position); return; }
+            for (int i = 0; i < positions.Length; i++)
+            {
+                if (i < touches.Count && touches[i].phase != TouchPhase.Ended) touches[i] = With(touches[i], TouchPhase.Moved, positions[i]);
+                else { var t = new Touch { fingerId = i, position = positions[i], rawPosition = positions[i], phase = TouchPhase.Began, tapCount = 1 }; if (i < touches.Count) touches[i] = t; else touches.Add(t); }
+            }
+            if (touches.Count > positions.Length) touches.RemoveRange(positions.Length, touches.Count - positions.Length);
+            mouse = positions[0];
+        }
+        static Touch With(Touch t, TouchPhase p, Vector2 pos) { t.deltaPosition = pos - t.position; t.position = pos; t.phase = p; return t; }
+        internal static void EndFrame()
+        {
+            down.Clear(); up.Clear(); axes.Clear();
+            Array.Clear(mouseDown, 0, mouseDown.Length); Array.Clear(mouseUp, 0, mouseUp.Length);
+            touches.RemoveAll(t => t.phase == TouchPhase.Ended);
+            for (int i = 0; i < touches.Count; i++) { var t = touches[i]; t.phase = TouchPhase.Moved; t.deltaPosition = Vector2.zero; touches[i] = t; }
+        }
+
+        public static bool GetKey(KeyCode key) => held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
+        public static bool GetKey(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKey(k);
+        public static bool GetKeyDown(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyDown(k);
+        public static bool GetKeyUp(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyUp(k);
+        public static bool GetMouseButton(int button) => mouseHeld[button];
+        public static bool GetMouseButtonDown(int button) => mouseDown[button];
+        public static bool GetMouseButtonUp(int button) => mouseUp[button];
+        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
+        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+        public static bool GetButton(string buttonName) => GetAxis(buttonName) != 0;
+        public static bool GetButtonDown(string buttonName) => GetAxis(buttonName) != 0;
+        public static Vector3 mousePosition => mouse;
+        public static Vector2 mouseScrollDelta => new Vector2(0, GetAxis("Mouse ScrollWheel"));
+        public static bool anyKey => held.Count > 0 || mouseHeld.Any(b => b);
+        public static bool anyKeyDown => down.Count > 0 || mouseDown.Any(b => b);
+        public static int touchCount => touches.Count;
+        public static Touch GetTouch(int index) => touches[index];
+        public static Touch[] touches_ => touches.ToArray();
+        public static bool touchSupported => true;
+        public static bool multiTouchEnabled { get; set; } = true;
+        public static string inputString => "";
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
+        Exclaim = 33, DoubleQuote = 34, Hash = 35, Dollar = 36, Ampersand = 38, Quote = 39, LeftParen = 40, RightParen = 41, Asterisk = 42,
+        Plus = 43, Comma = 44, Minus = 45, Period = 46, Slash = 47,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        Colon = 58, Semicolon = 59, Less = 60, Equals = 61, Greater = 62, Question = 63, At = 64,
+        LeftBracket = 91, Backslash = 92, RightBracket = 93, Caret = 94, Underscore = 95, BackQuote = 96,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
+        KeypadPeriod = 266, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter, KeypadEquals,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        Numlock = 300, CapsLock, ScrollLock, RightShift, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+    }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 1920;
+        public static int height { get; set; } = 1080;
+        public static float dpi => 96f;
+        public static bool fullScreen { get; set; } = true;
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+        public static int sleepTimeout { get; set; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+    }
+    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+    public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+    public enum CursorLockMode { None, Locked, Confined }
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
+        public static CursorLockMode lockState { get; set; }
+    }
+
+    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress, Social, Search }
+    public class TouchScreenKeyboard
+    {
+        public static bool hideInput { get; set; }
+        public static bool isSupported => false;
+        public string text { get; set; } = "";
+        public bool active { get; set; }
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default) => new TouchScreenKeyboard { text = text, active = true };
+    }
+
+    /// <summary>Layer names; the built-in ones are set, the host may add the project's (e.g. LayerMask.SetLayerName(8, "Store")).</summary>
+    [Serializable]
+    public struct LayerMask
+    {
+        static readonly string[] layers = new string[32];
+        static LayerMask() { layers[0] = "Default"; layers[1] = "TransparentFX"; layers[2] = "Ignore Raycast"; layers[4] = "Water"; layers[5] = "UI"; }
+        public static void SetLayerName(int layer, string name) => layers[layer] = name;
+        [SerializeField] int m_Mask;
+        public int value { get => m_Mask; set => m_Mask = value; }
+        public static implicit operator int(LayerMask m) => m.m_Mask;
+        public static implicit operator LayerMask(int v) => new LayerMask { m_Mask = v };
+        public static int NameToLayer(string layerName) => Array.IndexOf(layers, layerName);
+        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layers[layer] ?? "" : "";
+        public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(i => i >= 0).Aggregate(0, (m, i) => m | 1 << i);
+    }
+
+    /// <summary>Quality levels: the host sets names (e.g. "Performant", "Balanced", "High Fidelity"); each level has its own URP asset.</summary>
+    public static class QualitySettings
+    {
+        static string[] levelNames = { "Low", "Medium", "High" };
+        static readonly Dictionary<int, Rendering.RenderPipelineAsset> pipelines = new();
+        static int level;
+        public static string[] names { get => (string[])levelNames.Clone(); set { levelNames = value; level = Math.Min(level, value.Length - 1); } }
+        public static void SetQualityLevel(int index) => SetQualityLevel(index, true);
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { if (index >= 0 && index < levelNames.Length) level = index; }
+        public static int GetQualityLevel() => level;
+        public static Rendering.RenderPipelineAsset renderPipeline
+        {
+            get { if (!pipelines.TryGetValue(level, out var p)) pipelines[level] = p = new Rendering.Universal.UniversalRenderPipelineAsset { name = levelNames[level] }; return p; }
+            set => pipelines[level] = value;
+        }
+        public static int vSyncCount { get; set; }
+        public static int antiAliasing { get; set; }
+        public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
+        public static float lodBias { get; set; } = 1f;
+    }
+    public enum ShadowQuality { Disable, HardOnly, All }
+    public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
+
+    public static class RenderSettings
+    {
+        public static bool fog { get; set; }
+        public static Color fogColor { get; set; } = Color.gray;
+        public static float fogDensity { get; set; } = 0.01f;
+        public static Color ambientLight { get; set; } = Color.gray;
+        public static float ambientIntensity { get; set; } = 1f;
+        public static AmbientMode ambientMode { get; set; }
+        public static Material skybox { get; set; }
+        public static Light sun { get; set; }
+        public static float reflectionIntensity { get; set; } = 1f;
+    }
+
+    /// <summary>No Resources folder is shipped: Load gives null, as for a missing asset.</summary>
+    public static class Resources
+    {
+        public static T Load<T>(string path) where T : Object => null;
+        public static Object Load(string path) => null;
+        public static T[] LoadAll<T>(string path) where T : Object => new T[0];
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
+    }
+
+    // ---------- inspector attributes (kept for reflection; SerializeField and RequireComponent are honoured) ----------
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeReference : Attribute { }
+    public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)] public class PropertyAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)] public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+    public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+    public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+    public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0, m_Type1, m_Type2;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+    }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class DefaultExecutionOrder : Attribute { public DefaultExecutionOrder(int order) { } }
+    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
+    [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+    public struct Scene
+    {
+        readonly string sceneName;
+        internal Scene(string name) { sceneName = name; }
+        public string name => sceneName ?? "";
+        public bool isLoaded => sceneName != null;
+        public bool IsValid() => sceneName != null;
+        public int buildIndex => Array.IndexOf(new[] { "LoginMenu", "Supermarket", "ItemsEditor" }, sceneName);
+        public override string ToString() => name;
+    }
+    /// <summary>Scene loads go to the host's builder (Player.SceneBuilder).</summary>
+    public static class SceneManager
+    {
+        public static Scene GetActiveScene() => new Scene(Player.ActiveSceneName);
+        public static int sceneCount => 1;
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        internal static void RaiseLoaded(string name) => sceneLoaded?.Invoke(new Scene(name), LoadSceneMode.Single);
+        public static void LoadScene(string sceneName) => Player.QueueScene(sceneName);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Player.QueueScene(sceneName);
+        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            var op = new AsyncOperation();
+            Player.sceneOps.Add(op); Player.sceneOpNames[op] = sceneName;
+            return op;
+        }
+    }
+}
+
+namespace UnityEngine.Profiling
+{
+    /// <summary>Memory figures from the .NET runtime.</summary>
+    public static class Profiler
+    {
+        public static long GetTotalAllocatedMemoryLong() => GC.GetTotalMemory(false);
+        public static long GetTotalReservedMemoryLong() => GC.GetGCMemoryInfo().HeapSizeBytes + GC.GetTotalMemory(false);
+        public static long GetTotalUnusedReservedMemoryLong() => Math.Max(0, GC.GetGCMemoryInfo().HeapSizeBytes - GC.GetTotalMemory(false));
+        public static long GetMonoUsedSizeLong() => GC.GetTotalMemory(false);
+        public static long GetMonoHeapSizeLong() => GC.GetGCMemoryInfo().HeapSizeBytes;
+    }
+}
+
+namespace UnityEngine.Android
+{
+    /// <summary>Every permission counts as granted; a request is logged.</summary>
+    public struct Permission
+    {
+        public const string ExternalStorageRead = "android.permission.READ_EXTERNAL_STORAGE", ExternalStorageWrite = "android.permission.WRITE_EXTERNAL_STORAGE", Camera = "android.permission.CAMERA";
+        public static bool HasUserAuthorizedPermission(string permission) => true;
+        public static void RequestUserPermission(string permission) => Debug.Log("RequestUserPermission: " + permission);
+    }
+}

@@ -1,0 +1,311 @@
+// Stands in for Unity's XR packages as src/ uses them: UnityEngine.XR (XRSettings), the XR Interaction Toolkit
+// (interactables, interactors, manager, controllers, snap turn, UI raycaster/input module, grab transformer),
+// Unity.XR.CoreUtils (XROrigin), the Input System (InputAction, InputSystemUIInputModule), URP
+// (UniversalRenderPipelineAsset, UniversalAdditionalCameraData) and Unity.VisualScripting's AddComponent extension.
+// No tracking or rendering: a grab attaches the interactable to its interactor; ray hits come from Player.PointedAt.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+
+namespace UnityEngine.XR
+{
+    /// <summary>enabled is set by the host (--xr).</summary>
+    public static class XRSettings
+    {
+        public static bool enabled { get; set; }
+        public static bool isDeviceActive => enabled;
+        public static string loadedDeviceName => enabled ? "StandIn" : "";
+        public static float eyeTextureResolutionScale { get; set; } = 1f;
+        public static float renderViewportScale { get; set; } = 1f;
+    }
+}
+
+namespace UnityEngine.XR.Interaction.Toolkit
+{
+    public interface IXRInteractor { Transform transform { get; } }
+    public interface IXRSelectInteractor : IXRInteractor
+    {
+        bool hasSelection { get; }
+        List<IXRSelectInteractable> interactablesSelected { get; }
+        Transform GetAttachTransform(IXRInteractable interactable);
+    }
+    public interface IXRInteractable { Transform transform { get; } }
+    public interface IXRSelectInteractable : IXRInteractable
+    {
+        bool isSelected { get; }
+        List<IXRSelectInteractor> interactorsSelecting { get; }
+    }
+
+    public abstract class BaseInteractionEventArgs
+    {
+        public IXRInteractor interactorObject { get; set; }
+        public IXRInteractable interactableObject { get; set; }
+    }
+    public class SelectEnterEventArgs : BaseInteractionEventArgs
+    {
+        public new IXRSelectInteractor interactorObject { get => (IXRSelectInteractor)base.interactorObject; set => base.interactorObject = value; }
+        public new IXRSelectInteractable interactableObject { get => (IXRSelectInteractable)base.interactableObject; set => base.interactableObject = value; }
+        public XRInteractionManager manager { get; set; }
+    }
+    public class SelectExitEventArgs : BaseInteractionEventArgs
+    {
+        public new IXRSelectInteractor interactorObject { get => (IXRSelectInteractor)base.interactorObject; set => base.interactorObject = value; }
+        public new IXRSelectInteractable interactableObject { get => (IXRSelectInteractable)base.interactableObject; set => base.interactableObject = value; }
+        public XRInteractionManager manager { get; set; }
+        public bool isCanceled { get; set; }
+    }
+    [Serializable] public sealed class SelectEnterEvent : UnityEvent<SelectEnterEventArgs> { }
+    [Serializable] public sealed class SelectExitEvent : UnityEvent<SelectExitEventArgs> { }
+
+    /// <summary>Runs select enter/exit between an interactor and an interactable.</summary>
+    public class XRInteractionManager : MonoBehaviour
+    {
+        public virtual void SelectEnter(IXRSelectInteractor interactor, IXRSelectInteractable interactable)
+        {
+            var a = new SelectEnterEventArgs { interactorObject = interactor, interactableObject = interactable, manager = this };
+            (interactor as XRBaseInteractor)?.SelectEntering(interactable);
+            (interactable as XRBaseInteractable)?.DoSelectEnter(a);
+        }
+        public virtual void SelectExit(IXRSelectInteractor interactor, IXRSelectInteractable interactable)
+        {
+            var a = new SelectExitEventArgs { interactorObject = interactor, interactableObject = interactable, manager = this };
+            (interactor as XRBaseInteractor)?.SelectExiting(interactable);
+            (interactable as XRBaseInteractable)?.DoSelectExit(a);
+        }
+        internal static XRInteractionManager For(Component c) => FindObjectOfType<XRInteractionManager>() ?? new GameObject("XR Interaction Manager").AddComponent<XRInteractionManager>();
+    }
+
+    public abstract class XRBaseInteractable : MonoBehaviour, IXRSelectInteractable
+    {
+        public enum MovementType { VelocityTracking, Kinematic, Instantaneous }
+        public XRInteractionManager interactionManager { get; set; }
+        public List<Collider> colliders { get; } = new List<Collider>();
+        public LayerMask interactionLayerMask { get; set; } = -1;
+        public SelectEnterEvent selectEntered { get; set; } = new SelectEnterEvent();
+        public SelectExitEvent selectExited { get; set; } = new SelectExitEvent();
+        [NonSerialized] readonly List<IXRSelectInteractor> selecting = new List<IXRSelectInteractor>();
+        public List<IXRSelectInteractor> interactorsSelecting => selecting;
+        public IXRSelectInteractor firstInteractorSelecting => selecting.FirstOrDefault();
+        public bool isSelected => selecting.Count > 0;
+        internal void DoSelectEnter(SelectEnterEventArgs a) { OnSelectEntering(a); OnSelectEntered(a); }
+        internal void DoSelectExit(SelectExitEventArgs a) { OnSelectExiting(a); OnSelectExited(a); }
+        protected virtual void OnSelectEntering(SelectEnterEventArgs args) { if (!selecting.Contains(args.interactorObject)) selecting.Add(args.interactorObject); }
+        protected virtual void OnSelectEntered(SelectEnterEventArgs args) => selectEntered.Invoke(args);
+        protected virtual void OnSelectExiting(SelectExitEventArgs args) => selecting.Remove(args.interactorObject);
+        protected virtual void OnSelectExited(SelectExitEventArgs args) => selectExited.Invoke(args);
+        protected virtual void Awake() { if (colliders.Count == 0) colliders.AddRange(GetComponentsInChildren<Collider>()); }
+        protected virtual void OnDisable()
+        {
+            foreach (var i in selecting.ToArray()) (interactionManager ?? XRInteractionManager.For(this)).SelectExit(i, this);
+        }
+    }
+
+    /// <summary>Held objects follow the interactor's attach point; on release they go back to their old parent.</summary>
+    [RequireComponent(typeof(Rigidbody))]
+    public class XRGrabInteractable : XRBaseInteractable
+    {
+        public MovementType movementType { get; set; } = MovementType.Instantaneous;
+        public bool throwOnDetach { get; set; } = true;
+        public float velocityDamping { get; set; } = 1f;
+        public float velocityScale { get; set; } = 1f;
+        public Transform attachTransform { get; set; }
+        public bool trackPosition { get; set; } = true;
+        public bool trackRotation { get; set; } = true;
+        public bool smoothPosition { get; set; }
+        public bool useDynamicAttach { get; set; }
+        public bool retainTransformParent { get; set; } = true;
+        [NonSerialized] Transform oldParent;
+        protected override void Awake()
+        {
+            base.Awake();
+            if (GetComponent<Transformers.XRGeneralGrabTransformer>() == null) gameObject.AddComponent<Transformers.XRGeneralGrabTransformer>();
+        }
+        protected override void OnSelectEntering(SelectEnterEventArgs args)
+        {
+            base.OnSelectEntering(args);
+            oldParent = transform.parent;
+            var rb = GetComponent<Rigidbody>(); if (rb != null) rb.isKinematic = true;
+        }
+        protected override void OnSelectExiting(SelectExitEventArgs args)
+        {
+            base.OnSelectExiting(args);
+            if (retainTransformParent && oldParent != null && transform.parent != oldParent) transform.SetParent(oldParent, true);
+            var rb = GetComponent<Rigidbody>(); if (rb != null) { rb.isKinematic = false; if (!throwOnDetach) rb.velocity = Vector3.zero; }
+        }
+        void Update()
+        {
+            var i = firstInteractorSelecting;
+            if (i == null || !(i is Object o) || !Object.Alive(o)) return;
+            var t = i.GetAttachTransform(this);
+            if (trackPosition) transform.position = t.position;
+            if (trackRotation) transform.rotation = t.rotation;
+        }
+    }
+
+    public abstract class XRBaseInteractor : MonoBehaviour, IXRSelectInteractor
+    {
+        public XRInteractionManager interactionManager { get; set; }
+        public Transform attachTransform { get; set; }
+        public LayerMask interactionLayers { get; set; } = -1;
+        public SelectEnterEvent selectEntered { get; set; } = new SelectEnterEvent();
+        public SelectExitEvent selectExited { get; set; } = new SelectExitEvent();
+        [NonSerialized] readonly List<IXRSelectInteractable> selected = new List<IXRSelectInteractable>();
+        public List<IXRSelectInteractable> interactablesSelected => selected;
+        public IXRSelectInteractable firstInteractableSelected => selected.FirstOrDefault();
+        public bool hasSelection => selected.Count > 0;
+        public bool isPerformingManualInteraction { get; private set; }
+        public virtual Transform GetAttachTransform(IXRInteractable interactable) => attachTransform != null ? attachTransform : transform;
+        XRInteractionManager Manager => interactionManager != null ? interactionManager : interactionManager = XRInteractionManager.For(this);
+        internal void SelectEntering(IXRSelectInteractable i) { if (!selected.Contains(i)) selected.Add(i); selectEntered.Invoke(new SelectEnterEventArgs { interactorObject = this, interactableObject = i, manager = Manager }); }
+        internal void SelectExiting(IXRSelectInteractable i) { if (selected.Remove(i)) selectExited.Invoke(new SelectExitEventArgs { interactorObject = this, interactableObject = i, manager = Manager }); }
+        /// <summary>Selects the interactable at once (the package does it on the manager's next update).</summary>
+        public virtual void StartManualInteraction(IXRSelectInteractable interactable)
+        {
+            isPerformingManualInteraction = true;
+            Manager.SelectEnter(this, interactable);
+        }
+        public virtual void EndManualInteraction()
+        {
+            isPerformingManualInteraction = false;
+            foreach (var i in selected.ToArray()) Manager.SelectExit(this, i);
+        }
+    }
+    public abstract class XRBaseControllerInteractor : XRBaseInteractor { }
+    public class XRDirectInteractor : XRBaseControllerInteractor { }
+    /// <summary>Its 3D hit is the object the host points at (Player.PointedAt).</summary>
+    public class XRRayInteractor : XRBaseControllerInteractor
+    {
+        public float maxRaycastDistance { get; set; } = 30f;
+        public LayerMask raycastMask { get; set; } = -1;
+        public bool TryGetCurrent3DRaycastHit(out RaycastHit raycastHit) => Physics.Hit(transform.position, raycastMask, out raycastHit);
+        public bool TryGetCurrent3DRaycastHit(out RaycastHit raycastHit, out int raycastEndpointIndex) { raycastEndpointIndex = 0; return TryGetCurrent3DRaycastHit(out raycastHit); }
+        public bool TryGetCurrentUIRaycastResult(out RaycastResult raycastResult)
+        {
+            raycastResult = default;
+            var go = Player.PointedAt;
+            if (go == null || !go.activeInHierarchy || !(go.transform is RectTransform)) return false;
+            raycastResult = new RaycastResult { gameObject = go };
+            return true;
+        }
+    }
+
+    public abstract class XRBaseController : MonoBehaviour { public Transform modelParent { get; set; } public bool enableInputTracking { get; set; } = true; public bool enableInputActions { get; set; } = true; }
+    public class ActionBasedController : XRBaseController { }
+    public class XRController : XRBaseController { }
+
+    public abstract class LocomotionProvider : MonoBehaviour { }
+    public abstract class SnapTurnProviderBase : LocomotionProvider
+    {
+        public float turnAmount { get; set; } = 45f;
+        public float debounceTime { get; set; } = 0.5f;
+        public bool enableTurnLeftRight { get; set; } = true;
+        public bool enableTurnAround { get; set; } = true;
+    }
+    public class ActionBasedSnapTurnProvider : SnapTurnProviderBase { }
+}
+
+namespace UnityEngine.XR.Interaction.Toolkit.UI
+{
+    [RequireComponent(typeof(Canvas))]
+    public class TrackedDeviceGraphicRaycaster : BaseRaycaster { public bool ignoreReversedGraphics { get; set; } public bool checkFor3DOcclusion { get; set; } }
+    public class XRUIInputModule : BaseInputModule { public bool enableXRInput { get; set; } = true; public bool enableMouseInput { get; set; } = true; public bool enableTouchInput { get; set; } = true; }
+}
+
+namespace UnityEngine.XR.Interaction.Toolkit.Transformers
+{
+    public abstract class XRBaseGrabTransformer : MonoBehaviour { }
+    public class XRGeneralGrabTransformer : XRBaseGrabTransformer { public bool allowOneHandedScaling { get; set; } public bool allowTwoHandedScaling { get; set; } }
+}
+
+namespace Unity.XR.CoreUtils
+{
+    public class XROrigin : MonoBehaviour
+    {
+        public Camera Camera;
+        public GameObject Origin;
+        public GameObject CameraFloorOffsetObject;
+        public float CameraYOffset = 1.1176f;
+        public Vector3 CameraInOriginSpacePos => Camera != null ? transform.InverseTransformPoint(Camera.transform.position) : Vector3.zero;
+        public float CameraInOriginSpaceHeight => CameraInOriginSpacePos.y;
+        public bool MoveCameraToWorldLocation(Vector3 desiredWorldLocation)
+        {
+            if (Camera == null) return false;
+            transform.position += desiredWorldLocation - Camera.transform.position;
+            return true;
+        }
+    }
+}
+
+namespace UnityEngine.InputSystem
+{
+    /// <summary>An input action; the stand-in never fires it by itself.</summary>
+    [Serializable]
+    public sealed class InputAction
+    {
+        [SerializeField] string m_Name;
+        public InputAction() { }
+        public InputAction(string name) { m_Name = name; }
+        public string name => m_Name;
+        [field: NonSerialized] public bool enabled { get; private set; }
+        public void Enable() => enabled = true;
+        public void Disable() => enabled = false;
+        public event Action<CallbackContext> started, performed, canceled;
+        public struct CallbackContext { public InputAction action { get; internal set; } public bool performed { get; internal set; } public bool canceled { get; internal set; } }
+        public bool IsPressed() => false;
+        public bool WasPressedThisFrame() => false;
+        public bool WasReleasedThisFrame() => false;
+        public override string ToString() => m_Name;
+    }
+    public sealed class InputActionReference : ScriptableObject
+    {
+        public InputAction action { get; set; } = new InputAction();
+        public static InputActionReference Create(InputAction action) => new InputActionReference { action = action, name = action?.name ?? "" };
+    }
+}
+
+namespace UnityEngine.InputSystem.UI
+{
+    public class InputSystemUIInputModule : BaseInputModule { public bool deselectOnBackgroundClick { get; set; } = true; }
+}
+
+namespace UnityEngine.Rendering.Universal
+{
+    public enum AntialiasingMode { None, FastApproximateAntialiasing, SubpixelMorphologicalAntiAliasing }
+    public enum ShadowResolution { _256 = 256, _512 = 512, _1024 = 1024, _2048 = 2048, _4096 = 4096 }
+    public sealed class UniversalRenderPipelineAsset : RenderPipelineAsset
+    {
+        public float renderScale { get; set; } = 1f;
+        public float shadowDistance { get; set; } = 50f;
+        public int msaaSampleCount { get; set; } = 1;
+        public bool supportsHDR { get; set; } = true;
+        public int shadowCascadeCount { get; set; } = 1;
+        public bool supportsMainLightShadows => true;
+        public int maxAdditionalLightsCount { get; set; } = 4;
+    }
+    public sealed class UniversalAdditionalCameraData : MonoBehaviour
+    {
+        public bool renderPostProcessing { get; set; }
+        public bool renderShadows { get; set; } = true;
+        public bool requiresDepthTexture { get; set; }
+        public AntialiasingMode antialiasing { get; set; }
+    }
+}
+
+namespace Unity.VisualScripting
+{
+    public static class ComponentHolderProtocol
+    {
+        /// <summary>Adds the component to the object's GameObject (so it works on a Transform).</summary>
+        public static T AddComponent<T>(this UnityEngine.Object uo) where T : Component
+            => uo is GameObject go ? go.AddComponent<T>() : ((Component)uo).gameObject.AddComponent<T>();
+        public static T GetOrAddComponent<T>(this UnityEngine.Object uo) where T : Component
+        {
+            var go = uo as GameObject ?? ((Component)uo).gameObject;
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+    }
+}
