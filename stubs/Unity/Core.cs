@@ -127,7 +127,7 @@ namespace UnityEngine
         internal static readonly bool[] mouseHeld = new bool[7], mouseDown = new bool[7], mouseUp = new bool[7];
         internal static readonly Dictionary<string, float> axes = new();
         internal static Vector3 mouse;
-        static readonly List<Touch> touches = new();
+        static readonly List<Touch> fingers = new();
         static readonly List<(GameObject go, string msg)> mouseMessages = new();
         static GameObject pressed;
 
@@ -155,13 +155,13 @@ namespace UnityEngine
         }
         internal static void SetTouches(Vector2[] positions)
         {
-            if (positions.Length == 0) { for (int i = 0; i < touches.Count; i++) touches[i] = With(touches[i], TouchPhase.Ended, touches[i].position); return; }
+            if (positions.Length == 0) { for (int i = 0; i < fingers.Count; i++) fingers[i] = With(fingers[i], TouchPhase.Ended, fingers[i].position); return; }
             for (int i = 0; i < positions.Length; i++)
             {
-                if (i < touches.Count && touches[i].phase != TouchPhase.Ended) touches[i] = With(touches[i], TouchPhase.Moved, positions[i]);
-                else { var t = new Touch { fingerId = i, position = positions[i], rawPosition = positions[i], phase = TouchPhase.Began, tapCount = 1 }; if (i < touches.Count) touches[i] = t; else touches.Add(t); }
+                if (i < fingers.Count && fingers[i].phase != TouchPhase.Ended) fingers[i] = With(fingers[i], TouchPhase.Moved, positions[i]);
+                else { var t = new Touch { fingerId = i, position = positions[i], rawPosition = positions[i], phase = TouchPhase.Began, tapCount = 1 }; if (i < fingers.Count) fingers[i] = t; else fingers.Add(t); }
             }
-            if (touches.Count > positions.Length) touches.RemoveRange(positions.Length, touches.Count - positions.Length);
+            if (fingers.Count > positions.Length) fingers.RemoveRange(positions.Length, fingers.Count - positions.Length);
             mouse = positions[0];
         }
         static Touch With(Touch t, TouchPhase p, Vector2 pos) { t.deltaPosition = pos - t.position; t.position = pos; t.phase = p; return t; }
@@ -169,8 +169,8 @@ namespace UnityEngine
         {
             down.Clear(); up.Clear(); axes.Clear();
             Array.Clear(mouseDown, 0, mouseDown.Length); Array.Clear(mouseUp, 0, mouseUp.Length);
-            touches.RemoveAll(t => t.phase == TouchPhase.Ended);
-            for (int i = 0; i < touches.Count; i++) { var t = touches[i]; t.phase = TouchPhase.Moved; t.deltaPosition = Vector2.zero; touches[i] = t; }
+            fingers.RemoveAll(t => t.phase == TouchPhase.Ended);
+            for (int i = 0; i < fingers.Count; i++) { var t = fingers[i]; t.phase = TouchPhase.Moved; t.deltaPosition = Vector2.zero; fingers[i] = t; }
         }
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
@@ -190,9 +190,9 @@ namespace UnityEngine
         public static Vector2 mouseScrollDelta => new Vector2(0, GetAxis("Mouse ScrollWheel"));
         public static bool anyKey => held.Count > 0 || mouseHeld.Any(b => b);
         public static bool anyKeyDown => down.Count > 0 || mouseDown.Any(b => b);
-        public static int touchCount => touches.Count;
-        public static Touch GetTouch(int index) => touches[index];
-        public static Touch[] touches_ => touches.ToArray();
+        public static int touchCount => fingers.Count;
+        public static Touch GetTouch(int index) => fingers[index];
+        public static Touch[] touches => fingers.ToArray();
         public static bool touchSupported => true;
         public static bool multiTouchEnabled { get; set; } = true;
         public static string inputString => "";

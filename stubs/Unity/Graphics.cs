@@ -136,7 +136,6 @@ namespace UnityEngine
         public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
     }
 
-    public enum ShadowCastingModeStub { }
     public class Renderer : Component
     {
         Material[] shared = new Material[0];

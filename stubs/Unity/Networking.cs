@@ -181,8 +181,8 @@ namespace UnityEngine.Networking
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
         public bool isModifiable => task == null;
-        public float uploadProgress => isDone ? 1f : task != null ? 0.5f * (uploadHandler == null ? 1 : 0) : -1f;
-        public float downloadProgress => isDone ? 1f : task != null ? 0f : -1f;
+        public float uploadProgress => isDone ? 1f : 0f;
+        public float downloadProgress => isDone ? 1f : 0f;
         public ulong downloadedBytes => (ulong)(downloadHandler?.data?.Length ?? 0);
         public ulong uploadedBytes => isDone ? (ulong)(uploadHandler?.data?.Length ?? 0) : 0;
 

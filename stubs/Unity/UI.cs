@@ -291,6 +291,7 @@ namespace UnityEngine.UI
     [Serializable] public struct ColorBlock { public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor; public float colorMultiplier, fadeDuration; public static ColorBlock defaultColorBlock => new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.gray, selectedColor = Color.white, disabledColor = Color.gray, colorMultiplier = 1, fadeDuration = 0.1f }; }
     [Serializable] public struct Navigation { public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 } public Mode mode { get; set; } public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic }; }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {
         public bool interactable { get; set; } = true;
@@ -512,6 +513,7 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) => Show();
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
@@ -562,12 +564,14 @@ namespace UnityEngine.UI
         public Constraint constraint { get; set; }
         public int constraintCount { get; set; } = 2;
     }
+    [RequireComponent(typeof(RectTransform))]
     public class ContentSizeFitter : UIBehaviour
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
         public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }
     }
+    [RequireComponent(typeof(RectTransform))]
     public class LayoutElement : UIBehaviour
     {
         public bool ignoreLayout { get; set; }
@@ -580,7 +584,9 @@ namespace UnityEngine.UI
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
         public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
+    [RequireComponent(typeof(RectTransform))]
     public class Mask : UIBehaviour { public bool showMaskGraphic { get; set; } = true; }
+    [RequireComponent(typeof(RectTransform))]
     public class RectMask2D : UIBehaviour { }
 
     [RequireComponent(typeof(Canvas))]

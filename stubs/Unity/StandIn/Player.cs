@@ -85,6 +85,9 @@ namespace UnityEngine.StandIn
             if (!asset && !building) SyncActivity(go);
         }
 
+        /// <summary>Wires a listener the way a scene does (Instantiate keeps it, its target remapped into the copy).</summary>
+        public static void AddPersistentListener(Events.UnityEventBase unityEvent, Object target, string methodName) => unityEvent.AddPersistent(target, methodName);
+
         // ---------- scenes ----------
         /// <summary>Loads a scene now: old scene objects are destroyed, then SceneBuilder builds the new one.</summary>
         public static void LoadScene(string name)

@@ -125,7 +125,7 @@ namespace UnityEngine.StandIn
         {
             if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var src = original as GameObject ?? (original as Component)?.gameObject;
-            if (src == null) { var a = original.ShallowClone(); a.name = original.name + "(Clone)"; return a; }
+            if (src == null) { var a = original is Material m ? new Material(m) : original.ShallowClone(); a.name = original.name + "(Clone)"; return a; }
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             Player.Suspended(() =>
             {
@@ -201,7 +201,7 @@ namespace UnityEngine.StandIn
                 var f = (FieldInfo)member;
                 p.Readable = p.Writable = true;
                 p.PropertyName = f.Name;
-                if (typeof(Object).IsAssignableFrom(f.FieldType)) p.Converter = new ObjectRef();
+                if (typeof(Object).IsAssignableFrom(f.FieldType)) { p.Converter = new ObjectRef(); p.ValueProvider = new RefProvider(p.ValueProvider); p.ShouldDeserialize = _ => false; }
                 else if (!f.FieldType.IsValueType) p.ValueProvider = new NonNull(p.ValueProvider, f.FieldType);
                 return p;
             }
@@ -219,12 +219,20 @@ namespace UnityEngine.StandIn
             public object GetValue(object target) => inner.GetValue(target) ?? NewEmpty(type);
             public void SetValue(object target, object value) => inner.SetValue(target, value);
         }
+        /// <summary>A UnityEngine.Object field is written as {"instanceID":N} (0 when empty) and never read back.</summary>
+        sealed class RefProvider : IValueProvider
+        {
+            readonly IValueProvider inner;
+            public RefProvider(IValueProvider inner) { this.inner = inner; }
+            public object GetValue(object target) => inner.GetValue(target) is Object o && Object.Alive(o) ? o.GetInstanceID() : 0;
+            public void SetValue(object target, object value) { }
+        }
         sealed class ObjectRef : JsonConverter
         {
-            public override bool CanConvert(Type t) => typeof(Object).IsAssignableFrom(t);
+            public override bool CanConvert(Type t) => true;
             public override void WriteJson(JsonWriter w, object value, JsonSerializer s)
             {
-                w.WriteStartObject(); w.WritePropertyName("instanceID"); w.WriteValue(value is Object o && Object.Alive(o) ? o.GetInstanceID() : 0); w.WriteEndObject();
+                w.WriteStartObject(); w.WritePropertyName("instanceID"); w.WriteValue((int)value); w.WriteEndObject();
             }
             public override object ReadJson(JsonReader r, Type t, object existing, JsonSerializer s) { r.Skip(); return existing; }
         }
