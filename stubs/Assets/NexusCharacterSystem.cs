@@ -63,7 +63,6 @@ namespace NexusCharacterSystem
             cam.tag = "MainCamera";
             cam.AddComponent<Camera>();
             cam.AddComponent<UniversalAdditionalCameraData>();
-            cam.AddComponent<AudioListener>();
             var overlay = Child(cam.transform, "Overlay Camera");
             overlay.AddComponent<Camera>();
             overlay.AddComponent<UniversalAdditionalCameraData>();
@@ -71,7 +70,7 @@ namespace NexusCharacterSystem
             left.transform.localPosition = new Vector3(-0.25f, -0.4f, 0.3f);
             var right = Child(offset, "Right Controller");
             right.transform.localPosition = new Vector3(0.25f, -0.4f, 0.3f);
-            var direct = Child(right.transform, "Direct Interactor");
+            Child(right.transform, "Direct Interactor");
             var ray = Child(right.transform, "Ray Interactor");
             var locomotion = Child(transform, "Locomotion System");
             if (xr)
@@ -85,7 +84,6 @@ namespace NexusCharacterSystem
                 left.AddComponent<ActionBasedController>();
                 left.AddComponent<XRRayInteractor>();
                 right.AddComponent<ActionBasedController>();
-                direct.AddComponent<XRDirectInteractor>();
                 ray.AddComponent<XRRayInteractor>();
                 if (FindObjectOfType<XRInteractionManager>() == null) locomotion.AddComponent<XRInteractionManager>();
             }

@@ -1,5 +1,5 @@
-// Stands in for Unity's core services: Debug, Time, Application, PlayerPrefs, Input, Screen, Cursor, LayerMask,
-// QualitySettings, RenderSettings, Resources, the inspector attributes, SceneManagement, Profiling and Android permissions.
+// Stands in for Unity's core services: Debug, Time, Application, PlayerPrefs, Input, Cursor, LayerMask, QualitySettings,
+// the attributes src/ uses, SceneManagement, Profiling and Android permissions.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +11,7 @@ namespace UnityEngine
 {
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
+    /// <summary>Each call prints one console line ("[Log] ...", "[Warning] ...", "[Error] ...") and raises Player.Logged.</summary>
     public static class Debug
     {
         static string S(object m) => m?.ToString() ?? "Null";
@@ -21,29 +22,17 @@ namespace UnityEngine
         public static void LogError(object message) => Player.Log(LogType.Error, S(message));
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Player.LogException(exception);
-        public static void LogException(Exception exception, Object context) => Player.LogException(exception);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-        public static void Assert(bool condition) { if (!condition) Player.Log(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Player.Log(LogType.Assert, S(message)); }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
-        public static bool isDebugBuild => true;
     }
 
     /// <summary>Simulated time: every frame lasts Player.FrameTime.</summary>
     public static class Time
     {
         public static float time => (float)Player.Now;
-        public static double timeAsDouble => Player.Now;
         public static float deltaTime => Player.FrameCount == 0 ? 0f : Player.FrameTime * timeScale;
         public static float unscaledDeltaTime => Player.FrameCount == 0 ? 0f : Player.FrameTime;
         public static float unscaledTime => (float)Player.Now;
         public static float realtimeSinceStartup => (float)Player.Now;
         public static float timeSinceLevelLoad => (float)(Player.Now - Player.SceneStart);
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => (float)Player.Now;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount => Player.FrameCount;
     }
@@ -54,25 +43,11 @@ namespace UnityEngine
     public static class Application
     {
         public static string persistentDataPath { get { Directory.CreateDirectory(Player.PersistentDataPath); return Player.PersistentDataPath.Replace('\\', '/'); } }
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static string temporaryCachePath => Path.GetTempPath().TrimEnd('/', '\\');
         public static RuntimePlatform platform => Player.Platform;
-        public static bool isMobilePlatform => Player.Platform == RuntimePlatform.Android || Player.Platform == RuntimePlatform.IPhonePlayer;
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isFocused => true;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string version { get; set; } = "1.0";
-        public static string productName => "Supermarket";
-        public static string companyName => "";
-        public static string unityVersion => "2022.3.0f1";
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
         public static void Quit() => Quit(0);
         public static void Quit(int exitCode) { Debug.Log("Application.Quit"); Player.QuitRequested = true; }
-        public static event Action quitting;
     }
 
     /// <summary>Kept in a JSON file (playerprefs.json) under persistentDataPath, written at every change.</summary>
@@ -107,17 +82,13 @@ namespace UnityEngine
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum TouchType { Direct, Indirect, Stylus }
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public TouchType type { get; set; }
     }
 
     /// <summary>Input as the host feeds it through Player (keys, mouse buttons, axes, touches).</summary>
@@ -159,7 +130,7 @@ namespace UnityEngine
             for (int i = 0; i < positions.Length; i++)
             {
                 if (i < fingers.Count && fingers[i].phase != TouchPhase.Ended) fingers[i] = With(fingers[i], TouchPhase.Moved, positions[i]);
-                else { var t = new Touch { fingerId = i, position = positions[i], rawPosition = positions[i], phase = TouchPhase.Began, tapCount = 1 }; if (i < fingers.Count) fingers[i] = t; else fingers.Add(t); }
+                else { var t = new Touch { fingerId = i, position = positions[i], phase = TouchPhase.Began, tapCount = 1 }; if (i < fingers.Count) fingers[i] = t; else fingers.Add(t); }
             }
             if (fingers.Count > positions.Length) fingers.RemoveRange(positions.Length, fingers.Count - positions.Length);
             mouse = positions[0];
@@ -176,26 +147,15 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetKey(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKey(k);
-        public static bool GetKeyDown(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyDown(k);
-        public static bool GetKeyUp(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyUp(k);
         public static bool GetMouseButton(int button) => mouseHeld[button];
         public static bool GetMouseButtonDown(int button) => mouseDown[button];
         public static bool GetMouseButtonUp(int button) => mouseUp[button];
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static bool GetButton(string buttonName) => GetAxis(buttonName) != 0;
-        public static bool GetButtonDown(string buttonName) => GetAxis(buttonName) != 0;
         public static Vector3 mousePosition => mouse;
         public static Vector2 mouseScrollDelta => new Vector2(0, GetAxis("Mouse ScrollWheel"));
-        public static bool anyKey => held.Count > 0 || mouseHeld.Any(b => b);
-        public static bool anyKeyDown => down.Count > 0 || mouseDown.Any(b => b);
         public static int touchCount => fingers.Count;
         public static Touch GetTouch(int index) => fingers[index];
         public static Touch[] touches => fingers.ToArray();
-        public static bool touchSupported => true;
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static string inputString => "";
     }
 
     public enum KeyCode
@@ -216,18 +176,6 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
     }
 
-    public static class Screen
-    {
-        public static int width { get; set; } = 1920;
-        public static int height { get; set; } = 1080;
-        public static float dpi => 96f;
-        public static bool fullScreen { get; set; } = true;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static int sleepTimeout { get; set; }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-    }
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-    public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
     public enum CursorLockMode { None, Locked, Confined }
     public static class Cursor
     {
@@ -239,29 +187,25 @@ namespace UnityEngine
     public class TouchScreenKeyboard
     {
         public static bool hideInput { get; set; }
-        public static bool isSupported => false;
-        public string text { get; set; } = "";
-        public bool active { get; set; }
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default) => new TouchScreenKeyboard { text = text, active = true };
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default) => new TouchScreenKeyboard();
     }
 
-    /// <summary>Layer names; the built-in ones are set, the host may add the project's (e.g. LayerMask.SetLayerName(8, "Store")).</summary>
+    /// <summary>Layer names: Unity's built-in ones; the host adds the project's (LayerMask.SetLayerName(8, "Store")).</summary>
     [Serializable]
     public struct LayerMask
     {
         static readonly string[] layers = new string[32];
         static LayerMask() { layers[0] = "Default"; layers[1] = "TransparentFX"; layers[2] = "Ignore Raycast"; layers[4] = "Water"; layers[5] = "UI"; }
+        /// <summary>Stand-in only: the host names the project's layers (Unity reads them from the project's tag manager).</summary>
         public static void SetLayerName(int layer, string name) => layers[layer] = name;
         [SerializeField] int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask m) => m.m_Mask;
         public static implicit operator LayerMask(int v) => new LayerMask { m_Mask = v };
         public static int NameToLayer(string layerName) => Array.IndexOf(layers, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layers[layer] ?? "" : "";
         public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(i => i >= 0).Aggregate(0, (m, i) => m | 1 << i);
     }
 
-    /// <summary>Quality levels: the host sets names (e.g. "Performant", "Balanced", "High Fidelity"); each level has its own URP asset.</summary>
+    /// <summary>Quality levels: the host sets names (Unity reads them from the project); each level has its own URP asset.</summary>
     public static class QualitySettings
     {
         static string[] levelNames = { "Low", "Medium", "High" };
@@ -276,63 +220,19 @@ namespace UnityEngine
             get { if (!pipelines.TryGetValue(level, out var p)) pipelines[level] = p = new Rendering.Universal.UniversalRenderPipelineAsset { name = levelNames[level] }; return p; }
             set => pipelines[level] = value;
         }
-        public static int vSyncCount { get; set; }
-        public static int antiAliasing { get; set; }
-        public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
-        public static float lodBias { get; set; } = 1f;
-    }
-    public enum ShadowQuality { Disable, HardOnly, All }
-    public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
-
-    public static class RenderSettings
-    {
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; } = Color.gray;
-        public static float fogDensity { get; set; } = 0.01f;
-        public static Color ambientLight { get; set; } = Color.gray;
-        public static float ambientIntensity { get; set; } = 1f;
-        public static AmbientMode ambientMode { get; set; }
-        public static Material skybox { get; set; }
-        public static Light sun { get; set; }
-        public static float reflectionIntensity { get; set; } = 1f;
     }
 
-    /// <summary>No Resources folder is shipped: Load gives null, as for a missing asset.</summary>
-    public static class Resources
-    {
-        public static T Load<T>(string path) where T : Object => null;
-        public static Object Load(string path) => null;
-        public static T[] LoadAll<T>(string path) where T : Object => new T[0];
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
-    }
-
-    // ---------- inspector attributes (kept for reflection; SerializeField and RequireComponent are honoured) ----------
+    // ---------- attributes src/ uses (SerializeField and RequireComponent are honoured) ----------
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeReference : Attribute { }
     public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)] public class PropertyAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)] public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-    public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
         public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DefaultExecutionOrder : Attribute { public DefaultExecutionOrder(int order) { } }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }
 
 namespace UnityEngine.SceneManagement
@@ -345,20 +245,15 @@ namespace UnityEngine.SceneManagement
         public string name => sceneName ?? "";
         public bool isLoaded => sceneName != null;
         public bool IsValid() => sceneName != null;
-        public int buildIndex => Array.IndexOf(new[] { "LoginMenu", "Supermarket", "ItemsEditor" }, sceneName);
         public override string ToString() => name;
     }
-    /// <summary>Scene loads go to the host's builder (Player.SceneBuilder).</summary>
+    /// <summary>Scene loads go to the host's builder (Player.SceneBuilder): LoadScene at the end of the frame; LoadSceneAsync
+    /// reaches progress 0.9 and loads once allowSceneActivation is true.</summary>
     public static class SceneManager
     {
         public static Scene GetActiveScene() => new Scene(Player.ActiveSceneName);
-        public static int sceneCount => 1;
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        internal static void RaiseLoaded(string name) => sceneLoaded?.Invoke(new Scene(name), LoadSceneMode.Single);
         public static void LoadScene(string sceneName) => Player.QueueScene(sceneName);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Player.QueueScene(sceneName);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();
             Player.sceneOps.Add(op); Player.sceneOpNames[op] = sceneName;
@@ -375,8 +270,6 @@ namespace UnityEngine.Profiling
         public static long GetTotalAllocatedMemoryLong() => GC.GetTotalMemory(false);
         public static long GetTotalReservedMemoryLong() => GC.GetGCMemoryInfo().HeapSizeBytes + GC.GetTotalMemory(false);
         public static long GetTotalUnusedReservedMemoryLong() => Math.Max(0, GC.GetGCMemoryInfo().HeapSizeBytes - GC.GetTotalMemory(false));
-        public static long GetMonoUsedSizeLong() => GC.GetTotalMemory(false);
-        public static long GetMonoHeapSizeLong() => GC.GetGCMemoryInfo().HeapSizeBytes;
     }
 }
 
@@ -385,7 +278,6 @@ namespace UnityEngine.Android
     /// <summary>Every permission counts as granted; a request is logged.</summary>
     public struct Permission
     {
-        public const string ExternalStorageRead = "android.permission.READ_EXTERNAL_STORAGE", ExternalStorageWrite = "android.permission.WRITE_EXTERNAL_STORAGE", Camera = "android.permission.CAMERA";
         public static bool HasUserAuthorizedPermission(string permission) => true;
         public static void RequestUserPermission(string permission) => Debug.Log("RequestUserPermission: " + permission);
     }

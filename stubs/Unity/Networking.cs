@@ -20,10 +20,7 @@ namespace UnityEngine
         bool binary;
         readonly string boundary = "stand-in-" + Guid.NewGuid().ToString("N");
         public void AddField(string fieldName, string value) => parts.Add((fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null));
-        public void AddField(string fieldName, string value, Encoding e) => parts.Add((fieldName, e.GetBytes(value ?? ""), null, null));
         public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-        public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, null, null);
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents, fileName, null);
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {
             binary = true;
@@ -67,22 +64,9 @@ namespace UnityEngine.Networking
         string fileName { get; }
         string contentType { get; }
     }
-    public class MultipartFormDataSection : IMultipartFormSection
-    {
-        public MultipartFormDataSection(string name, string data) : this(name, Encoding.UTF8.GetBytes(data ?? ""), null) { }
-        public MultipartFormDataSection(string data) : this(null, data) { }
-        public MultipartFormDataSection(string name, byte[] data, string contentType = null) { sectionName = name; sectionData = data; this.contentType = contentType; }
-        public string sectionName { get; }
-        public byte[] sectionData { get; }
-        public string fileName => null;
-        public string contentType { get; }
-    }
     public class MultipartFormFileSection : IMultipartFormSection
     {
         public MultipartFormFileSection(string name, byte[] data, string fileName, string contentType) { sectionName = name; sectionData = data; this.fileName = fileName ?? "file.dat"; this.contentType = contentType ?? "application/octet-stream"; }
-        public MultipartFormFileSection(byte[] data) : this(null, data, null, null) { }
-        public MultipartFormFileSection(string fileName, byte[] data) : this(null, data, fileName, null) { }
-        public MultipartFormFileSection(string name, string data, Encoding encoding, string fileName) : this(name, (encoding ?? Encoding.UTF8).GetBytes(data), fileName, "text/plain") { }
         public string sectionName { get; }
         public byte[] sectionData { get; }
         public string fileName { get; }
@@ -94,7 +78,6 @@ namespace UnityEngine.Networking
         internal byte[] payload;
         public byte[] data => payload;
         public string contentType { get; set; }
-        public float progress { get; internal set; }
         public void Dispose() { }
     }
     public sealed class UploadHandlerRaw : UploadHandler
@@ -115,10 +98,7 @@ namespace UnityEngine.Networking
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
-        readonly bool readable = true;
         Texture2D tex;
-        public DownloadHandlerTexture() { }
-        public DownloadHandlerTexture(bool readable) { this.readable = readable; }
         public Texture2D texture => tex;
         internal override void Receive(byte[] b)
         {
@@ -131,8 +111,7 @@ namespace UnityEngine.Networking
 
     public static class UnityWebRequestTexture
     {
-        public static UnityWebRequest GetTexture(string uri) => GetTexture(uri, false);
-        public static UnityWebRequest GetTexture(string uri, bool nonReadable) => new UnityWebRequest(uri, "GET", new DownloadHandlerTexture(!nonReadable), null);
+        public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandlerTexture(), null);
     }
 
     public sealed class UnityWebRequestAsyncOperation : AsyncOperation, IInFlight
@@ -144,11 +123,10 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
-        public const string kHttpVerbGET = "GET", kHttpVerbHEAD = "HEAD", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbCREATE = "CREATE", kHttpVerbDELETE = "DELETE";
+        public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT";
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = true, AllowAutoRedirect = true, AutomaticDecompression = DecompressionMethods.All }) { Timeout = Timeout.InfiniteTimeSpan };
 
         readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        Dictionary<string, string> responseHeaders;
         Task<(HttpResponseMessage, byte[])> task;
         CancellationTokenSource cts;
         UnityWebRequestAsyncOperation op;
@@ -156,35 +134,22 @@ namespace UnityEngine.Networking
         public UnityWebRequest() : this((string)null, kHttpVerbGET) { }
         public UnityWebRequest(string url) : this(url, kHttpVerbGET) { }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
-        public UnityWebRequest(Uri uri, string method) : this(uri?.ToString(), method) { }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
         { this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler; }
 
         public string url { get; set; }
-        public Uri uri { get => Uri.TryCreate(url, UriKind.Absolute, out var u) ? u : null; set => url = value?.ToString(); }
+        Uri uri => Uri.TryCreate(url, UriKind.Absolute, out var u) ? u : null;
         public string method { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public CertificateHandler certificateHandler { get; set; }
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-        public bool disposeCertificateHandlerOnDispose { get; set; } = true;
-        public bool useHttpContinue { get; set; } = true;
-        public bool chunkedTransfer { get; set; }
-        public int redirectLimit { get; set; } = 32;
         /// <summary>Seconds; 0 = none (the frame still waits at most 30 s).</summary>
         public int timeout { get; set; }
         public long responseCode { get; private set; }
         public bool isDone { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
-        public bool isModifiable => task == null;
         public float uploadProgress => isDone ? 1f : 0f;
         public float downloadProgress => isDone ? 1f : 0f;
-        public ulong downloadedBytes => (ulong)(downloadHandler?.data?.Length ?? 0);
-        public ulong uploadedBytes => isDone ? (ulong)(uploadHandler?.data?.Length ?? 0) : 0;
 
         public void SetRequestHeader(string name, string value)
         {
@@ -192,8 +157,6 @@ namespace UnityEngine.Networking
             requestHeaders[name] = value;
         }
         public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out var v) ? v : null;
-        public string GetResponseHeader(string name) => responseHeaders != null && responseHeaders.TryGetValue(name, out var v) ? v : null;
-        public Dictionary<string, string> GetResponseHeaders() => responseHeaders;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -245,8 +208,6 @@ namespace UnityEngine.Networking
             }
             var (resp, body) = task.Result;
             responseCode = (long)resp.StatusCode;
-            responseHeaders = resp.Headers.Concat(resp.Content?.Headers ?? Enumerable.Empty<KeyValuePair<string, IEnumerable<string>>>())
-                .GroupBy(h => h.Key).ToDictionary(g => g.Key, g => string.Join(", ", g.SelectMany(h => h.Value)));
             downloadHandler?.Receive(body);
             if (responseCode >= 400) { error = $"HTTP/1.1 {responseCode} {resp.ReasonPhrase ?? ((HttpStatusCode)responseCode).ToString()}"; result = Result.ProtocolError; }
             else if (downloadHandler?.error != null) { error = downloadHandler.error; result = Result.DataProcessingError; }
@@ -258,7 +219,6 @@ namespace UnityEngine.Networking
         void Done()
         {
             isDone = true;
-            if (uploadHandler != null) uploadHandler.progress = 1f;
             if (downloadHandler != null) downloadHandler.isDone = true;
             op.Finish();
         }
@@ -270,16 +230,11 @@ namespace UnityEngine.Networking
         public void Dispose() { if (!isDone && task != null) Abort(); }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        public static UnityWebRequest Get(Uri uri) => Get(uri.ToString());
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-        public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
             var up = new UploadHandlerRaw(formData.data) { contentType = formData.headers["Content-Type"] };
             return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), up);
         }
-        public static UnityWebRequest Post(string uri, string postData, string contentType)
-            => new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")) { contentType = contentType });
         public static UnityWebRequest Post(string uri, List<IMultipartFormSection> multipartFormSections)
         {
             string boundary = "stand-in-" + Guid.NewGuid().ToString("N");
@@ -291,13 +246,5 @@ namespace UnityEngine.Networking
         }
         public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData ?? ""));
         public static UnityWebRequest Put(string uri, byte[] bodyData) => new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-        public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
-        public static string UnEscapeURL(string s) => WebUtility.UrlDecode(s);
-    }
-
-    public class CertificateHandler : IDisposable
-    {
-        protected virtual bool ValidateCertificate(byte[] certificateData) => true;
-        public void Dispose() { }
     }
 }

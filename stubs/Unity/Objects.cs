@@ -18,7 +18,6 @@ namespace UnityEngine
         public string name { get => GetName(); set => SetName(value); }
         internal virtual string GetName() => objName;
         internal virtual void SetName(string v) => objName = v ?? "";
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => instanceId;
 
         internal static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
@@ -67,12 +66,6 @@ namespace UnityEngine
             }
         }
         public static T FindObjectOfType<T>() where T : Object => (T)Found(typeof(T), false).FirstOrDefault();
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)Found(typeof(T), includeInactive).FirstOrDefault();
-        public static Object FindObjectOfType(Type type) => Found(type, false).FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object => Found(typeof(T), false).Cast<T>().ToArray();
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Found(typeof(T), includeInactive).Cast<T>().ToArray();
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
     }
 
     public sealed class GameObject : Object
@@ -103,7 +96,6 @@ namespace UnityEngine
         public Transform transform => tr;
         public GameObject gameObject => this;
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public string tag { get => tagName; set => tagName = value ?? "Untagged"; }
         public bool CompareTag(string t) => tagName == t;
         public Scene scene => isAsset ? default : new Scene(dontDestroy ? "DontDestroyOnLoad" : Player.ActiveSceneName);
@@ -152,13 +144,9 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (var c in comps) if (c is T t && !c.destroyed) return t; return default; }
         public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c) && !c.destroyed) return c; return null; }
-        public Component GetComponent(string type) { foreach (var c in comps) if (c.GetType().Name == type && !c.destroyed) return c; return null; }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => comps.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => Walk(includeInactive).SelectMany(g => g.comps).Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
-        public Component GetComponentInChildren(Type t, bool includeInactive = false) => Walk(includeInactive).SelectMany(g => g.comps).FirstOrDefault(c => !c.destroyed && t.IsInstanceOfType(c));
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Walk(includeInactive).SelectMany(g => g.comps).Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
@@ -168,12 +156,6 @@ namespace UnityEngine
                 if (includeInactive || t.go.activeInHierarchy) { var c = t.go.GetComponent<T>(); if (c != null) return c; }
             return default;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var r = new List<T>();
-            for (var t = tr; t != null; t = t.parentT) if (includeInactive || t.go.activeInHierarchy) r.AddRange(t.go.GetComponents<T>());
-            return r.ToArray();
-        }
         /// <summary>This object and its descendants, depth first; inactive ones skipped unless asked for.</summary>
         internal IEnumerable<GameObject> Walk(bool includeInactive)
         {
@@ -181,9 +163,6 @@ namespace UnityEngine
             yield return this;
             foreach (var ch in tr.children.ToArray()) foreach (var g in ch.go.Walk(includeInactive)) yield return g;
         }
-
-        public void SendMessage(string methodName) => Player.SendMessage(this, methodName);
-        public void SendMessage(string methodName, object value) => Player.SendMessage(this, methodName, value);
 
         public static GameObject Find(string name)
         {
@@ -201,28 +180,17 @@ namespace UnityEngine
             }
             return Player.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => Player.LiveObjects().FirstOrDefault(g => g.tagName == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Player.LiveObjects().Where(g => g.tagName == tag && g.activeInHierarchy).ToArray();
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var go = new GameObject(type.ToString());
             go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
             go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Default-Material" };
-            switch (type)
-            {
-                case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
-                case PrimitiveType.Capsule: go.AddComponent<CapsuleCollider>(); break;
-                case PrimitiveType.Cube: go.AddComponent<BoxCollider>(); break;
-                default: go.AddComponent<MeshCollider>(); break;
-            }
+            if (type == PrimitiveType.Cube) go.AddComponent<BoxCollider>(); else go.AddComponent<MeshCollider>();
             return go;
         }
     }
 
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
     public class Component : Object
     {
@@ -236,8 +204,6 @@ namespace UnityEngine
         public string tag { get => go.tag; set => go.tag = value; }
         public bool CompareTag(string t) => go.CompareTag(t);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
@@ -245,9 +211,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive) => go.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string methodName) => Player.SendMessage(go, methodName);
-        public void SendMessage(string methodName, object value) => Player.SendMessage(go, methodName, value);
     }
 
     public class Behaviour : Component
@@ -263,27 +226,15 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
         public static void print(object message) => Debug.Log(message);
         public Coroutine StartCoroutine(IEnumerator routine) => Player.StartCoroutine(this, routine, null);
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = Player.FindMethod(GetType(), methodName, 0);
-            return m == null ? null : StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
         public void StopCoroutine(Coroutine routine) => Player.StopCoroutines(this, c => c == routine);
         public void StopCoroutine(IEnumerator routine) => Player.StopCoroutines(this, c => c.root == routine);
-        public void StopCoroutine(string methodName) => Player.StopCoroutines(this, c => c.methodName == methodName);
         public void StopAllCoroutines() => Player.StopCoroutines(this, c => true);
-        public void Invoke(string methodName, float time) => Player.StartCoroutine(this, Player.Delayed(this, methodName, time, -1), null);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Player.StartCoroutine(this, Player.Delayed(this, methodName, time, repeatRate), null).methodName = "invoke:" + methodName;
-        public void CancelInvoke() => Player.StopCoroutines(this, c => c.methodName != null && c.methodName.StartsWith("invoke:"));
-        public void CancelInvoke(string methodName) => Player.StopCoroutines(this, c => c.methodName == "invoke:" + methodName);
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
     }
 
     public class Transform : Component, IEnumerable
@@ -348,16 +299,6 @@ namespace UnityEngine
             var v = Quaternion.Inverse(rotation) * (p - position); var s = lossyScale;
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-        public void Translate(Vector3 d) => position += rotation * d;
-        public void Translate(Vector3 d, Space space) => position += space == Space.Self ? rotation * d : d;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Rotate(Vector3 euler) => lr = lr * Quaternion.Euler(euler);
-        public void Rotate(Vector3 euler, Space space) { if (space == Space.Self) Rotate(euler); else rotation = Quaternion.Euler(euler) * rotation; }
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void Rotate(Vector3 axis, float angle) => lr = lr * Quaternion.AngleAxis(angle, axis);
         public void LookAt(Transform target) => LookAt(target.position);
         public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
 
@@ -372,8 +313,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) => Find(n);
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
         IList<Transform> Siblings => parentT != null ? parentT.children : (IList<Transform>)Player.Roots().Select(g => g.tr).ToList();
         public int GetSiblingIndex() => Siblings.IndexOf(this);
         public void SetSiblingIndex(int index)
@@ -382,34 +321,16 @@ namespace UnityEngine
             var l = parentT.children; l.Remove(this);
             l.Insert(Math.Clamp(index, 0, l.Count), this);
         }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
-        public bool hasChanged { get; set; }
     }
-
-    public enum Space { World, Self }
 
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition { get => new Vector2(lp.x, lp.y); set => lp = new Vector3(value.x, value.y, lp.z); }
-        public Vector3 anchoredPosition3D { get => lp; set => lp = value; }
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 offsetMin { get; set; }
-        public Vector2 offsetMax { get; set; }
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-        public void SetSizeWithCurrentAnchors(Axis axis, float size) => sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-        public void ForceUpdateRectTransforms() { }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin)); corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax)); corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
-        public enum Axis { Horizontal, Vertical }
     }
 
     /// <summary>What StartCoroutine returns; yielding it waits for that coroutine to finish.</summary>
@@ -429,14 +350,7 @@ namespace UnityEngine
 
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly double until;
-        public WaitForSecondsRealtime(float time) { until = Player.Now + time; }
-        public override bool keepWaiting => Player.Now < until;
-    }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -450,12 +364,6 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => !predicate();
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
 
     public class AsyncOperation : YieldInstruction
     {
@@ -464,7 +372,6 @@ namespace UnityEngine
         public bool isDone => done;
         public float progress => done ? 1f : prog;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed
         {
             add { if (done) value(this); else onDone += value; }
@@ -475,5 +382,4 @@ namespace UnityEngine
     }
 
     public class UnityException : Exception { public UnityException(string message) : base(message) { } }
-    public class MissingReferenceException : Exception { public MissingReferenceException(string message) : base(message) { } }
 }

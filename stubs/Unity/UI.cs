@@ -12,7 +12,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>A listener set up "in the scene" (copied by Instantiate, its target remapped into the copy).</summary>
     [Serializable]
@@ -34,9 +33,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [SerializeField] internal List<PersistentCall> persistent = new List<PersistentCall>();
-        public int GetPersistentEventCount() => persistent.Count;
-        public string GetPersistentMethodName(int index) => persistent[index].methodName;
-        public Object GetPersistentTarget(int index) => persistent[index].target;
         public abstract void RemoveAllListeners();
         internal void AddPersistent(Object target, string method) => persistent.Add(new PersistentCall { target = target, methodName = method });
     }
@@ -93,12 +89,8 @@ namespace UnityEngine.EventSystems
             get => systems.FirstOrDefault(Alive);
             set { systems.Remove(value); if (value != null) systems.Insert(0, value); }
         }
-        public GameObject firstSelectedGameObject { get; set; }
-        public bool sendNavigationEvents { get; set; } = true;
-        public int pixelDragThreshold { get; set; } = 10;
         public bool alreadySelecting { get; private set; }
         public GameObject currentSelectedGameObject => selected;
-        public BaseInputModule currentInputModule => GetComponent<BaseInputModule>();
         protected override void OnEnable() => systems.Add(this);
         protected override void OnDisable() { systems.Remove(this); }
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
@@ -119,11 +111,6 @@ namespace UnityEngine.EventSystems
         /// <summary>true when the host points at a UI object.</summary>
         public bool IsPointerOverGameObject() => Player.PointedAt != null && Player.PointedAt.activeInHierarchy && Player.PointedAt.transform is RectTransform;
         public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
-            if (IsPointerOverGameObject()) raycastResults.Add(new RaycastResult { gameObject = Player.PointedAt });
-        }
     }
 
     public class BaseEventData
@@ -131,10 +118,6 @@ namespace UnityEngine.EventSystems
         readonly EventSystem system;
         public BaseEventData(EventSystem eventSystem) { system = eventSystem; }
         public GameObject selectedObject { get => system?.currentSelectedGameObject; set => system?.SetSelectedGameObject(value, this); }
-        public BaseInputModule currentInputModule => system?.currentInputModule;
-        public bool used { get; private set; }
-        public void Use() => used = true;
-        public void Reset() => used = false;
     }
 
     public class PointerEventData : BaseEventData
@@ -144,62 +127,29 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public Vector2 scrollDelta { get; set; }
         public InputButton button { get; set; }
         public int pointerId { get; set; } = -1;
-        public int clickCount { get; set; }
-        public float clickTime { get; set; }
-        public bool dragging { get; set; }
-        public bool eligibleForClick { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
-        public GameObject rawPointerPress { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-    }
-
-    public struct RaycastResult
-    {
-        public GameObject gameObject { get; set; }
-        public BaseRaycaster module;
-        public float distance;
-        public Vector3 worldPosition, worldNormal;
-        public Vector2 screenPosition;
-        public bool isValid => gameObject != null;
     }
 
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-    public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
-    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
 
     /// <summary>Calls a handler interface on every active, enabled component of the target that implements it.</summary>
     public static class ExecuteEvents
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
         public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, e) => h.OnPointerClick((PointerEventData)e);
-        public static EventFunction<IPointerDownHandler> pointerDownHandler => (h, e) => h.OnPointerDown((PointerEventData)e);
-        public static EventFunction<IPointerUpHandler> pointerUpHandler => (h, e) => h.OnPointerUp((PointerEventData)e);
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler => (h, e) => h.OnPointerEnter((PointerEventData)e);
-        public static EventFunction<IPointerExitHandler> pointerExitHandler => (h, e) => h.OnPointerExit((PointerEventData)e);
         public static EventFunction<IBeginDragHandler> beginDragHandler => (h, e) => h.OnBeginDrag((PointerEventData)e);
         public static EventFunction<IDragHandler> dragHandler => (h, e) => h.OnDrag((PointerEventData)e);
         public static EventFunction<IEndDragHandler> endDragHandler => (h, e) => h.OnEndDrag((PointerEventData)e);
-        public static EventFunction<IDropHandler> dropHandler => (h, e) => h.OnDrop((PointerEventData)e);
         public static EventFunction<ISelectHandler> selectHandler => (h, e) => h.OnSelect(e);
         public static EventFunction<IDeselectHandler> deselectHandler => (h, e) => h.OnDeselect(e);
-        public static EventFunction<ISubmitHandler> submitHandler => (h, e) => h.OnSubmit(e);
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
             if (target == null || !target.activeInHierarchy) return false;
@@ -207,103 +157,55 @@ namespace UnityEngine.EventSystems
             foreach (var h in hs) functor(h, eventData);
             return hs.Count > 0;
         }
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            for (var t = root?.transform; t != null; t = t.parent) if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-            return null;
-        }
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-        {
-            for (var t = root?.transform; t != null; t = t.parent) if (t.gameObject.GetComponents<T>().Length > 0) return t.gameObject;
-            return null;
-        }
     }
 
     public abstract class BaseInputModule : UIBehaviour { }
-    public class StandaloneInputModule : BaseInputModule { }
     public abstract class BaseRaycaster : UIBehaviour { }
-    public class PhysicsRaycaster : BaseRaycaster { }
 }
 
 namespace UnityEngine.UI
 {
     using UnityEngine.Events;
 
-    public sealed class Font : Object { public Font() { } public Font(string name) { this.name = name; } }
-
     [RequireComponent(typeof(RectTransform)), RequireComponent(typeof(CanvasRenderer))]
     public abstract class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
-        public virtual Material material { get; set; }
         public RectTransform rectTransform => transform as RectTransform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
-        public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>();
-        public void SetAllDirty() { }
-        public void SetVerticesDirty() { }
-        public virtual void SetNativeSize() { }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { var c = color; c.a = alpha; color = c; }
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => color = targetColor;
     }
-    public abstract class MaskableGraphic : Graphic { public bool maskable { get; set; } = true; }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public abstract class MaskableGraphic : Graphic { }
+
     public class Text : MaskableGraphic
     {
         string t = "";
         public virtual string text { get => t; set => t = value ?? ""; }
-        public Font font { get; set; }
-        public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
-        public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
-        public float lineSpacing { get; set; } = 1f;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get => overrideS ?? sprite; set => overrideS = value; }
-        Sprite overrideS;
-        public Type type { get; set; }
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
         public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
         float fill = 1f;
-        public bool fillClockwise { get; set; } = true;
-        public int fillOrigin { get; set; }
-        public bool preserveAspect { get; set; }
-        public Texture mainTexture => sprite?.texture;
     }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
-        public Texture mainTexture => texture;
     }
 
-    public enum Transition { None, ColorTint, SpriteSwap, Animation }
-    [Serializable] public struct ColorBlock { public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor; public float colorMultiplier, fadeDuration; public static ColorBlock defaultColorBlock => new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.gray, selectedColor = Color.white, disabledColor = Color.gray, colorMultiplier = 1, fadeDuration = 0.1f }; }
-    [Serializable] public struct Navigation { public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 } public Mode mode { get; set; } public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic }; }
-
     [RequireComponent(typeof(RectTransform))]
-    public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
     {
         public bool interactable { get; set; } = true;
         public Graphic targetGraphic { get; set; }
-        public Graphic image { get => targetGraphic; set => targetGraphic = value; }
-        public Transition transition { get; set; } = Transition.ColorTint;
-        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
-        public Navigation navigation { get; set; } = Navigation.defaultNavigation;
+        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
+        /// <summary>As Unity: an unset target graphic becomes the object's own Graphic.</summary>
+        protected override void Awake() { if (targetGraphic == null) targetGraphic = GetComponent<Graphic>(); }
         public virtual bool IsInteractable()
         {
             if (!interactable) return false;
-            for (var t = transform; t != null; t = t.parent) { var g = t.GetComponent<CanvasGroup>(); if (g != null && g.enabled && !g.interactable) return false; if (g != null && g.ignoreParentGroups) break; }
+            for (var t = transform; t != null; t = t.parent) { var g = t.GetComponent<CanvasGroup>(); if (g != null && g.enabled && !g.interactable) return false; }
             return true;
         }
         /// <summary>Makes this the EventSystem's selected object.</summary>
@@ -315,19 +217,14 @@ namespace UnityEngine.UI
         }
         public virtual void OnSelect(BaseEventData eventData) { }
         public virtual void OnDeselect(BaseEventData eventData) { }
-        public virtual void OnPointerDown(PointerEventData eventData) { if (IsActive() && IsInteractable()) Select(); }
-        public virtual void OnPointerUp(PointerEventData eventData) { }
-        public virtual void OnPointerEnter(PointerEventData eventData) { }
-        public virtual void OnPointerExit(PointerEventData eventData) { }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
         void Press() { if (IsActive() && IsInteractable()) onClick.Invoke(); }
         public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) Press(); }
-        public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
     public class ToggleGroup : UIBehaviour
@@ -341,18 +238,12 @@ namespace UnityEngine.UI
             foreach (var t in toggles.ToArray()) if (t != on && Alive(t)) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
         }
         public bool AnyTogglesOn() => toggles.Any(t => Alive(t) && t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => Alive(t) && t.isOn);
-        public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
-        public void SetAllTogglesOff(bool sendCallback = true) { foreach (var t in toggles.ToArray()) if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-        public enum ToggleTransition { None, Fade }
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public Graphic graphic { get; set; }
-        public ToggleTransition toggleTransition { get; set; } = ToggleTransition.Fade;
         bool on;
         ToggleGroup grp;
         public ToggleGroup group { get => grp; set { grp?.UnregisterToggle(this); grp = value; if (value != null) { value.RegisterToggle(this); if (on) value.NotifyToggleOn(this); } } }
@@ -372,17 +263,12 @@ namespace UnityEngine.UI
             if (send) onValueChanged.Invoke(on);
         }
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
-        public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
     }
 
     public class Slider : Selectable
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        public RectTransform fillRect { get; set; }
-        public RectTransform handleRect { get; set; }
-        public Direction direction { get; set; }
         float min = 0f, max = 1f, val;
         bool whole;
         public float minValue { get => min; set { min = value; Set(val, true); } }
@@ -390,7 +276,6 @@ namespace UnityEngine.UI
         public bool wholeNumbers { get => whole; set { whole = value; Set(val, true); } }
         /// <summary>Clamped to [minValue, maxValue] (rounded if wholeNumbers); fires onValueChanged only on change.</summary>
         public virtual float value { get => whole ? Mathf.Round(val) : val; set => Set(value, true); }
-        public float normalizedValue { get => Mathf.Approximately(min, max) ? 0 : Mathf.InverseLerp(min, max, value); set => value = Mathf.Lerp(min, max, value); }
         public void SetValueWithoutNotify(float input) => Set(input, false);
         void Set(float input, bool send)
         {
@@ -413,33 +298,15 @@ namespace UnityEngine.UI
     }
 
     /// <summary>The typed text; setting it fires onValueChanged when it changes (the host's "type").</summary>
-    public class InputField : Selectable, ISubmitHandler
+    public class InputField : Selectable
     {
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class EndEditEvent : UnityEvent<string> { }
-        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum InputType { Standard, AutoCorrect, Password }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
-        public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
-        public OnValidateInput onValidateInput { get; set; }
         public Text textComponent { get; set; }
-        public Graphic placeholder { get; set; }
-        public ContentType contentType { get; set; }
-        public InputType inputType { get; set; }
-        public LineType lineType { get; set; }
-        public CharacterValidation characterValidation { get; set; }
-        public TouchScreenKeyboardType keyboardType { get; set; }
         public int characterLimit { get; set; }
-        public bool readOnly { get; set; }
-        public bool shouldHideMobileInput { get; set; }
         public int caretPosition { get; set; }
-        public int selectionAnchorPosition { get; set; }
-        public int selectionFocusPosition { get; set; }
         [field: NonSerialized] public bool isFocused { get; private set; }
         string t = "";
         public string text { get => t; set => SetText(value, true); }
@@ -450,20 +317,18 @@ namespace UnityEngine.UI
             if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
             if (t == value) return;
             t = value;
-            if (textComponent != null) textComponent.text = contentType == ContentType.Password || inputType == InputType.Password ? new string('*', value.Length) : value;
+            if (textComponent != null) textComponent.text = value;
             caretPosition = Math.Min(caretPosition, t.Length);
             if (send) onValueChanged.Invoke(t);
         }
         public void ActivateInputField() { if (IsActive() && IsInteractable()) isFocused = true; }
         public void DeactivateInputField() { if (!isFocused) return; isFocused = false; onEndEdit.Invoke(t); }
-        public void ForceLabelUpdate() { }
         public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); ActivateInputField(); }
         public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
-        public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) { onSubmit.Invoke(t); DeactivateInputField(); } }
         protected override void OnDisable() { isFocused = false; }
     }
 
-    public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -481,10 +346,6 @@ namespace UnityEngine.UI
         public List<OptionData> options { get => opts; set { opts = value ?? new List<OptionData>(); RefreshShownValue(); } }
         List<OptionData> opts = new List<OptionData>();
         public Text captionText { get; set; }
-        public Image captionImage { get; set; }
-        public Text itemText { get; set; }
-        public Image itemImage { get; set; }
-        public RectTransform template { get; set; }
         [field: NonSerialized] public bool IsExpanded { get; private set; }
         int v;
         /// <summary>Clamped to the options; fires onValueChanged only on change (nothing happens while there are no options).</summary>
@@ -501,112 +362,47 @@ namespace UnityEngine.UI
         {
             var d = v >= 0 && v < opts.Count ? opts[v] : new OptionData();
             if (captionText != null) captionText.text = d.text ?? "";
-            if (captionImage != null) { captionImage.sprite = d.image; captionImage.enabled = d.image != null; }
         }
         public void AddOptions(List<OptionData> options) { opts.AddRange(options); RefreshShownValue(); }
         public void AddOptions(List<string> options) { opts.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
-        public void AddOptions(List<Sprite> options) { opts.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
         public void ClearOptions() { opts.Clear(); v = 0; RefreshShownValue(); }
         public void Show() { if (IsActive() && IsInteractable()) IsExpanded = true; }
         public void Hide() => IsExpanded = false;
         public virtual void OnPointerClick(PointerEventData eventData) => Show();
-        public virtual void OnSubmit(BaseEventData eventData) => Show();
     }
 
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
-        public enum MovementType { Unrestricted, Elastic, Clamped }
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
-        public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
-        public MovementType movementType { get; set; } = MovementType.Elastic;
-        public float scrollSensitivity { get; set; } = 1f;
-        public Scrollbar horizontalScrollbar { get; set; }
-        public Scrollbar verticalScrollbar { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-        public Vector2 velocity { get; set; }
         Vector2 pos = new Vector2(0, 1);
         public Vector2 normalizedPosition { get => pos; set { if (pos == value) return; pos = value; onValueChanged.Invoke(pos); } }
-        public float horizontalNormalizedPosition { get => pos.x; set => normalizedPosition = new Vector2(value, pos.y); }
         public float verticalNormalizedPosition { get => pos.y; set => normalizedPosition = new Vector2(pos.x, value); }
-        public void StopMovement() => velocity = Vector2.zero;
     }
 
-    [Serializable] public class RectOffset { public int left, right, top, bottom; public RectOffset() { } public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; } public int horizontal => left + right; public int vertical => top + bottom; }
     [RequireComponent(typeof(RectTransform))]
-    public abstract class LayoutGroup : UIBehaviour
-    {
-        public RectOffset padding { get; set; } = new RectOffset();
-        public TextAnchor childAlignment { get; set; }
-    }
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing { get; set; }
-        public bool childForceExpandWidth { get; set; } = true;
-        public bool childForceExpandHeight { get; set; } = true;
-        public bool childControlWidth { get; set; } = true;
-        public bool childControlHeight { get; set; } = true;
-    }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public abstract class LayoutGroup : UIBehaviour { }
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-        public enum Axis { Horizontal, Vertical }
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
         public Vector2 cellSize { get; set; } = new Vector2(100, 100);
         public Vector2 spacing { get; set; }
-        public Corner startCorner { get; set; }
-        public Axis startAxis { get; set; }
-        public Constraint constraint { get; set; }
-        public int constraintCount { get; set; } = 2;
     }
-    [RequireComponent(typeof(RectTransform))]
-    public class ContentSizeFitter : UIBehaviour
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit { get; set; }
-        public FitMode verticalFit { get; set; }
-    }
+
     [RequireComponent(typeof(RectTransform))]
     public class LayoutElement : UIBehaviour
     {
-        public bool ignoreLayout { get; set; }
-        public float minWidth { get; set; } = -1; public float minHeight { get; set; } = -1;
-        public float preferredWidth { get; set; } = -1; public float preferredHeight { get; set; } = -1;
-        public float flexibleWidth { get; set; } = -1; public float flexibleHeight { get; set; } = -1;
+        public float preferredWidth { get; set; } = -1;
+        public float preferredHeight { get; set; } = -1;
     }
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-    }
-    [RequireComponent(typeof(RectTransform))]
-    public class Mask : UIBehaviour { public bool showMaskGraphic { get; set; } = true; }
-    [RequireComponent(typeof(RectTransform))]
-    public class RectMask2D : UIBehaviour { }
 
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-        public ScaleMode uiScaleMode { get; set; }
         public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
-        public ScreenMatchMode screenMatchMode { get; set; }
-        public float matchWidthOrHeight { get; set; }
         public float scaleFactor { get; set; } = 1f;
-        public float referencePixelsPerUnit { get; set; } = 100f;
-        public float dynamicPixelsPerUnit { get; set; } = 1f;
     }
     [RequireComponent(typeof(Canvas))]
-    public class GraphicRaycaster : BaseRaycaster
-    {
-        public enum BlockingObjects { None, TwoD, ThreeD, All }
-        public bool ignoreReversedGraphics { get; set; } = true;
-        public BlockingObjects blockingObjects { get; set; }
-    }
+    public class GraphicRaycaster : BaseRaycaster { }
 }

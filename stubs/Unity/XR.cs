@@ -17,10 +17,6 @@ namespace UnityEngine.XR
     public static class XRSettings
     {
         public static bool enabled { get; set; }
-        public static bool isDeviceActive => enabled;
-        public static string loadedDeviceName => enabled ? "StandIn" : "";
-        public static float eyeTextureResolutionScale { get; set; } = 1f;
-        public static float renderViewportScale { get; set; } = 1f;
     }
 }
 
@@ -83,8 +79,6 @@ namespace UnityEngine.XR.Interaction.Toolkit
     {
         public enum MovementType { VelocityTracking, Kinematic, Instantaneous }
         public XRInteractionManager interactionManager { get; set; }
-        public List<Collider> colliders { get; } = new List<Collider>();
-        public LayerMask interactionLayerMask { get; set; } = -1;
         public SelectEnterEvent selectEntered { get; set; } = new SelectEnterEvent();
         public SelectExitEvent selectExited { get; set; } = new SelectExitEvent();
         [NonSerialized] readonly List<IXRSelectInteractor> selecting = new List<IXRSelectInteractor>();
@@ -97,7 +91,6 @@ namespace UnityEngine.XR.Interaction.Toolkit
         protected virtual void OnSelectEntered(SelectEnterEventArgs args) => selectEntered.Invoke(args);
         protected virtual void OnSelectExiting(SelectExitEventArgs args) => selecting.Remove(args.interactorObject);
         protected virtual void OnSelectExited(SelectExitEventArgs args) => selectExited.Invoke(args);
-        protected virtual void Awake() { if (colliders.Count == 0) colliders.AddRange(GetComponentsInChildren<Collider>()); }
         protected virtual void OnDisable()
         {
             foreach (var i in selecting.ToArray()) (interactionManager ?? XRInteractionManager.For(this)).SelectExit(i, this);
@@ -111,17 +104,10 @@ namespace UnityEngine.XR.Interaction.Toolkit
         public MovementType movementType { get; set; } = MovementType.Instantaneous;
         public bool throwOnDetach { get; set; } = true;
         public float velocityDamping { get; set; } = 1f;
-        public float velocityScale { get; set; } = 1f;
         public Transform attachTransform { get; set; }
-        public bool trackPosition { get; set; } = true;
-        public bool trackRotation { get; set; } = true;
-        public bool smoothPosition { get; set; }
-        public bool useDynamicAttach { get; set; }
-        public bool retainTransformParent { get; set; } = true;
         [NonSerialized] Transform oldParent;
-        protected override void Awake()
+        protected virtual void Awake()
         {
-            base.Awake();
             if (GetComponent<Transformers.XRGeneralGrabTransformer>() == null) gameObject.AddComponent<Transformers.XRGeneralGrabTransformer>();
         }
         protected override void OnSelectEntering(SelectEnterEventArgs args)
@@ -133,7 +119,7 @@ namespace UnityEngine.XR.Interaction.Toolkit
         protected override void OnSelectExiting(SelectExitEventArgs args)
         {
             base.OnSelectExiting(args);
-            if (retainTransformParent && oldParent != null && transform.parent != oldParent) transform.SetParent(oldParent, true);
+            if (oldParent != null && transform.parent != oldParent) transform.SetParent(oldParent, true);
             var rb = GetComponent<Rigidbody>(); if (rb != null) { rb.isKinematic = false; if (!throwOnDetach) rb.velocity = Vector3.zero; }
         }
         void Update()
@@ -141,8 +127,8 @@ namespace UnityEngine.XR.Interaction.Toolkit
             var i = firstInteractorSelecting;
             if (i == null || !(i is Object o) || !Object.Alive(o)) return;
             var t = i.GetAttachTransform(this);
-            if (trackPosition) transform.position = t.position;
-            if (trackRotation) transform.rotation = t.rotation;
+            transform.position = t.position;
+            transform.rotation = t.rotation;
         }
     }
 
@@ -150,7 +136,6 @@ namespace UnityEngine.XR.Interaction.Toolkit
     {
         public XRInteractionManager interactionManager { get; set; }
         public Transform attachTransform { get; set; }
-        public LayerMask interactionLayers { get; set; } = -1;
         public SelectEnterEvent selectEntered { get; set; } = new SelectEnterEvent();
         public SelectExitEvent selectExited { get; set; } = new SelectExitEvent();
         [NonSerialized] readonly List<IXRSelectInteractable> selected = new List<IXRSelectInteractable>();
@@ -174,51 +159,28 @@ namespace UnityEngine.XR.Interaction.Toolkit
             foreach (var i in selected.ToArray()) Manager.SelectExit(this, i);
         }
     }
-    public abstract class XRBaseControllerInteractor : XRBaseInteractor { }
-    public class XRDirectInteractor : XRBaseControllerInteractor { }
     /// <summary>Its 3D hit is the object the host points at (Player.PointedAt).</summary>
-    public class XRRayInteractor : XRBaseControllerInteractor
+    public class XRRayInteractor : XRBaseInteractor
     {
-        public float maxRaycastDistance { get; set; } = 30f;
-        public LayerMask raycastMask { get; set; } = -1;
-        public bool TryGetCurrent3DRaycastHit(out RaycastHit raycastHit) => Physics.Hit(transform.position, raycastMask, out raycastHit);
-        public bool TryGetCurrent3DRaycastHit(out RaycastHit raycastHit, out int raycastEndpointIndex) { raycastEndpointIndex = 0; return TryGetCurrent3DRaycastHit(out raycastHit); }
-        public bool TryGetCurrentUIRaycastResult(out RaycastResult raycastResult)
-        {
-            raycastResult = default;
-            var go = Player.PointedAt;
-            if (go == null || !go.activeInHierarchy || !(go.transform is RectTransform)) return false;
-            raycastResult = new RaycastResult { gameObject = go };
-            return true;
-        }
+        public bool TryGetCurrent3DRaycastHit(out RaycastHit raycastHit) => Physics.Hit(transform.position, Physics.DefaultRaycastLayers, out raycastHit);
     }
 
-    public abstract class XRBaseController : MonoBehaviour { public Transform modelParent { get; set; } public bool enableInputTracking { get; set; } = true; public bool enableInputActions { get; set; } = true; }
-    public class ActionBasedController : XRBaseController { }
-    public class XRController : XRBaseController { }
 
-    public abstract class LocomotionProvider : MonoBehaviour { }
-    public abstract class SnapTurnProviderBase : LocomotionProvider
-    {
-        public float turnAmount { get; set; } = 45f;
-        public float debounceTime { get; set; } = 0.5f;
-        public bool enableTurnLeftRight { get; set; } = true;
-        public bool enableTurnAround { get; set; } = true;
-    }
+    public class ActionBasedController : MonoBehaviour { }
+    public abstract class SnapTurnProviderBase : MonoBehaviour { }
     public class ActionBasedSnapTurnProvider : SnapTurnProviderBase { }
 }
 
 namespace UnityEngine.XR.Interaction.Toolkit.UI
 {
     [RequireComponent(typeof(Canvas))]
-    public class TrackedDeviceGraphicRaycaster : BaseRaycaster { public bool ignoreReversedGraphics { get; set; } public bool checkFor3DOcclusion { get; set; } }
-    public class XRUIInputModule : BaseInputModule { public bool enableXRInput { get; set; } = true; public bool enableMouseInput { get; set; } = true; public bool enableTouchInput { get; set; } = true; }
+    public class TrackedDeviceGraphicRaycaster : BaseRaycaster { }
+    public class XRUIInputModule : BaseInputModule { }
 }
 
 namespace UnityEngine.XR.Interaction.Toolkit.Transformers
 {
-    public abstract class XRBaseGrabTransformer : MonoBehaviour { }
-    public class XRGeneralGrabTransformer : XRBaseGrabTransformer { public bool allowOneHandedScaling { get; set; } public bool allowTwoHandedScaling { get; set; } }
+    public class XRGeneralGrabTransformer : MonoBehaviour { }
 }
 
 namespace Unity.XR.CoreUtils
@@ -228,15 +190,6 @@ namespace Unity.XR.CoreUtils
         public Camera Camera;
         public GameObject Origin;
         public GameObject CameraFloorOffsetObject;
-        public float CameraYOffset = 1.1176f;
-        public Vector3 CameraInOriginSpacePos => Camera != null ? transform.InverseTransformPoint(Camera.transform.position) : Vector3.zero;
-        public float CameraInOriginSpaceHeight => CameraInOriginSpacePos.y;
-        public bool MoveCameraToWorldLocation(Vector3 desiredWorldLocation)
-        {
-            if (Camera == null) return false;
-            transform.position += desiredWorldLocation - Camera.transform.position;
-            return true;
-        }
     }
 }
 
@@ -254,10 +207,7 @@ namespace UnityEngine.InputSystem
         public void Enable() => enabled = true;
         public void Disable() => enabled = false;
         public event Action<CallbackContext> started, performed, canceled;
-        public struct CallbackContext { public InputAction action { get; internal set; } public bool performed { get; internal set; } public bool canceled { get; internal set; } }
-        public bool IsPressed() => false;
-        public bool WasPressedThisFrame() => false;
-        public bool WasReleasedThisFrame() => false;
+        public struct CallbackContext { public InputAction action { get; internal set; } }
         public override string ToString() => m_Name;
     }
     public sealed class InputActionReference : ScriptableObject
@@ -269,29 +219,18 @@ namespace UnityEngine.InputSystem
 
 namespace UnityEngine.InputSystem.UI
 {
-    public class InputSystemUIInputModule : BaseInputModule { public bool deselectOnBackgroundClick { get; set; } = true; }
+    public class InputSystemUIInputModule : BaseInputModule { }
 }
 
 namespace UnityEngine.Rendering.Universal
 {
-    public enum AntialiasingMode { None, FastApproximateAntialiasing, SubpixelMorphologicalAntiAliasing }
-    public enum ShadowResolution { _256 = 256, _512 = 512, _1024 = 1024, _2048 = 2048, _4096 = 4096 }
     public sealed class UniversalRenderPipelineAsset : RenderPipelineAsset
     {
         public float renderScale { get; set; } = 1f;
-        public float shadowDistance { get; set; } = 50f;
-        public int msaaSampleCount { get; set; } = 1;
-        public bool supportsHDR { get; set; } = true;
-        public int shadowCascadeCount { get; set; } = 1;
-        public bool supportsMainLightShadows => true;
-        public int maxAdditionalLightsCount { get; set; } = 4;
     }
     public sealed class UniversalAdditionalCameraData : MonoBehaviour
     {
         public bool renderPostProcessing { get; set; }
-        public bool renderShadows { get; set; } = true;
-        public bool requiresDepthTexture { get; set; }
-        public AntialiasingMode antialiasing { get; set; }
     }
 }
 
@@ -302,10 +241,5 @@ namespace Unity.VisualScripting
         /// <summary>Adds the component to the object's GameObject (so it works on a Transform).</summary>
         public static T AddComponent<T>(this UnityEngine.Object uo) where T : Component
             => uo is GameObject go ? go.AddComponent<T>() : ((Component)uo).gameObject.AddComponent<T>();
-        public static T GetOrAddComponent<T>(this UnityEngine.Object uo) where T : Component
-        {
-            var go = uo as GameObject ?? ((Component)uo).gameObject;
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
     }
 }

@@ -98,7 +98,6 @@ namespace UnityEngine.StandIn
             building = true;
             try { SceneBuilder?.Invoke(name); }
             finally { CloseBuild(); }
-            SceneManagement.SceneManager.RaiseLoaded(name);
         }
         static void CloseBuild()
         {
@@ -325,16 +324,6 @@ namespace UnityEngine.StandIn
                 }
                 catch (Exception e) { LogException(e); co.done = true; continue; }
                 if (ready) Step(co);
-            }
-        }
-        internal static IEnumerator Delayed(MonoBehaviour mb, string method, float time, float repeat)
-        {
-            yield return new WaitForSeconds(time);
-            while (true)
-            {
-                Call(mb, method);
-                if (repeat < 0) yield break;
-                yield return new WaitForSeconds(repeat);
             }
         }
 
