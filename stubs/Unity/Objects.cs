@@ -60,7 +60,7 @@ namespace UnityEngine
         {
             foreach (var go in Player.LiveObjects())
             {
-                if (!inactive && !go.activeInHierarchy) continue;
+                if (go.fromFill || (!inactive && !go.activeInHierarchy)) continue;
                 if (t.IsAssignableFrom(typeof(GameObject))) yield return go;
                 foreach (var c in go.comps) if (t.IsInstanceOfType(c) && !c.destroyed) yield return c;
             }
@@ -72,7 +72,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> comps = new List<Component>();
         internal Transform tr;
-        internal bool selfActive = true, dontDestroy, isAsset;
+        internal bool selfActive = true, dontDestroy, isAsset, fromFill;
         internal int order;
         string tagName = "Untagged";
 
@@ -171,14 +171,14 @@ namespace UnityEngine
                 var path = name.TrimStart('/'); int i = path.IndexOf('/');
                 string first = i < 0 ? path : path.Substring(0, i);
                 foreach (var r in Player.LiveObjects())
-                    if (r.tr.parentT == null && r.name == first)
+                    if (r.tr.parentT == null && r.name == first && !r.fromFill)
                     {
                         var t = i < 0 ? r.tr : r.tr.Find(path.Substring(i + 1));
                         if (t != null && t.go.activeInHierarchy) return t.go;
                     }
                 return null;
             }
-            return Player.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+            return Player.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy && !g.fromFill);
         }
         public static GameObject CreatePrimitive(PrimitiveType type)
         {

@@ -109,14 +109,19 @@ namespace UnityEngine.StandIn
             [typeof(UI.Graphic)] = typeof(UI.Image), [typeof(UI.MaskableGraphic)] = typeof(UI.Image), [typeof(UI.Selectable)] = typeof(UI.Button),
             [typeof(TMPro.TMP_Text)] = typeof(TMPro.TextMeshProUGUI),
         };
+        /// <summary>A fresh object for an unset field. Its GameObject is kept out of the game's own global lookups
+        /// (GameObject.Find, FindObjectOfType), so it never stands in for an object the code searches the scene for.</summary>
         static Object Fresh(Type t, string name)
         {
             if (concrete.TryGetValue(t, out var ct)) t = ct;
-            if (t == typeof(GameObject)) return new GameObject(name);
-            if (t == typeof(RectTransform)) return new GameObject(name, typeof(RectTransform)).transform;
-            if (t == typeof(Transform)) return new GameObject(name).transform;
-            if (t.IsAbstract || stops.Contains(t) || t == typeof(AssetBundle)) return null;
-            if (typeof(Component).IsAssignableFrom(t)) return new GameObject(name).AddComponent(t);
+            if (t.IsAbstract || stops.Contains(t) && t != typeof(Transform) || t == typeof(AssetBundle)) return null;
+            if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+            {
+                var go = t == typeof(RectTransform) ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+                go.fromFill = true;
+                if (t == typeof(GameObject)) return go;
+                return typeof(Transform).IsAssignableFrom(t) ? go.transform : go.AddComponent(t);
+            }
             var o = (Object)New(t); o.name = name; return o;
         }
 
