@@ -136,6 +136,11 @@ namespace UnityEngine
             mouse = positions[0];
         }
         static Touch With(Touch t, TouchPhase p, Vector2 pos) { t.deltaPosition = pos - t.position; t.position = pos; t.phase = p; return t; }
+        internal static void Reset()
+        {
+            held.Clear(); down.Clear(); up.Clear(); axes.Clear(); fingers.Clear(); mouseMessages.Clear(); pressed = null; mouse = Vector3.zero;
+            Array.Clear(mouseHeld, 0, mouseHeld.Length); Array.Clear(mouseDown, 0, mouseDown.Length); Array.Clear(mouseUp, 0, mouseUp.Length);
+        }
         internal static void EndFrame()
         {
             down.Clear(); up.Clear(); axes.Clear();

@@ -298,6 +298,7 @@ namespace UnityEngine
             }
             return o;
         }
+        internal static void UnloadAll() { foreach (var b in loaded.ToArray()) b.Unload(true); }
         /// <summary>true also destroys the objects loaded from it.</summary>
         public void Unload(bool unloadAllLoadedObjects)
         {

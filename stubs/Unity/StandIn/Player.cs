@@ -88,6 +88,17 @@ namespace UnityEngine.StandIn
         /// <summary>Wires a listener the way a scene does (Instantiate keeps it, its target remapped into the copy).</summary>
         public static void AddPersistentListener(Events.UnityEventBase unityEvent, Object target, string methodName) => unityEvent.AddPersistent(target, methodName);
 
+        /// <summary>Stand-in only (for tests): destroys every object, DontDestroyOnLoad ones included, and starts the clock,
+        /// frame count, input, pending loads and requests afresh. Options and SceneBuilder are kept.</summary>
+        public static void Reset()
+        {
+            foreach (var r in Roots().ToList()) DestroyNow(r);
+            objects.Clear(); behaviours.Clear(); coroutines.Clear(); pending.Clear(); suspended.Clear(); toDestroy.Clear(); timedDestroy.Clear();
+            inFlight.Clear(); sceneOps.Clear(); sceneOpNames.Clear(); AssetBundle.UnloadAll();
+            queuedScene = null; Now = SceneStart = 0; FrameCount = 0; QuitRequested = false; ActiveSceneName = ""; PointedAt = null; dead = 0;
+            Input.Reset();
+        }
+
         // ---------- scenes ----------
         /// <summary>Loads a scene now: old scene objects are destroyed, then SceneBuilder builds the new one.</summary>
         public static void LoadScene(string name)

@@ -34,7 +34,7 @@ namespace UnityEngine.StandIn
             lock (userCache)
             {
                 if (!userCache.TryGetValue(t, out var f))
-                    userCache[t] = f = Collect(t, x => !x.IsInitOnly && !x.IsLiteral && !x.IsNotSerialized
+                    userCache[t] = f = Collect(t, x => !x.IsInitOnly && !x.IsLiteral && !x.IsDefined(typeof(NonSerializedAttribute), false)
                         && (x.IsPublic || x.IsDefined(typeof(SerializeField), true)) && Serializable(x.FieldType));
                 return f;
             }
@@ -42,7 +42,7 @@ namespace UnityEngine.StandIn
         /// <summary>The stand-in's own components copy all their state except [NonSerialized] fields.</summary>
         static FieldInfo[] EngineFields(Type t)
         {
-            if (!engineCache.TryGetValue(t, out var f)) engineCache[t] = f = Collect(t, x => !x.IsNotSerialized && !x.IsLiteral);
+            if (!engineCache.TryGetValue(t, out var f)) engineCache[t] = f = Collect(t, x => !x.IsDefined(typeof(NonSerializedAttribute), false) && !x.IsLiteral);
             return f;
         }
         internal static bool Serializable(Type t)
