@@ -195,7 +195,7 @@ namespace Host
 
         static void Drag(GameObject go, GameObject onto)
         {
-            var data = new PointerEventData(EventSystem.current) { position = onto.transform.position, pointerEnter = onto };
+            var data = new PointerEventData(EventSystem.current) { position = onto.transform.position };
             Vector2 start = go.transform.position;
             data.delta = data.position - start;
             foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);

@@ -1,0 +1,7 @@
+namespace Host
+{
+    public static class LoginMenuScene
+    {
+        public static void Build(Options o) { }
+    }
+}

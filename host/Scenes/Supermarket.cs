@@ -1,0 +1,7 @@
+namespace Host
+{
+    public static class SupermarketScene
+    {
+        public static void Build(Options o) { }
+    }
+}
