@@ -186,13 +186,14 @@ namespace UnityEngine.StandIn
                 {
                     case GameObject g:
                         DestroyTree(g);
-                        if (g.tr.parentT != null && !g.tr.parentT.destroyed) g.tr.parentT.children.Remove(g.tr);
+                        // by reference: Unity's Equals makes all destroyed objects equal
+                        if (g.tr.parentT != null && !g.tr.parentT.destroyed) g.tr.parentT.children.RemoveAll(t => ReferenceEquals(t, g.tr));
                         break;
                     case Transform _:
                         Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
                         break;
                     case Component c:
-                        DestroyComponent(c); c.go.comps.Remove(c); break;
+                        DestroyComponent(c); c.go.comps.RemoveAll(x => ReferenceEquals(x, c)); break;
                     default:
                         if (obj is AssetBundle ab) ab.Unload(false);
                         obj.destroyed = true; break;
