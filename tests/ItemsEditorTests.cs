@@ -54,7 +54,14 @@ namespace Tests
             return path;
         }
 
-        static bool Shows(Session s, string status) => s.Until(() => Ed.txt_Status.text == status);
+        /// <summary>Clicks a button and waits for the status it should show (cleared first, as the same text may stand).</summary>
+        static void Click(Session s, string button, string status)
+        {
+            Ed.txt_Status.text = "";
+            s.Run("click " + button);
+            Assert.True(s.Until(() => Ed.txt_Status.text == status), button + " did not show " + status + ": " + Ed.txt_Status.text);
+            s.Run("wait 2"); // the rest of the job: the lists fetched again, the store items uploaded
+        }
 
         [Fact]
         public void StoreAdminOpensTheEditorOnItsStoreAndGoesToTheStore()
@@ -131,8 +138,7 @@ namespace Tests
             s.Run("click BtnAdd");
             Assert.True(Ed.AddNewSection.activeSelf);
             s.Run("type ItemsEditor.inputCode C005");
-            s.Run("click BtnAddNew");
-            Assert.True(Shows(s, "Please fill all fields correctly"));
+            Click(s, "BtnAddNew", "Please fill all fields correctly");
             Assert.DoesNotContain("C005", Server(s, "items_info.json"));
 
             foreach (var (field, value) in new[] { ("inputName", "Tea"), ("inputBrand", "Leaf"), ("inputWeight", "0.2"), ("inputWidth", "0.1"), ("inputHeight", "0.15"), ("inputDepth", "0.05") })
@@ -152,13 +158,13 @@ namespace Tests
             using var s = General();
             s.Run("choose ItemsEditor.dropdownItems Milk");
             s.Run("type ItemsEditor.inputBrand New Farm");
-            s.Run("click BtnUpdate");
-            Assert.True(Shows(s, "Item`s data updated successfully"));
+            Click(s, "BtnUpdate", "Item`s data updated successfully");
             Assert.Contains("New Farm", Server(s, "items_info.json"));
 
+
             s.Run("choose ItemsEditor.dropdownItems Milk");
-            s.Run("click BtnDelete");
-            Assert.True(s.Until(() => Options("dropdownItems").Length == 3));
+            Click(s, "BtnDelete", "Item`s data updated successfully");
+            Assert.Equal(3, Options("dropdownItems").Length);
             Assert.DoesNotContain("C002", Server(s, "items_info.json"));
             Assert.False(File.Exists(Path.Combine(s.ServerData, "vr_store_res/assetthumpsimg/C002.png")));
 
@@ -166,6 +172,10 @@ namespace Tests
             s.Run("click BtnEditYouritem");
             s.Run("choose ItemsEditor.dropdownItemsSort Milk");
             Assert.Equal(("C002", "1.20", "0"), (Text("inputCode2"), Text("inputPrice"), Type));
+
+            s.Server.Dispose(); // the server gone: the error text shows
+            s.Run("click BtnGeneralItems");
+            Click(s, "BtnUpdate", "Error updating data, please try later");
         }
 
         [Fact]
@@ -179,24 +189,24 @@ namespace Tests
             s.Run("click BtnChangeThumb");
             s.Run("pick " + png);
             Assert.Equal(1, Ed.ImgPreview.sprite.texture.width);
-            s.Run("click BtnUpdate");
-            Assert.True(Shows(s, "Item`s data updated successfully"));
-            Assert.True(File.Exists(Path.Combine(serverRes, "assetthumpsimg/C002.png")));
-            Assert.False(File.Exists(Path.Combine(serverRes, "assetbundles/win/C002.bundle"))); // a thumb is no bundle
+            Click(s, "BtnUpdate", "Item`s data updated successfully");
+            byte[] thumb = File.ReadAllBytes(Path.Combine(serverRes, "assetthumpsimg/C002.png"));
+            Assert.Equal(thumb, File.ReadAllBytes(StoreDirectory.LocalAssetItemsThumpPath + "C002.png"));
+            Assert.NotEqual(thumb, File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "seed/vr_store_res/assetthumpsimg/C002.png")));
+            Assert.StartsWith("UNITYSTANDIN-ASSETBUNDLE", File.ReadAllText(Path.Combine(serverRes, "assetbundles/win/C002.bundle"))); // the thumb went up as no bundle
 
+            s.Run("choose ItemsEditor.dropdownItems Milk"); // the update selected the last item
             s.Run("choose ItemsEditor.dropdownBundleOS android");
             s.Run("click BtnChangeBundle");
             s.Run("pick " + bundle);
-            s.Run("click BtnUpdate");
-            Assert.True(Shows(s, "Item`s data updated successfully"));
+            Click(s, "BtnUpdate", "Item`s data updated successfully");
             Assert.Equal(Bundle, File.ReadAllText(Path.Combine(serverRes, "assetbundles/android/C002.bundle")));
 
             s.Run("choose ItemsEditor.dropdownItems Corn Flakes");
             s.Run("click BtnChangeBundle");
             s.Run("pick " + png);
             Assert.Equal(1, Ed.BundlePreview.sprite.texture.width);
-            s.Run("click BtnUpdate");
-            Assert.True(Shows(s, "Item`s data updated successfully"));
+            Click(s, "BtnUpdate", "Item`s data updated successfully");
             byte[] image = File.ReadAllBytes(Path.Combine(serverRes, "assetbundlesimg/C003.png"));
             Assert.Equal(image, File.ReadAllBytes(StoreDirectory.LocalAssetBundlesImgPath + "C003.png")); // where the store reads it
             Assert.NotEqual(image, File.ReadAllBytes(StoreDirectory.LocalAssetItemsThumpPath + "C003.png"));
@@ -210,8 +220,7 @@ namespace Tests
             s.Run("choose ItemsEditor.dropdownItemsSort Corn Flakes");
             Assert.Equal(("C003", "11"), (Text("inputCode2"), Type));
             s.Run("type ItemsEditor.inputPrice 2.75");
-            s.Run("click BtnUpdate2");
-            Assert.True(Shows(s, "Item updated successfully"));
+            Click(s, "BtnUpdate2", "Item updated successfully");
             Assert.Contains("\"price\":\"2.75\"", File.ReadAllText(StoreDirectory.LocalAssetsPath + "items-1.json"));
             Assert.Contains("2.75", Server(s, "store_data/1.json"));
         }
@@ -238,8 +247,8 @@ namespace Tests
             var logs = Logs(s, "attach SQL_Test", "Order sent successfully!");
             string line = logs.Single(l => l.StartsWith("Order sent successfully! Server response: "));
             string id = line.Substring(line.LastIndexOf(' ') + 1);
-            Assert.Matches("^[0-9]+$", id);
-            Assert.Contains("Coffee -Ex C", Server(s, "orders.json"));
+            var order = Newtonsoft.Json.Linq.JArray.Parse(Server(s, "orders.json")).Single(o => (string)o["id"] == id);
+            Assert.Equal((8, "[{\"ItemName\":\"Coffee -Ex C\",\"quantity\":1,\"price\":3.35}]"), ((int)order["user_id"], (string)order["order_items"]));
         }
 
         [Fact]
