@@ -63,6 +63,15 @@ namespace Tests
             s.Run("wait 2"); // the rest of the job: the lists fetched again, the store items uploaded
         }
 
+        /// <summary>Go to store (Load_Store) opens the Supermarket of that store's type in admin mode.</summary>
+        static void GoesToStore(Session s, string button, string store)
+        {
+            s.Run("click " + button);
+            Assert.True(s.Until(() => SceneManager.GetActiveScene().name == "Supermarket"));
+            Assert.True(Switch_Mode.isAdmin);
+            Assert.Equal(store, Login.ins.Selected_Store);
+        }
+
         [Fact]
         public void StoreAdminOpensTheEditorOnItsStoreAndGoesToTheStore()
         {
@@ -75,10 +84,7 @@ namespace Tests
             Assert.Equal(new[] { "Coffee", "Milk", "Corn Flakes", "Orange Juice" }, Options("dropdownItemsSort"));
             Assert.Equal(1, Login.ins.AdminOwn);
 
-            s.Run("click BtnGotoStore");
-            Assert.True(s.Until(() => SceneManager.GetActiveScene().name == "Supermarket"));
-            Assert.True(Switch_Mode.isAdmin);
-            Assert.Equal("Store_1", Login.ins.Selected_Store);
+            GoesToStore(s, "BtnGotoStore", "Store_1");
         }
 
         [Fact]
@@ -98,10 +104,7 @@ namespace Tests
             Assert.Equal("", Text("inputCode2"));   // ClearInputs2 clears the store item's code ...
             Assert.Equal("C009", Text("inputCode")); // ... and leaves the general one
 
-            s.Run("click BtnLoginStore");
-            Assert.True(s.Until(() => SceneManager.GetActiveScene().name == "Supermarket"));
-            Assert.True(Switch_Mode.isAdmin);
-            Assert.Equal("Store_2", Login.ins.Selected_Store);
+            GoesToStore(s, "BtnLoginStore", "Store_2");
         }
 
         [Fact]
@@ -178,16 +181,22 @@ namespace Tests
             Click(s, "BtnUpdate", "Error updating data, please try later");
         }
 
+        /// <summary>Chooses a general item and picks a file in the dialog that the button opens.</summary>
+        static void Pick(Session s, string item, string button, string file)
+        {
+            s.Run("choose ItemsEditor.dropdownItems " + item);
+            s.Run("click " + button);
+            s.Run("pick " + file);
+        }
+
         [Fact]
         public void UpdateThumbsUploadsTheThumbAndTheBundleOrImageByType()
         {
             using var s = General();
             string png = Temp("thumb.png", Png), bundle = Temp("milk.bundle", System.Text.Encoding.UTF8.GetBytes(Bundle));
             string serverRes = Path.Combine(s.ServerData, "vr_store_res");
-            s.Run("choose ItemsEditor.dropdownItems Milk");
             s.Run("toggle tgl_UpdateThumbs on");
-            s.Run("click BtnChangeThumb");
-            s.Run("pick " + png);
+            Pick(s, "Milk", "BtnChangeThumb", png);
             Assert.Equal(1, Ed.ImgPreview.sprite.texture.width);
             Click(s, "BtnUpdate", "Item`s data updated successfully");
             byte[] thumb = File.ReadAllBytes(Path.Combine(serverRes, "assetthumpsimg/C002.png"));
@@ -195,16 +204,12 @@ namespace Tests
             Assert.NotEqual(thumb, File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "seed/vr_store_res/assetthumpsimg/C002.png")));
             Assert.StartsWith("UNITYSTANDIN-ASSETBUNDLE", File.ReadAllText(Path.Combine(serverRes, "assetbundles/win/C002.bundle"))); // the thumb went up as no bundle
 
-            s.Run("choose ItemsEditor.dropdownItems Milk"); // the update selected the last item
             s.Run("choose ItemsEditor.dropdownBundleOS android");
-            s.Run("click BtnChangeBundle");
-            s.Run("pick " + bundle);
+            Pick(s, "Milk", "BtnChangeBundle", bundle); // Milk again: the update selected the last item
             Click(s, "BtnUpdate", "Item`s data updated successfully");
             Assert.Equal(Bundle, File.ReadAllText(Path.Combine(serverRes, "assetbundles/android/C002.bundle")));
 
-            s.Run("choose ItemsEditor.dropdownItems Corn Flakes");
-            s.Run("click BtnChangeBundle");
-            s.Run("pick " + png);
+            Pick(s, "Corn Flakes", "BtnChangeBundle", png);
             Assert.Equal(1, Ed.BundlePreview.sprite.texture.width);
             Click(s, "BtnUpdate", "Item`s data updated successfully");
             byte[] image = File.ReadAllBytes(Path.Combine(serverRes, "assetbundlesimg/C003.png"));
