@@ -70,9 +70,10 @@ namespace Host
                     default: return "unknown command: " + w[0];
                 }
             }
-            catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException || e is NullReferenceException || e is InvalidOperationException)
+            catch (Exception e)
             {
-                output = "error: " + e.Message;
+                // A listener's exception reaches the caller, as in Unity; the player goes on.
+                output = "error: " + (e is TargetInvocationException t && t.InnerException != null ? t.InnerException : e).Message;
             }
             Player.RunSeconds(SettleSeconds);
             return output;
