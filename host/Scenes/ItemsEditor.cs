@@ -2,6 +2,8 @@
 // general-item and store-item frames, previews, the cover with its status), the managers the
 // editor reaches through their static ins, and an EventSystem. StoreData, StoreDirectory and the
 // other DontDestroyOnLoad objects come alive from LoginMenu.
+using System.Collections.Generic;
+using System.Reflection;
 using StoreManeger;
 using TMPro;
 using UnityEngine;
@@ -32,46 +34,27 @@ namespace Host
 
             var canvas = B.UI<Canvas>("Canvas", (Transform)null).gameObject;
             var editor = canvas.AddComponent<ItemsEditor>();
-            void set(string field, object value) => B.Set(editor, field, value);
-            GameObject panel(string name, GameObject parent, bool active = true)
+            // The inspector's assignment: the editor's field of the object's name gets it (the object
+            // itself for a GameObject field).
+            T wire<T>(T c) where T : Component
             {
-                var go = B.UI<RectTransform>(name, parent, active).gameObject;
-                if (editor.GetType().GetField(name) != null) set(name, go);
-                return go;
+                if (typeof(ItemsEditor).GetField(c.gameObject.name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f)
+                    f.SetValue(editor, f.FieldType == typeof(GameObject) ? c.gameObject : c);
+                return c;
             }
-            Button button(string name, GameObject parent, string label, bool active = true)
-            {
-                var b = B.Button(name, parent, label, active);
-                if (editor.GetType().GetField(name) is System.Reflection.FieldInfo f && f.FieldType == typeof(Button)) set(name, b);
-                return b;
-            }
-            TMP_Dropdown dropdown(string name, GameObject parent)
-            {
-                var d = B.UI<TMP_Dropdown>(name, parent);
-                set(name, d);
-                return d;
-            }
-            Image image(string name, GameObject parent, Sprite sprite = null)
-            {
-                var i = B.UI<Image>(name, parent);
-                i.sprite = sprite;
-                set(name, i);
-                return i;
-            }
-            var inputs = new System.Collections.Generic.List<TMP_InputField>();
+            GameObject panel(string name, GameObject parent, bool active = true) => wire(B.UI<RectTransform>(name, parent, active)).gameObject;
+            Button button(string name, GameObject parent, string label, bool active = true) => wire(B.Button(name, parent, label, active));
+            T ui<T>(string name, GameObject parent) where T : Component => wire(B.UI<T>(name, parent));
+            void image(string name, GameObject parent, Sprite sprite) => ui<Image>(name, parent).sprite = sprite;
+            var inputs = new List<TMP_InputField>();
             void fields(string[] names, GameObject parent)
             {
-                foreach (string name in names)
-                {
-                    var f = B.UI<TMP_InputField>(name, parent);
-                    set(name, f);
-                    inputs.Add(f);
-                }
+                foreach (string name in names) inputs.Add(ui<TMP_InputField>(name, parent));
             }
 
             // The admin of all stores picks a store here first.
             var select = panel("SelectStoreSection", canvas);
-            dropdown("dropdownStores", select);
+            ui<TMP_Dropdown>("dropdownStores", select);
             button("BtnLoginStore", select, "Go to store").onClick.AddListener(editor.Load_Store);
 
             // The menu: its buttons are shown by the editor as the admin and platform allow.
@@ -79,9 +62,6 @@ namespace Host
             var editYour = button("BtnEditYouritem", menu, "Edit your items", false);
             var general = button("BtnGeneralItems", menu, "General items", false);
             var gotoStore = button("BtnGotoStore", menu, "Go to store", false);
-            set("BtnEditYouritem", editYour.gameObject);
-            set("BtnGeneralItems", general.gameObject);
-            set("BtnGotoStore", gotoStore.gameObject);
             gotoStore.onClick.AddListener(editor.Load_Store);
             button("BtnQuit", menu, "Quit editor").onClick.AddListener(editor.QuitEditor);
 
@@ -93,7 +73,7 @@ namespace Host
             editYour.onClick.AddListener(() => show(sort, info));
             general.onClick.AddListener(() => show(info, sort));
 
-            dropdown("dropdownItems", info);
+            ui<TMP_Dropdown>("dropdownItems", info);
             fields(GeneralFields, info);
             var main = panel("MainButtonSection", info);
             button("BtnAdd", main, "Add new");
@@ -103,7 +83,7 @@ namespace Host
             button("BtnAddNew", addNew, "Save new item");
             button("BtnCancel", addNew, "Cancel");
 
-            dropdown("dropdownItemsSort", sort);
+            ui<TMP_Dropdown>("dropdownItemsSort", sort);
             fields(StoreFields, sort);
             button("BtnAdd2", sort, "Add new");
             button("BtnUpdate2", sort, "Update");
@@ -118,14 +98,14 @@ namespace Host
             image("ImageIcon", icons, picture);
 
             var preview = panel("Preview", sections);
-            dropdown("dropdownType", preview);
-            set("tgl_UpdateThumbs", B.UI<Toggle>("tgl_UpdateThumbs", preview));
+            ui<TMP_Dropdown>("dropdownType", preview);
+            ui<Toggle>("tgl_UpdateThumbs", preview);
             var thumbs = panel("ThumbUploadSection", preview);
             image("ImgPreview", thumbs, thumb);
             button("BtnChangeThumb", thumbs, "Change thumb");
             var img = panel("ImgUploadSection", preview);
             image("BundlePreview", img, bundle);
-            dropdown("dropdownBundleOS", img);
+            ui<TMP_Dropdown>("dropdownBundleOS", img);
             button("BtnChangeBundle", img, "Change bundle / image");
 
             // The cover over the editor while it works, with the load / tick / error images and texts.
@@ -133,10 +113,9 @@ namespace Host
             panel("ImgLoad", cover);
             panel("ImgTick", cover, false);
             panel("ImgError", cover, false);
-            set("txt_Status", B.Text("txt_Status", cover));
-            set("txtProgress", B.Text("txtProgress", cover));
-
-            set("inputFields", inputs);
+            wire(B.Text("txt_Status", cover));
+            wire(B.Text("txtProgress", cover));
+            editor.inputFields = inputs;
         }
 
         static Sprite Icon(string name)
