@@ -20,6 +20,7 @@ namespace StoreManeger
         /// </summary>
         protected override void OnSelectEntered(SelectEnterEventArgs args)
         {
+            base.OnSelectEntered(args);
 
             XR_References.instance.XR_Origin.GetComponent<SnapTurnProviderBase>().enabled = false;
             // The collider becomes a trigger while held so basket and cancel zones report entry
