@@ -45,8 +45,11 @@ namespace Host
                         Player.KeyDown(key); Player.Frame(); Player.Frame(); Player.KeyUp(key);
                         break;
                     case "mouse":
+                        // mouse BUTTON [COUNT|down|up]: COUNT clicks a frame apart (a double click), or a press or release alone
                         int button = int.Parse(w[1]);
-                        Player.MouseDown(button); Player.Frame(); Player.MouseUp(button);
+                        if (w.Length > 2 && w[2] == "down") { Player.MouseDown(button); break; }
+                        if (w.Length > 2 && w[2] == "up") { Player.MouseUp(button); break; }
+                        for (int n = w.Length > 2 ? int.Parse(w[2]) : 1; n > 0; n--) { Player.MouseDown(button); Player.Frame(); Player.MouseUp(button); Player.Frame(); }
                         break;
                     case "axis": Player.SetAxis(w[1], float.Parse(w[2], Inv)); break;
                     case "touch":
