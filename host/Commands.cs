@@ -51,7 +51,7 @@ namespace Host
                         if (w.Length > 2 && w[2] == "up") { Player.MouseUp(button); break; }
                         for (int n = w.Length > 2 ? int.Parse(w[2]) : 1; n > 0; n--) { Player.MouseDown(button); Player.Frame(); Player.MouseUp(button); Player.Frame(); }
                         break;
-                    case "axis": Player.SetAxis(w[1], float.Parse(w[2], Inv)); break;
+                    case "axis": Player.SetAxis(string.Join(" ", w[1..^1]), float.Parse(w[^1], Inv)); break;   // the name may hold a space
                     case "touch":
                         Player.SetTouches(w.Skip(1).Select(p => p.Split(',')).Select(p => new Vector2(float.Parse(p[0], Inv), float.Parse(p[1], Inv))).ToArray());
                         break;

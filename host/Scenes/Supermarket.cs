@@ -112,13 +112,13 @@ namespace Host
             var cartRow = CartRow(prefabs.transform);
             var priceTag = B.Obj("PriceTag", prefabs);
             var tagCanvas = B.UI<Canvas>("Canvas", priceTag);
-            B.UI<Image>("Bg", tagCanvas);
+            B.UI<Image>("Bg", tagCanvas.transform);
             B.Text("Price", tagCanvas.gameObject);
             var adminItem = B.UI<Button>("Admin_Item", prefabs);
             adminItem.tag = "Admin_Item";
             adminItem.gameObject.AddComponent<Image>();
             adminItem.gameObject.AddComponent<CanvasGroup>();
-            B.UI<RawImage>("Thumb", adminItem);
+            B.UI<RawImage>("Thumb", adminItem.transform);
             B.Button("Btn_Delete", adminItem.gameObject, "x");
             var follower = B.UI<RectTransform>("Admin_Item_Follower", prefabs);
             B.UI<RawImage>("Thumb", follower);
@@ -291,9 +291,9 @@ namespace Host
         {
             var d = B.UI<TMP_Dropdown>(name, parent);
             d.gameObject.AddComponent<Image>();
-            B.UI<TextMeshProUGUI>("Label", d);
-            B.UI<Image>("Arrow", d);
-            B.UI<TMP_InputField>("Search", d);
+            B.UI<TextMeshProUGUI>("Label", d.transform);
+            B.UI<Image>("Arrow", d.transform);
+            B.UI<TMP_InputField>("Search", d.transform);
             d.gameObject.AddComponent<ItemSearch>();
             return d;
         }
