@@ -1,14 +1,16 @@
 // The Supermarket scene, as its scene file holds it: the player with its character system and XR rig
 // templates, the store (ChargeStore with the Store_<type> and Board_<type> prefabs), the shop's UI (item
 // panel, cart and check-out, settings, tutorial), the admin's shelf editor, and the managers the code
-// reaches through their static ins. Prefabs sit under an inactive "Prefabs" object, as assets the code clones.
+// reaches through their static ins. Prefabs are assets (Player.Prefab), cloned by the code.
 using System;
 using System.Collections.Generic;
 using NexusCharacterSystem;
 using StoreManeger;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.UI;
 using UnityEngine.UI;
 using UnityEngine.XR.Interaction.Toolkit;
@@ -20,10 +22,12 @@ namespace Host
     {
         public static void Build(Options o)
         {
+            // the project's settings that the scene's code reads: layers and quality levels
+            foreach (var (layer, name) in new[] { (8, "Store"), (9, "Boards"), (10, "HUD") }) LayerMask.SetLayerName(layer, name);
+            QualitySettings.names = new[] { "Performant", "Balanced", "High Fidelity" };
             var es = B.Obj("EventSystem");
             es.AddComponent<EventSystem>();
             es.AddComponent<InputSystemUIInputModule>();
-            var prefabs = B.Obj("Prefabs", (Transform)null, false);
 
             // ---------------------------------------------------------------- UI
             var canvas = B.UI<Canvas>("Canvas", (Transform)null);
@@ -109,46 +113,46 @@ namespace Host
             var btnApplyChange = B.Button("Btn_Apply_Change", change, "Apply");
 
             // ---------------------------------------------------------------- prefabs
-            var cartRow = CartRow(prefabs.transform);
-            var priceTag = B.Obj("PriceTag", prefabs);
+            var cartRow = CartRow();
+            var priceTag = Prefab("PriceTag");
             var tagCanvas = B.UI<Canvas>("Canvas", priceTag);
             B.UI<Image>("Bg", tagCanvas.transform);
             B.Text("Price", tagCanvas.gameObject);
-            var adminItem = B.UI<Button>("Admin_Item", prefabs);
+            var adminItem = Prefab("Admin_Item").AddComponent<RectTransform>().gameObject.AddComponent<Button>();
             adminItem.tag = "Admin_Item";
             adminItem.gameObject.AddComponent<Image>();
             adminItem.gameObject.AddComponent<CanvasGroup>();
             B.UI<RawImage>("Thumb", adminItem.transform);
             B.Button("Btn_Delete", adminItem.gameObject, "x");
-            var follower = B.UI<RectTransform>("Admin_Item_Follower", prefabs);
+            var follower = Prefab("Admin_Item_Follower").AddComponent<RectTransform>();
             B.UI<RawImage>("Thumb", follower);
-            var emptyItem = B.UI<RectTransform>("Admin_Item_Empty", prefabs);
-            var itemDropdown = B.UI<TMP_Dropdown>("Item_Dropdown", prefabs);
+            var emptyItem = Prefab("Admin_Item_Empty").AddComponent<RectTransform>();
+            var itemDropdown = Prefab("Item_Dropdown").AddComponent<RectTransform>().gameObject.AddComponent<TMP_Dropdown>();
             itemDropdown.gameObject.AddComponent<Image>();
             var stores = new List<GameObject>();
             var boards = new List<GameObject>();
             foreach (string type in new[] { "1", "2" })
             {
-                stores.Add(StorePrefab("Store_" + type, prefabs.transform));
-                boards.Add(BoardPrefab("Board_" + type, prefabs.transform, type == "1" ? "1.8" : "1.2"));
+                stores.Add(StorePrefab("Store_" + type));
+                boards.Add(BoardPrefab("Board_" + type));
             }
 
             // ---------------------------------------------------------------- the world and the player
             B.Obj("Store");
             B.Obj("Boards");
             var lighting = B.Obj("_Lighting");
-            for (int i = 1; i <= 2; i++) B.Obj("Light_" + i, lighting).AddComponent<Light>();
+            for (int i = 1; i <= 2; i++) B.Obj("Lamp_" + i, lighting).AddComponent<Light>();
             var lightingRp = B.Obj("_Lighting_With_RP");
-            B.Obj("Light_RP", lightingRp).AddComponent<Light>();
+            B.Obj("Lamp_RP", lightingRp).AddComponent<Light>();
             var lightingLocal = B.Obj("_Lighting_Local");
-            B.Obj("Light_Local", lightingLocal).AddComponent<Light>();
+            B.Obj("Lamp_Local", lightingLocal).AddComponent<Light>();
             var volume = B.Obj("Global_Volume", (Transform)null, false);
             var tagsContainer = B.Obj("PriceTags_Container");
 
             var player = B.Obj("Player");
             player.tag = "Player";
             var characterSystem = B.Obj("CharacterSystem", player);
-            var detection = characterSystem.AddComponent<SystemDetection>();
+            characterSystem.AddComponent<SystemDetection>().TeleportationArea = B.Obj("Teleportation Area");
             var tools = B.Obj("Player_Tools", player);
             var rightHandle = B.Obj("Right_Basket_Handle", tools);
             var leftHandle = B.Obj("Left_Basket_Handle", tools);
@@ -260,13 +264,35 @@ namespace Host
             var joystick = B.Obj("Joystick", ui).AddComponent<Joystick>();
             look.AddComponent<JoystickCameraLooking>().joystick = joystick;
 
-            // the XR rig's manager and the controllers' button templates
+            // the XR rig's interaction manager and the button templates Player_references copies onto the controllers
             B.Obj("XR Interaction Manager").AddComponent<XRInteractionManager>();
+            Set(refs, ("Right_Actions", Actions("Right_Actions", ("Right Select", customer.VR_Select_Item, customer.VR_Release_Item),
+                    ("Right Activate", adminControl.VR_Admin_Selection, null))),
+                ("Left_Actions", Actions("Left_Actions", ("Left Primary", customer.Showing_shoppingCart_Panel, null))),
+                ("XROrigin_Actions", Actions("XROrigin_Actions", ("Menu", user.Show_Settings, null))));
         }
 
         // ---------------------------------------------------------------- helpers
 
         static T Script<T>() where T : Component => B.Obj(typeof(T).Name).AddComponent<T>();
+
+        /// <summary>A prefab: an asset of the project, not an object of the scene (its children are built under it after).</summary>
+        static GameObject Prefab(string name) => UnityEngine.StandIn.Player.Prefab(new GameObject(name));
+
+        /// <summary>An OnButtonPress template: per input action, what its press and release call.</summary>
+        static GameObject Actions(string name, params (string action, UnityAction press, UnityAction release)[] entries)
+        {
+            var go = B.Obj(name);
+            var buttons = go.AddComponent<OnButtonPress>();
+            foreach (var (action, press, release) in entries)
+            {
+                var e = new InputActionWithEvents { action = InputActionReference.Create(new InputAction(action)) };
+                e.OnPress.AddListener(press);
+                if (release != null) e.OnRelease.AddListener(release);
+                buttons.actionEvents.Add(e);
+            }
+            return go;
+        }
 
         static void Set(object target, params (string field, object value)[] fields)
         {
@@ -309,9 +335,11 @@ namespace Host
 
         /// <summary>The cart row: 0 price, 1 quantity, 2 subtotal, 3 name, 4 thumbnail, 5 +, 6 − (its child 1 delete),
         /// 7 currency, 8 code, 9 discount, 10 stock.</summary>
-        static GameObject CartRow(Transform parent)
+        static GameObject CartRow()
         {
-            var row = B.UI<Button>("Img_Prefab", parent).gameObject;
+            var row = Prefab("Img_Prefab");
+            row.AddComponent<RectTransform>();
+            row.AddComponent<Button>();
             row.AddComponent<Image>();
             Texts(row, "Price", "Qty", "Sub_Total", "Name");
             B.UI<RawImage>("Img", B.UI<RectTransform>("Thumb", row));
@@ -324,9 +352,9 @@ namespace Host
         }
 
         /// <summary>The store's building: floor and the entrance doors.</summary>
-        static GameObject StorePrefab(string name, Transform parent)
+        static GameObject StorePrefab(string name)
         {
-            var store = B.Obj(name, parent);
+            var store = Prefab(name);
             B.Obj("Floor", store).AddComponent<BoxCollider>();
             var doors = B.Obj("Doors", store);
             doors.AddComponent<BoxCollider>().isTrigger = true;
@@ -339,9 +367,9 @@ namespace Host
         /// <summary>A board (ChargeBoard, off until ChargeStore fills it) with its shelves two levels below it:
         /// each a ChargeShelf (off until the board turns it on) with its own size, a BoxCollider tagged Shelf
         /// and the admin's Selection_Cube.</summary>
-        static GameObject BoardPrefab(string name, Transform parent, string width)
+        static GameObject BoardPrefab(string name)
         {
-            var board = B.Obj(name, parent);
+            var board = Prefab(name);
             var charge = board.AddComponent<ChargeBoard>();
             charge.enabled = false;
             var shelvesRoot = B.Obj("Shelves", board);
@@ -357,7 +385,7 @@ namespace Host
                 var s = shelf.AddComponent<ChargeShelf>();
                 s.enabled = false;
                 s.demoShelfNumber = i;
-                s.theShelf = new Shelf { w = width, h = "0.4", d = "0.5" };
+                s.theShelf = new Shelf { w = "1.8", h = "0.4", d = "0.5" };
                 charge.shelves[i] = s;
             }
             return board;

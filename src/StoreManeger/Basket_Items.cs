@@ -503,8 +503,10 @@ namespace StoreManeger
 
             if (_Cart_Item_Name != "")
             {
-                Destroy(GameObject.Find(_Cart_Item_Name).gameObject);
-                Destroy(GameObject.Find(StoreData.itemsCodeDictionary[_Cart_Item_Name].info.code.ToString())?.gameObject);
+                // The row is looked up in the cart list and the item in the 3D cart: a scene-wide
+                // Find by the shared name gave the same object twice, so one of them stayed.
+                Destroy(_Container.transform.Find(_Cart_Item_Name).gameObject);
+                Destroy(Customer_Control.ins.Cart_Base.transform.Find(StoreData.itemsCodeDictionary[_Cart_Item_Name].info.code.ToString())?.gameObject);
                 _Cart_Item_Name = "";
                 // Destroy takes effect at the end of the frame. Until then childCount still counts
                 // the removed tile, so the wait must come before the checks below.

@@ -53,8 +53,9 @@ namespace StoreManeger
                 for (int i = 0; i < shelfSections.Length; i++)
                 {
                     // Item groups built on an earlier enable are destroyed before the sections are
-                    // rebuilt.
+                    // rebuilt, with their price tags (kept elsewhere, they were left standing).
                     Destroy(shelfSections[i].ItemsGroup);
+                    Destroy(shelfSections[i].PriceTag);
                 }
             }
             shelfSections = new ShelfSection[theShelf.itemsids.Length];

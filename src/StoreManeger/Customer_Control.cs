@@ -256,9 +256,10 @@ namespace StoreManeger
 
             {
 
-                // Space is ignored while the note input is active so typing a space does not
-                // toggle the cart.
-                if (!SendOrder.ins.Input_Note.IsActive())
+                // Space is ignored while the note input is focused so typing a space does not
+                // toggle the cart (IsActive() was true whenever the open cart showed the field,
+                // so Space could never close the cart).
+                if (!SendOrder.ins.Input_Note.isFocused)
                 {
                     Showing_shoppingCart_Panel();
 

@@ -15,6 +15,9 @@ namespace StoreManeger
     public class ShelfSection
     {
         public GameObject ItemsGroup;
+        // The section's price tag, which lives outside ItemsGroup (see below), so that a refill
+        // can remove it with the group.
+        public GameObject PriceTag;
         public float w;
         public float h;
         public float d;
@@ -104,6 +107,7 @@ namespace StoreManeger
                     // Reparenting the tag away from the group keeps it out of the mesh combine
                     // below, which destroys the children it combines.
                     priceTag.transform.parent = Player_references.ins.PriceTags_Container.transform;
+                    PriceTag = priceTag;
 
 
                     //Add MeshCombiner Script to Optimize the Performance
@@ -200,6 +204,7 @@ namespace StoreManeger
                     priceTag2.transform.GetChild(0).GetComponent<Canvas>().worldCamera = Camera.main;
                     priceTag2.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = Item_Price;
                     priceTag2.transform.parent = Player_references.ins.PriceTags_Container.transform;
+                    PriceTag = priceTag2;
 
 
                     //Add MeshCombiner Script to Optimize the Performance

@@ -106,11 +106,11 @@ namespace StoreManeger
             Btn_Settings.onClick.AddListener(() => { Show_Settings(); });
             Btn_Close.onClick.AddListener(() => { Show_Settings(); });
 
-            // Each listener fires on both on and off, so switching a group re-applies the level of
-            // every toggle that changed, not just the one turned on.
-            togglePerformant.onValueChanged.AddListener((a) => { SetQuality("Performant"); });
-            toggleBalanced.onValueChanged.AddListener((a) => { SetQuality("Balanced"); });
-            toggleHighFidelity.onValueChanged.AddListener((a) => { SetQuality("High Fidelity"); });
+            // Only the toggle turned on applies its level (the one turned off also fires, and
+            // re-applied its own level: restoring "Performant" ended on "Balanced").
+            togglePerformant.onValueChanged.AddListener((a) => { if (a) SetQuality("Performant"); });
+            toggleBalanced.onValueChanged.AddListener((a) => { if (a) SetQuality("Balanced"); });
+            toggleHighFidelity.onValueChanged.AddListener((a) => { if (a) SetQuality("High Fidelity"); });
 
             // The cast assumes the active pipeline is URP; any other pipeline makes this an
             // invalid cast.
@@ -353,6 +353,11 @@ namespace StoreManeger
 
         private void GetSettings()
         {
+            //Key
+            // Restored first: the toggles below fire Change_Settings, whose Save_Settings writes
+            // the dropdown's value to "Key" (it wrote the default over the saved key).
+            keyDropdown.value = PlayerPrefs.GetInt("Key", 0);
+
             String L_mode = PlayerPrefs.GetString("Light_Toggle");
             String LRP_mode = PlayerPrefs.GetString("Light_W_RP");
             String LT_mode = PlayerPrefs.GetString("Light_W_Temp");
@@ -397,9 +402,6 @@ namespace StoreManeger
             txt_Render_Scale.text = renderScale.ToString("F1");
 
 
-            //Key
-
-            keyDropdown.value = PlayerPrefs.GetInt("Key", 0);
 
 
 
