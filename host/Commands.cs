@@ -41,7 +41,10 @@ namespace Host
                     case "choose": Choose(Target(w[1]), rest(2)); break;
                     case "slide": Select(Target(w[1])).GetComponent<Slider>().value = float.Parse(w[2], Inv); break;
                     case "key":
+                        // key KEYCODE [down|up]: pressed and released, or a press or release alone (a held key)
                         var key = Enum.Parse<KeyCode>(w[1], true);
+                        if (w.Length > 2 && w[2] == "down") { Player.KeyDown(key); break; }
+                        if (w.Length > 2 && w[2] == "up") { Player.KeyUp(key); break; }
                         Player.KeyDown(key); Player.Frame(); Player.Frame(); Player.KeyUp(key);
                         break;
                     case "mouse":

@@ -265,11 +265,12 @@ namespace Host
             look.AddComponent<JoystickCameraLooking>().joystick = joystick;
 
             // the XR rig's interaction manager and the button templates Player_references copies onto the controllers
+            // (their actions also bound to keys, as for the XR device simulator: T trigger, G grip, Y primary, M menu)
             B.Obj("XR Interaction Manager").AddComponent<XRInteractionManager>();
-            Set(refs, ("Right_Actions", Actions("Right_Actions", ("Right Select", customer.VR_Select_Item, customer.VR_Release_Item),
-                    ("Right Activate", adminControl.VR_Admin_Selection, null))),
-                ("Left_Actions", Actions("Left_Actions", ("Left Primary", customer.Showing_shoppingCart_Panel, null))),
-                ("XROrigin_Actions", Actions("XROrigin_Actions", ("Menu", user.Show_Settings, null))));
+            Set(refs, ("Right_Actions", Actions("Right_Actions", ("Right Select", "t", customer.VR_Select_Item, customer.VR_Release_Item),
+                    ("Right Activate", "g", adminControl.VR_Admin_Selection, null))),
+                ("Left_Actions", Actions("Left_Actions", ("Left Primary", "y", customer.Showing_shoppingCart_Panel, null))),
+                ("XROrigin_Actions", Actions("XROrigin_Actions", ("Menu", "m", user.Show_Settings, null))));
         }
 
         // ---------------------------------------------------------------- helpers
@@ -280,13 +281,13 @@ namespace Host
         static GameObject Prefab(string name) => UnityEngine.StandIn.Player.Prefab(new GameObject(name));
 
         /// <summary>An OnButtonPress template: per input action, what its press and release call.</summary>
-        static GameObject Actions(string name, params (string action, UnityAction press, UnityAction release)[] entries)
+        static GameObject Actions(string name, params (string action, string key, UnityAction press, UnityAction release)[] entries)
         {
             var go = B.Obj(name);
             var buttons = go.AddComponent<OnButtonPress>();
-            foreach (var (action, press, release) in entries)
+            foreach (var (action, key, press, release) in entries)
             {
-                var e = new InputActionWithEvents { action = InputActionReference.Create(new InputAction(action)) };
+                var e = new InputActionWithEvents { action = InputActionReference.Create(new InputAction(action, InputActionType.Button, "<Keyboard>/" + key)) };
                 e.OnPress.AddListener(press);
                 if (release != null) e.OnRelease.AddListener(release);
                 buttons.actionEvents.Add(e);

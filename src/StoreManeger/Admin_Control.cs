@@ -203,9 +203,10 @@ public class Admin_Control : MonoBehaviour
 
                         for (int i = 0; i < count; i++) {
                             code = rayHit.collider.GetComponent<ChargeShelf>().theShelf.Items()[i].info.code.ToString();
-                            // Unlike the desktop pick, this always calls GetModel, without
-                            // checking the item type.
-                            model = rayHit.collider.transform.GetComponent<ChargeShelf>().theShelf.Items()[i].info.GetModel().name;
+                            // An image item (type "11") has no model: its name is used, as in the
+                            // desktop pick (GetModel().name threw and left the panel empty).
+                            ItemInfo info = rayHit.collider.transform.GetComponent<ChargeShelf>().theShelf.Items()[i].info;
+                            model = info.GetModel() != null ? info.GetModel().name : info.nam;
 
                             AdminItemUI.ins.Create_Items_In_Admin_Panel(code);
                         }

@@ -139,6 +139,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             held.Clear(); down.Clear(); up.Clear(); axes.Clear(); fingers.Clear(); mouseMessages.Clear(); pressed = null; mouse = Vector3.zero;
+            InputSystem.InputAction.Reset();
             Array.Clear(mouseHeld, 0, mouseHeld.Length); Array.Clear(mouseDown, 0, mouseDown.Length); Array.Clear(mouseUp, 0, mouseUp.Length);
         }
         internal static void EndFrame()

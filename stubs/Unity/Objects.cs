@@ -159,7 +159,8 @@ namespace UnityEngine
         /// <summary>This object and its descendants, depth first; inactive ones skipped unless asked for.</summary>
         internal IEnumerable<GameObject> Walk(bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
+            // A prefab asset counts by its own active state: Unity's GetComponentsInChildren finds a prefab's components.
+            if (!includeInactive && !(isAsset ? selfActive : activeInHierarchy)) yield break;
             yield return this;
             foreach (var ch in tr.children.ToArray()) foreach (var g in ch.go.Walk(includeInactive)) yield return g;
         }

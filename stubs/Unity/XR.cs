@@ -195,17 +195,30 @@ namespace Unity.XR.CoreUtils
 
 namespace UnityEngine.InputSystem
 {
-    /// <summary>An input action; the stand-in never fires it by itself.</summary>
+    public enum InputActionType { Value, Button, PassThrough }
+    /// <summary>An input action. An enabled action with a keyboard binding ("&lt;Keyboard&gt;/t") starts when the host
+    /// presses that key and is canceled when it releases it; other bindings (controllers) never fire here.</summary>
     [Serializable]
     public sealed class InputAction
     {
-        [SerializeField] string m_Name;
+        [SerializeField] string m_Name, m_Binding;
+        static readonly List<InputAction> live = new List<InputAction>();
         public InputAction() { }
-        public InputAction(string name) { m_Name = name; }
+        public InputAction(string name = null, InputActionType type = default, string binding = null) { m_Name = name; m_Binding = binding; }
         public string name => m_Name;
         [field: NonSerialized] public bool enabled { get; private set; }
-        public void Enable() => enabled = true;
-        public void Disable() => enabled = false;
+        public void Enable() { enabled = true; if (!live.Contains(this)) live.Add(this); }
+        public void Disable() { enabled = false; live.Remove(this); }
+        internal static void Key(KeyCode key, bool down)
+        {
+            foreach (var a in live.ToArray())
+                if (string.Equals(a.m_Binding, "<Keyboard>/" + key, StringComparison.OrdinalIgnoreCase))
+                {
+                    var c = new CallbackContext { action = a };
+                    if (down) { a.started?.Invoke(c); a.performed?.Invoke(c); } else a.canceled?.Invoke(c);
+                }
+        }
+        internal static void Reset() => live.Clear();
         public event Action<CallbackContext> started, performed, canceled;
         public struct CallbackContext { public InputAction action { get; internal set; } }
         public override string ToString() => m_Name;

@@ -396,8 +396,8 @@ namespace UnityEngine.StandIn
         public static GameObject PointedAt { get; set; }
         /// <summary>Input.mousePosition (screen pixels).</summary>
         public static Vector3 MousePosition { get => Input.mouse; set => Input.mouse = value; }
-        public static void KeyDown(KeyCode key) { Input.held.Add(key); Input.down.Add(key); }
-        public static void KeyUp(KeyCode key) { Input.held.Remove(key); Input.up.Add(key); }
+        public static void KeyDown(KeyCode key) { Input.held.Add(key); Input.down.Add(key); InputSystem.InputAction.Key(key, true); }
+        public static void KeyUp(KeyCode key) { Input.held.Remove(key); Input.up.Add(key); InputSystem.InputAction.Key(key, false); }
         public static void MouseDown(int button) => Input.Press(button, true);
         public static void MouseUp(int button) => Input.Press(button, false);
         public static void SetAxis(string name, float value) => Input.axes[name] = value;
