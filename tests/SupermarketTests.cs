@@ -251,10 +251,13 @@ namespace Tests
         {
             using var s = Shop();
             Pick(s, Milk);
+            string table = Path.Combine(s.ServerData, "store_data/1.json"), edited = Served(s, "store_data/1.json").Replace("Breakfast", "Morning");
+            File.WriteAllText(table, edited);   // meanwhile the admin renames a board
             Run(s, "click Btn_Settings", "click Btn_Logout");
             Assert.True(s.Until(() => SceneManager.GetActiveScene().name == "LoginMenu"));
             var basket = JArray.Parse(Served(s, "baskets.json")).First(b => (string)b["user_id"] == "1" && (string)b["store_id"] == "1");
             Assert.Equal("C002", (string)basket["basket"][0]["itemCode"]);
+            Assert.Equal(edited, File.ReadAllText(table));   // the customer posts no store data
         }
 
         [Fact]

@@ -202,6 +202,7 @@ namespace Host
             store.StorePrefabs = stores.ToArray();
             store.boardPrefabs = boards.ToArray();
             Script<AssetsDownloader>();
+            Script<StoreDataUploader>();   // the admin's save and the log-out post the store's files through it
 
             var user = Script<User_Settings>();
             Set(user, ("Settings_Panel", settings), ("_Lighting", lighting), ("_Lighting_With_RP", lightingRp),

@@ -323,7 +323,9 @@ namespace StoreManeger
         IEnumerator Update_Server_Before_Quit()
         {
             AvatarDownloader.ins.bundle.Unload(true);
-            StoreDataUploader.ins.UpdateBoards();
+            // Only the admin's store data is uploaded: a customer's log-out posted its cached copy
+            // over the store's tables, undoing an admin's changes made meanwhile.
+            if (Switch_Mode.isAdmin) StoreDataUploader.ins.UpdateBoards();
       
             // Fixed two-second wait gives UpdateBoards time to finish, since it is not awaited.
             yield return new WaitForSeconds(2);
