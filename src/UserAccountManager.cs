@@ -270,7 +270,8 @@ public class UserAccountManager : AddressManager
 
     private void OnAddressSelection(int index)
     {
-        if (index < 1)
+        // The dropdown has no placeholder row: index 0 is the first address, and an empty list has none.
+        if (index < 0 || index >= addressesDropdown.options.Count)
         {
             return;
         }

@@ -19,7 +19,7 @@ namespace StoreManeger
 
         public IEnumerator AddNewUser(NewUserData newUser)
         {
-            string url = "https://store.example/res/PHPScripts/AddUser.php"; // Replace with the actual URL
+            string url = StoreDirectory.PhpPath + "AddUser.php";
             string jsonUserData = JsonUtility.ToJson(newUser);
             Debug.Log("Sending new user data ... " + jsonUserData);
             UnityWebRequest request = new UnityWebRequest(url, "POST");

@@ -292,14 +292,13 @@ namespace StoreManeger
 
                 Login.ins.Btn_Start_Shopping.GetComponentInChildren<Text>().text = "Please wait ...";
 
-                // ReadFromLocal starts before selected_store_id is set below, so the basket fetch
-                // inside it sees the previous selection until it reaches that point after its
-                // yields.
+                // selected_store_id is set before ReadFromLocal starts, so the basket fetch inside
+                // it reads the chosen store even when the cached files need no download.
+                selected_store_id = int.Parse(EventSystem.current.currentSelectedGameObject.transform.GetChild(2).GetComponent<Text>().text);
                 StartCoroutine(ReadFromLocal(int.Parse(EventSystem.current.currentSelectedGameObject.transform.GetChild(2).GetComponent<Text>().text)));
 
                 Store_Preview.sprite = EventSystem.current.currentSelectedGameObject.transform.GetChild(1).GetComponent<Image>().sprite;
                 Store_Name_Preview.text = EventSystem.current.currentSelectedGameObject.transform.GetChild(0).GetComponent<Text>().text;
-                selected_store_id = int.Parse(EventSystem.current.currentSelectedGameObject.transform.GetChild(2).GetComponent<Text>().text);
             }
         }
 
