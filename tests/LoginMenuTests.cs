@@ -1,0 +1,447 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Host;
+using StoreManeger;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem.UI;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using UnityEngine.XR.Interaction.Toolkit.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The LoginMenu scene (issues 5, 6, 7 and 11.1), driven with the host's commands.</summary>
+    public class LoginMenuTests
+    {
+        static string Text(Session s, string target) => Commands.TextOf(Commands.Target(target));
+        static bool Active(string target) => Commands.Target(target).activeInHierarchy;
+        static string Local(Session s, string file) => Path.Combine(s.PlayerData, "vr_store_res", file);
+        static string ServerFile(Session s, string file) => File.ReadAllText(Path.Combine(s.ServerData, file));
+
+        static void SignIn(Session s, string user, string pass, bool remember = true)
+        {
+            s.Run("type Login.Input_User " + user);
+            s.Run("type Login.Input_Password " + pass);
+            s.Run("toggle Login.tgl_Remember " + (remember ? "on" : "off"));
+            s.Run("click Login.Btn_Login");
+        }
+
+        static void SignInCustomer(Session s)
+        {
+            SignIn(s, "customer", "1234");
+            Assert.True(s.Until(() => Login.isLoggedIn && Active("Store_Frame")));
+        }
+
+        /// <summary>The last activation code the server mailed to this address.</summary>
+        static string Code(Session s, string email)
+        {
+            string mail = ServerFile(s, "outbox.txt").Split("----").Last(m => m.Contains("To: " + email));
+            return new string(mail.Split("code is ")[1].TakeWhile(char.IsDigit).ToArray());
+        }
+
+        static GameObject StoreButton(int i) => StoreData.ins.store_BtnList[i];
+        static string Child(GameObject go, int i) => go.transform.GetChild(i).GetComponent<Text>().text;
+
+        static void ChooseStore(Session s, int i)
+        {
+            s.Run("click StoreData.store_BtnList." + i);
+            Assert.True(s.Until(() => Login.ins.Btn_Start_Shopping.interactable));
+        }
+
+        /// <summary>Starts the program again (without the harness's wait), telling whether cond held at some frame of the start.</summary>
+        static bool SeenWhileStarting(Session s, Func<bool> cond)
+        {
+            Player.Reset();
+            Login.isLoggedIn = false;
+            VersionChecker.isVersionCheckDone = false;
+            Program.Setup(Options.Parse(new[] { "--server", s.Server.BaseUrl, "--data", s.PlayerData }));
+            bool seen = false;
+            Assert.True(Player.RunUntil(() => (seen |= cond()) && StoreData.ins.storeDataIsLoaded, 30));
+            return seen;
+        }
+
+        // ------------------------------------------------------------------ issue 5
+
+        [Fact]
+        public void StartUp_lists_the_active_stores_and_reads_the_cache_when_the_server_is_down()
+        {
+            using var s = new Session();
+            Assert.Equal(new[] { "Fresh Market", "City Mart" }, StoreData.ins.store_BtnList.Select(b => Child(b, 0)));
+            Assert.Equal(new[] { "1", "2" }, StoreData.ins.store_BtnList.Select(b => Child(b, 2)));
+            Assert.Equal(new[] { "1", "2" }, StoreData.ins.store_BtnList.Select(b => Child(b, 3)));
+            Assert.True(s.Until(() => StoreData.ins.store_BtnList.All(b => b.transform.GetChild(1).GetComponent<Image>().sprite != null)));
+            Assert.Equal(StoreData.ins.Status, Text(s, "MainMenuUI.txt_Loading_Status"));
+            foreach (string f in new[] { "StoresList.json", "items_info.json", "cities.json", "areas.json", "streets.json", "stores/logos/1.jpg" })
+                Assert.True(File.Exists(Local(s, f)), f);
+
+            s.Server.Dispose();
+            Assert.True(SeenWhileStarting(s, () => Text(s, "MainMenuUI.txt_Loading_Status") == "Server time out, App will read local files"));
+            Assert.Equal(new[] { "Fresh Market", "City Mart" }, StoreData.ins.store_BtnList.Select(b => Child(b, 0)));
+        }
+
+        [Fact]
+        public void SignIn_gives_the_store_frame_or_the_right_message()
+        {
+            using var s = new Session();
+            s.Run("click Login.Btn_Login");
+            Assert.Equal("Please fill all information", Text(s, "Login.txt_Status"));
+            SignIn(s, "customer", "wrong");
+            Assert.True(s.Until(() => Text(s, "Login.txt_Status") == "Wrong credentials, Check username or password"));
+            SignIn(s, "newcomer", "1234");
+            Assert.True(s.Until(() => Active("Activation_Frame")));
+            Assert.Equal("Activate your account", Text(s, "Login.txt_Status"));
+            s.Run("wait 2");
+            Assert.StartsWith("00:5", Text(s, "Login.txt_ResendTimer"));
+            Assert.False(Login.isLoggedIn);
+
+            s.Run("click Btn_Activation_Back");
+            SignIn(s, "customer", "1234");
+            Assert.True(s.Until(() => Active("Store_Frame")));
+            Assert.Equal("customer", Text(s, "Login.txt_Username"));
+            Assert.True(s.Until(() => Text(s, "txtEmail") == "customer@example.com"));
+        }
+
+        [Fact]
+        public void RememberMe_signs_in_at_the_next_start_and_off_leaves_the_fields_empty()
+        {
+            using var s = new Session();
+            SignIn(s, "customer", "1234", remember: true);
+            Assert.True(s.Until(() => Login.isLoggedIn));
+            s.Start();
+            Assert.True(s.Until(() => Login.isLoggedIn && Active("Store_Frame")));
+            Assert.Equal("customer", Text(s, "Login.txt_Username"));
+
+            s.Run("click Login.Btn_LogOut");
+            SignIn(s, "customer", "1234", remember: false);
+            Assert.True(s.Until(() => Login.isLoggedIn));
+            s.Start();
+            s.Run("wait 1");
+            Assert.False(Login.isLoggedIn);
+            Assert.Equal("", Text(s, "Login.Input_User"));
+            Assert.Equal("", Text(s, "Login.Input_Password"));
+        }
+
+        static void Register(Session s, string name, string email, string phone = "0791234567")
+        {
+            s.Run("type Login.Input_New_User " + name);
+            s.Run("type Login.Input_New_Password pw1");
+            s.Run("type Login.Input_Phone " + phone);
+            s.Run("type Login.Input_email " + email);
+            s.Run("type Login.Input_Address Main St 1");
+            s.Run("type Login.Input_City Amman");
+            s.Run("click Login.Btn_Register");
+        }
+
+        [Fact]
+        public void Register_adds_an_inactive_user_who_activates_and_signs_in()
+        {
+            using var s = new Session();
+            s.Run("click Btn_SignUp");
+            s.Run("click Btn_Next");
+            Register(s, "dana", "no-at-sign");
+            Assert.Equal("Please fill all information correctly", Text(s, "Login.txt_Status"));
+            Register(s, "Customer", "dana@example.com");
+            Assert.True(s.Until(() => Text(s, "Login.txt_Status") == "User exists, try another name"));
+            Register(s, "dana", "dana@example.com");
+            Assert.True(s.Until(() => Active("Activation_Frame")));
+            Assert.Equal("Your account has been created, Activate it", Text(s, "Login.txt_Status"));
+            Assert.Contains("\"name\": \"dana\"", ServerFile(s, "users.json"));
+            Assert.Contains(GetUsersData.ins.tableData.rows, r => r.name == "dana" && r.status == 1);
+
+            s.Run("type Login.Input_OTP " + Code(s, "dana@example.com"));
+            s.Run("click Login.Btn_Activate");
+            Assert.True(s.Until(() => Active("Login_frame") && !Active("Activation_Frame")));
+            SignIn(s, "dana", "pw1");
+            Assert.True(s.Until(() => Login.isLoggedIn && Active("Store_Frame")));
+        }
+
+        [Fact]
+        public void Activate_with_a_wrong_code_keeps_the_account_inactive_and_resend_waits_for_the_countdown()
+        {
+            using var s = new Session();
+            SignIn(s, "newcomer", "1234");
+            Assert.True(s.Until(() => Active("Activation_Frame")));
+            s.Run("type Login.Input_OTP 12x");
+            s.Run("click Login.Btn_Activate");
+            Assert.True(s.Until(() => Text(s, "Login.txt_Status") == "Wrong activation code, try again"));
+            Assert.Contains(GetUsersData.ins.tableData.rows, r => r.name == "newcomer" && r.status == 1);
+
+            Assert.False(Login.ins.Btn_ResendCode.interactable);
+            string first = Code(s, "newcomer@example.com");
+            s.Run("wait 61");
+            Assert.Equal("00:00", Text(s, "Login.txt_ResendTimer"));
+            s.Run("click Login.Btn_ResendCode");
+            Assert.True(s.Until(() => ServerFile(s, "outbox.txt").Split("To: newcomer@").Length == 3));
+            Assert.False(Login.ins.Btn_ResendCode.interactable);
+            Assert.NotNull(first);
+
+            s.Run("type Login.Input_OTP " + Code(s, "newcomer@example.com"));
+            s.Run("click Login.Btn_Activate");
+            Assert.True(s.Until(() => Active("Login_frame") && !Active("Activation_Frame")));
+            Assert.Contains(GetUsersData.ins.tableData.rows, r => r.name == "newcomer" && r.status == 0);
+            SignIn(s, "newcomer", "1234");
+            Assert.True(s.Until(() => Login.isLoggedIn && Active("Store_Frame")));
+            var errors = Errors();
+            s.Run("click myAddressesBtn");   // no saved address: the edit fields stay empty
+            Assert.True(s.Until(() => File.Exists(Local(s, "Addresses.json"))));
+            s.Run("wait 1");
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void LogOut_forgets_the_user_deletes_baskets_and_addresses_and_reloads()
+        {
+            using var s = new Session();
+            SignInCustomer(s);
+            ChooseStore(s, 1);
+            Assert.True(s.Until(() => File.Exists(Local(s, "Basket-2.json")) && File.Exists(Local(s, "Addresses.json"))));
+            s.Run("click Login.Btn_LogOut");
+            Assert.True(s.Until(() => Active("Login_frame") && !Active("Store_Frame") && StoreData.ins.storeDataIsLoaded));
+            Assert.False(PlayerPrefs.HasKey("User"));
+            Assert.False(File.Exists(Local(s, "Basket-2.json")));
+            Assert.False(File.Exists(Local(s, "Addresses.json")));
+            Assert.True(s.Until(() => AvatarDownloader.ins.char_BtnList.Count(b => b != null) == 2 && !Active("StoreData_Load_UI")));
+        }
+
+        [Fact]
+        public void Keyboard_tab_moves_the_focus_escape_quits_and_the_tutorial_choice_is_kept()
+        {
+            using var s = new Session();
+            Assert.True(Active("Login_Instructions"));
+            s.Run("click Login.Input_User");
+            s.Run("key Tab");
+            Assert.Equal(Login.ins.Input_Password.gameObject, EventSystem.current.currentSelectedGameObject);
+            s.Run("key Tab");
+            Assert.Equal(Login.ins.Input_User.gameObject, EventSystem.current.currentSelectedGameObject);
+            s.Run("toggle Login.tgl_NeverShow on");
+            s.Start();
+            s.Run("wait 1");
+            Assert.False(Active("Login_Instructions"));
+            Assert.True(Login.ins.tgl_NeverShow.isOn);
+            s.Run("key Escape");
+            Assert.True(Player.QuitRequested);
+        }
+
+        // ------------------------------------------------------------------ issue 6
+
+        [Fact]
+        public void ChooseStore_loads_the_store_and_its_own_basket()
+        {
+            using var s = new Session();
+            SignInCustomer(s);
+            ChooseStore(s, 1);
+            Assert.Equal("City Mart", Text(s, "StoreData.Store_Name_Preview"));
+            Assert.Equal("Start Shopping", Text(s, "Login.Btn_Start_Shopping"));
+            Assert.NotNull(StoreData.ins.Store_Preview.sprite);
+            Assert.True(File.Exists(Local(s, "boards-2.json")) && File.Exists(Local(s, "items-2.json")));
+            Assert.NotEmpty(StoreData.itemsCodeDictionary);
+            Assert.NotEmpty(StoreData.BoardIdDictionary);
+            Assert.NotEmpty(StoreData.ShelfIdDictionary);
+            Assert.Equal(1, BasketManager.ins.GetItemsCount());   // the seed's basket of store 2
+            ChooseStore(s, 0);
+            Assert.Equal(0, BasketManager.ins.GetItemsCount());
+            ChooseStore(s, 1);   // cached: the basket is read before any yield, with the store just chosen
+            Assert.Equal(1, BasketManager.ins.GetItemsCount());
+        }
+
+        [Fact]
+        public void Avatars_list_the_thumbnails_and_download_on_demand()
+        {
+            using var s = new Session();
+            Assert.True(s.Until(() => AvatarDownloader.ins.char_BtnList.Count == 2 && AvatarDownloader.ins.loadedAvatar != null));
+            Assert.Equal(new[] { "Alex", "Brian" }, AvatarDownloader.ins.char_BtnList.Select(b => b.name));
+            Assert.True(File.Exists(Local(s, "characters/Brian")));
+            SignInCustomer(s);
+            s.Run("click Alex");
+            Assert.Equal("Download Avatar", Text(s, "AvatarDownloader.downloadAvatar_Btn"));
+            s.Run("click AvatarDownloader.downloadAvatar_Btn");
+            Assert.True(s.Until(() => Text(s, "AvatarDownloader.downloadAvatar_Btn") == "Ready to use"));
+            Assert.True(File.Exists(Local(s, "characters/Alex")));
+            Assert.True(s.Until(() => AvatarDownloader.ins.loadedAvatar.name == "Alex"));
+            s.Run("click Brian");
+            Assert.Equal("Ready to use", Text(s, "AvatarDownloader.downloadAvatar_Btn"));
+            Assert.False(AvatarDownloader.ins.downloadAvatar_Btn.interactable);
+        }
+
+        static List<string> Errors()
+        {
+            var errors = new List<string>();
+            Player.Logged += (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+            return errors;
+        }
+
+        [Fact]
+        public void StartShopping_loads_the_Supermarket_as_a_customer()
+        {
+            using var s = new Session();
+            SignInCustomer(s);
+            ChooseStore(s, 0);
+            var errors = Errors();
+            s.Run("click Login.Btn_Start_Shopping");
+            Assert.True(s.Until(() => SceneManager.GetActiveScene().name == "Supermarket"));
+            Assert.False(Switch_Mode.isAdmin);
+            Assert.Equal("Store_1", Login.ins.Selected_Store);
+            Assert.Equal("100%", Login.ins.progressTextShopping.text);
+            Assert.Equal(1f, Login.ins.progressBarShopping.value);
+            s.Run("wait 2");
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void Admin_signs_in_to_the_ItemsEditor_and_not_in_XR()
+        {
+            using (var s = new Session())
+            {
+                SignIn(s, "admin1", "admin");
+                Assert.True(s.Until(() => SceneManager.GetActiveScene().name == "ItemsEditor"));
+                Assert.Equal("Store_1", Login.ins.Selected_Store);
+                Assert.Equal(1, Login.ins.AdminOwn);
+            }
+            using (var s = new Session(xr: true))
+            {
+                SignIn(s, "superadmin", "admin");
+                Assert.True(s.Until(() => Text(s, "Login.txt_Status") == "Administrator mode cannot run in this platform"));
+                Assert.Equal("LoginMenu", SceneManager.GetActiveScene().name);
+            }
+        }
+
+        // ------------------------------------------------------------------ issue 7
+
+        [Fact]
+        public void AccountDetails_show_the_user_or_retry_when_the_remembered_user_is_unknown()
+        {
+            using var s = new Session();
+            SignInCustomer(s);
+            Assert.True(s.Until(() => Text(s, "txtUsername") == "customer" && !Active("Frame_Cover")));
+            Assert.Equal("0790000001", Text(s, "txtPhone"));
+            Assert.Equal("customer@example.com", Text(s, "txtEmail"));
+            Assert.Equal("1234", Text(s, "Input_ShowPassword"));
+
+            s.Run("click Login.Btn_LogOut");
+            SignIn(s, "customer", "1234", remember: false);
+            Assert.True(s.Until(() => Active("Frame_Cover") && Text(s, "Frame_Cover") == "Account details not loaded, try again later"));
+        }
+
+        [Fact]
+        public void Addresses_list_edit_add_and_delete()
+        {
+            using var s = new Session();
+            SignInCustomer(s);
+            s.Run("click myAddressesBtn");
+            Assert.True(s.Until(() => Login.ins != null && UserAccountManager.instance.addressesDropdown.options.Count == 1));
+            Assert.Contains("options=[Amman|Irbid]", s.Show("uCitiesDropdown"));
+            Assert.Contains("options=[Abdoun|Sweifieh]", s.Show("uAreasDropdown"));
+            Assert.Contains("options=[Amman, Abdoun, Cairo St, 12, 3]", s.Show("addressesDropdown"));
+            Assert.Equal("12", Text(s, "uInput_Building"));   // the first address fills the edit fields
+            Assert.Equal("3", Text(s, "uInput_Floor"));
+
+            s.Run("click showNewAddressPanelBtn");
+            s.Run("wait 1");
+            s.Run("choose citiesDropdown Irbid");
+            Assert.Contains("options=[University District]", s.Show("areasDropdown"));
+            s.Run("type Input_Building 7");
+            s.Run("type Input_Floor 1");
+            s.Run("click addNewAddressBtn");
+            Assert.True(s.Until(() => UserAccountManager.instance.addressesDropdown.options.Count == 2));
+            s.Run("click closeNewAddressPanelBtn");
+            s.Run("wait 1");
+            string added = UserAccountManager.instance.addressesDropdown.options[1].text;
+            Assert.StartsWith("Irbid, University District, ", added);
+            Assert.EndsWith(", 7, 1", added);
+            Assert.Contains("\"building\": \"7\"", ServerFile(s, "addresses.json"));
+
+            s.Run("choose addressesDropdown 1");
+            Assert.Equal("7", Text(s, "uInput_Building"));
+            s.Run("type uInput_Building 9");
+            s.Run("click applyChangesBtn");
+            Assert.True(s.Until(() => UserAccountManager.instance.addressesDropdown.options.Any(o => o.text.EndsWith(", 9, 1"))));
+            Assert.Contains("\"building\": \"9\"", ServerFile(s, "addresses.json"));
+
+            s.Run("choose addressesDropdown 1");
+            s.Run("click deleteAddressBtn");
+            Assert.True(s.Until(() => UserAccountManager.instance.addressesDropdown.options.Count == 1));
+            Assert.DoesNotContain("\"building\": \"9\"", File.ReadAllText(Local(s, "Addresses.json")));
+        }
+
+        [Fact]
+        public void ChangePassword_checks_both_fields_and_the_new_one_signs_in()
+        {
+            using var s = new Session();
+            SignInCustomer(s);
+            s.Run("click Btn_ChangePassword");
+            s.Run("click uChangePassBtn");
+            Assert.Equal("Fill all password fields", Text(s, "txtPassStatus"));
+            s.Run("type uInput_NewPass abcd");
+            s.Run("type uInput_ConfirmPass abce");
+            s.Run("click uChangePassBtn");
+            Assert.Equal("The entered passwords are not identical", Text(s, "txtPassStatus"));
+            s.Run("type uInput_ConfirmPass abcd");
+            s.Run("click uChangePassBtn");
+            Assert.True(s.Until(() => PlayerPrefs.GetString("Pass") == "abcd"));
+            Assert.Equal("abcd", Text(s, "Login.Input_Password"));
+            Assert.Contains("\"pass\": \"abcd\"", ServerFile(s, "users.json"));
+
+            s.Run("click Login.Btn_LogOut");
+            Assert.True(s.Until(() => StoreData.ins.storeDataIsLoaded && !Active("StoreData_Load_UI")));
+            SignIn(s, "customer", "abcd");
+            Assert.True(s.Until(() => Login.isLoggedIn && Active("Store_Frame")));
+        }
+
+        [Fact]
+        public void MyOrders_lists_the_orders_and_shows_the_details()
+        {
+            using var s = new Session();
+            SignInCustomer(s);
+            int fetches = 0;
+            Player.Logged += (_, text) => { if (text.Contains("Refresh Orders List")) fetches++; };
+            s.Run("click myOrdersBtn");
+            Assert.True(s.Until(() => UserAccountManager.instance.OrdersContainer.transform.childCount == 1));
+            var row = UserAccountManager.instance.OrdersContainer.transform.GetChild(0).GetComponent<OrderUI>();
+            Assert.Equal("1", row.orderIdText.text);
+            Assert.Equal("2025-01-15 10:00:00", row.createTimeText.text);
+            Assert.Equal("Preparing", row.statusText.text);
+            Assert.Equal(new Color32(145, 80, 0, 255), (Color32)row.statusText.color);
+            s.Run("wait 6");
+            Assert.True(fetches >= 2);
+
+            row = UserAccountManager.instance.OrdersContainer.transform.GetChild(0).GetComponent<OrderUI>();
+            s.Run("click " + row.gameObject.name);
+            Assert.True(Active("Order_Details_Panel"));
+            Assert.Equal("6.70 JD", Text(s, "txtPrice"));
+            Assert.Equal("0%", Text(s, "txtDiscount"));
+            Assert.Equal("0%", Text(s, "txtTax"));
+            Assert.Equal("0.00 JD", Text(s, "txtDelivCost"));
+            Assert.Equal("6.70 JD", Text(s, "txtTotal"));
+            Assert.Equal("Preparing", Text(s, "txtStatus"));
+            var line = UserAccountManager.instance.OrderItemsContainer.transform.GetChild(0);
+            Assert.Equal("Coffee", line.Find("txt_Name").GetComponent<Text>().text);
+            Assert.Equal("Qty: 2", line.Find("txt_Qty").GetComponent<Text>().text);
+            Assert.Equal("Price: 3.35", line.Find("txt_Price").GetComponent<Text>().text);
+            Assert.True(s.Until(() => line.Find("Thumb").GetComponent<RawImage>().texture != null));
+        }
+
+        // ------------------------------------------------------------------ issue 11.1
+
+        [Fact]
+        public void XR_puts_the_canvas_in_world_space_and_opens_the_WebGL_link()
+        {
+            using var s = new Session(xr: true);
+            var canvas = Commands.Target("Canvas").GetComponent<Canvas>();
+            Assert.Equal(RenderMode.WorldSpace, canvas.renderMode);
+            Assert.False(Active("Main Camera"));
+            Assert.Equal("XR Main Camera", canvas.worldCamera.name);
+            Assert.False(EventSystem.current.GetComponent<InputSystemUIInputModule>().enabled);
+            Assert.True(EventSystem.current.GetComponent<XRUIInputModule>().enabled);
+            Assert.True(Active("Btn_Quit"));
+            var logs = new List<string>();
+            Player.Logged += (_, text) => logs.Add(text);
+            s.Run("click Login.Btn_OpenWebGL");
+            Assert.Contains(logs, l => l.Contains("https://vrshop.example/downloads/VStore(Webgl)"));
+        }
+    }
+}
