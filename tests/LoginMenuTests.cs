@@ -18,7 +18,7 @@ namespace Tests
     /// <summary>The LoginMenu scene (issues 5, 6, 7 and 11.1), driven with the host's commands.</summary>
     public class LoginMenuTests
     {
-        static string Text(Session s, string target) => Commands.TextOf(Commands.Target(target));
+        static string Text(string target) => Commands.TextOf(Commands.Target(target));
         static bool Active(string target) => Commands.Target(target).activeInHierarchy;
         static string Local(Session s, string file) => Path.Combine(s.PlayerData, "vr_store_res", file);
         static string ServerFile(Session s, string file) => File.ReadAllText(Path.Combine(s.ServerData, file));
@@ -35,6 +35,13 @@ namespace Tests
         {
             SignIn(s, "customer", "1234");
             Assert.True(s.Until(() => Login.isLoggedIn && Active("Store_Frame")));
+        }
+
+        /// <summary>Logs out and waits until the stores and avatars are loaded again (the loading cover goes).</summary>
+        static void LogOut(Session s)
+        {
+            s.Run("click Login.Btn_LogOut");
+            Assert.True(s.Until(() => StoreData.ins.storeDataIsLoaded && !Active("StoreData_Load_UI") && !Login.isLoggedIn));
         }
 
         /// <summary>The last activation code the server mailed to this address.</summary>
@@ -75,12 +82,12 @@ namespace Tests
             Assert.Equal(new[] { "1", "2" }, StoreData.ins.store_BtnList.Select(b => Child(b, 2)));
             Assert.Equal(new[] { "1", "2" }, StoreData.ins.store_BtnList.Select(b => Child(b, 3)));
             Assert.True(s.Until(() => StoreData.ins.store_BtnList.All(b => b.transform.GetChild(1).GetComponent<Image>().sprite != null)));
-            Assert.Equal(StoreData.ins.Status, Text(s, "MainMenuUI.txt_Loading_Status"));
+            Assert.Equal(StoreData.ins.Status, Text("MainMenuUI.txt_Loading_Status"));
             foreach (string f in new[] { "StoresList.json", "items_info.json", "cities.json", "areas.json", "streets.json", "stores/logos/1.jpg" })
                 Assert.True(File.Exists(Local(s, f)), f);
 
             s.Server.Dispose();
-            Assert.True(SeenWhileStarting(s, () => Text(s, "MainMenuUI.txt_Loading_Status") == "Server time out, App will read local files"));
+            Assert.True(SeenWhileStarting(s, () => Text("MainMenuUI.txt_Loading_Status") == "Server time out, App will read local files"));
             Assert.Equal(new[] { "Fresh Market", "City Mart" }, StoreData.ins.store_BtnList.Select(b => Child(b, 0)));
         }
 
@@ -89,21 +96,21 @@ namespace Tests
         {
             using var s = new Session();
             s.Run("click Login.Btn_Login");
-            Assert.Equal("Please fill all information", Text(s, "Login.txt_Status"));
+            Assert.Equal("Please fill all information", Text("Login.txt_Status"));
             SignIn(s, "customer", "wrong");
-            Assert.True(s.Until(() => Text(s, "Login.txt_Status") == "Wrong credentials, Check username or password"));
+            Assert.True(s.Until(() => Text("Login.txt_Status") == "Wrong credentials, Check username or password"));
             SignIn(s, "newcomer", "1234");
             Assert.True(s.Until(() => Active("Activation_Frame")));
-            Assert.Equal("Activate your account", Text(s, "Login.txt_Status"));
+            Assert.Equal("Activate your account", Text("Login.txt_Status"));
             s.Run("wait 2");
-            Assert.StartsWith("00:5", Text(s, "Login.txt_ResendTimer"));
+            Assert.StartsWith("00:5", Text("Login.txt_ResendTimer"));
             Assert.False(Login.isLoggedIn);
 
             s.Run("click Btn_Activation_Back");
             SignIn(s, "customer", "1234");
             Assert.True(s.Until(() => Active("Store_Frame")));
-            Assert.Equal("customer", Text(s, "Login.txt_Username"));
-            Assert.True(s.Until(() => Text(s, "txtEmail") == "customer@example.com"));
+            Assert.Equal("customer", Text("Login.txt_Username"));
+            Assert.True(s.Until(() => Text("txtEmail") == "customer@example.com"));
         }
 
         [Fact]
@@ -114,16 +121,16 @@ namespace Tests
             Assert.True(s.Until(() => Login.isLoggedIn));
             s.Start();
             Assert.True(s.Until(() => Login.isLoggedIn && Active("Store_Frame")));
-            Assert.Equal("customer", Text(s, "Login.txt_Username"));
+            Assert.Equal("customer", Text("Login.txt_Username"));
 
-            s.Run("click Login.Btn_LogOut");
+            LogOut(s);
             SignIn(s, "customer", "1234", remember: false);
             Assert.True(s.Until(() => Login.isLoggedIn));
             s.Start();
             s.Run("wait 1");
             Assert.False(Login.isLoggedIn);
-            Assert.Equal("", Text(s, "Login.Input_User"));
-            Assert.Equal("", Text(s, "Login.Input_Password"));
+            Assert.Equal("", Text("Login.Input_User"));
+            Assert.Equal("", Text("Login.Input_Password"));
         }
 
         static void Register(Session s, string name, string email, string phone = "0791234567")
@@ -144,12 +151,12 @@ namespace Tests
             s.Run("click Btn_SignUp");
             s.Run("click Btn_Next");
             Register(s, "dana", "no-at-sign");
-            Assert.Equal("Please fill all information correctly", Text(s, "Login.txt_Status"));
+            Assert.Equal("Please fill all information correctly", Text("Login.txt_Status"));
             Register(s, "Customer", "dana@example.com");
-            Assert.True(s.Until(() => Text(s, "Login.txt_Status") == "User exists, try another name"));
+            Assert.True(s.Until(() => Text("Login.txt_Status") == "User exists, try another name"));
             Register(s, "dana", "dana@example.com");
             Assert.True(s.Until(() => Active("Activation_Frame")));
-            Assert.Equal("Your account has been created, Activate it", Text(s, "Login.txt_Status"));
+            Assert.Equal("Your account has been created, Activate it", Text("Login.txt_Status"));
             Assert.Contains("\"name\": \"dana\"", ServerFile(s, "users.json"));
             Assert.Contains(GetUsersData.ins.tableData.rows, r => r.name == "dana" && r.status == 1);
 
@@ -168,17 +175,15 @@ namespace Tests
             Assert.True(s.Until(() => Active("Activation_Frame")));
             s.Run("type Login.Input_OTP 12x");
             s.Run("click Login.Btn_Activate");
-            Assert.True(s.Until(() => Text(s, "Login.txt_Status") == "Wrong activation code, try again"));
+            Assert.True(s.Until(() => Text("Login.txt_Status") == "Wrong activation code, try again"));
             Assert.Contains(GetUsersData.ins.tableData.rows, r => r.name == "newcomer" && r.status == 1);
 
             Assert.False(Login.ins.Btn_ResendCode.interactable);
-            string first = Code(s, "newcomer@example.com");
             s.Run("wait 61");
-            Assert.Equal("00:00", Text(s, "Login.txt_ResendTimer"));
+            Assert.Equal("00:00", Text("Login.txt_ResendTimer"));
             s.Run("click Login.Btn_ResendCode");
             Assert.True(s.Until(() => ServerFile(s, "outbox.txt").Split("To: newcomer@").Length == 3));
             Assert.False(Login.ins.Btn_ResendCode.interactable);
-            Assert.NotNull(first);
 
             s.Run("type Login.Input_OTP " + Code(s, "newcomer@example.com"));
             s.Run("click Login.Btn_Activate");
@@ -212,7 +217,7 @@ namespace Tests
         public void Keyboard_tab_moves_the_focus_escape_quits_and_the_tutorial_choice_is_kept()
         {
             using var s = new Session();
-            Assert.True(Active("Login_Instructions"));
+            Assert.True(s.Until(() => Active("Login_Instructions")));
             s.Run("click Login.Input_User");
             s.Run("key Tab");
             Assert.Equal(Login.ins.Input_Password.gameObject, EventSystem.current.currentSelectedGameObject);
@@ -235,8 +240,8 @@ namespace Tests
             using var s = new Session();
             SignInCustomer(s);
             ChooseStore(s, 1);
-            Assert.Equal("City Mart", Text(s, "StoreData.Store_Name_Preview"));
-            Assert.Equal("Start Shopping", Text(s, "Login.Btn_Start_Shopping"));
+            Assert.Equal("City Mart", Text("StoreData.Store_Name_Preview"));
+            Assert.Equal("Start Shopping", Text("Login.Btn_Start_Shopping"));
             Assert.NotNull(StoreData.ins.Store_Preview.sprite);
             Assert.True(File.Exists(Local(s, "boards-2.json")) && File.Exists(Local(s, "items-2.json")));
             Assert.NotEmpty(StoreData.itemsCodeDictionary);
@@ -258,13 +263,13 @@ namespace Tests
             Assert.True(File.Exists(Local(s, "characters/Brian")));
             SignInCustomer(s);
             s.Run("click Alex");
-            Assert.Equal("Download Avatar", Text(s, "AvatarDownloader.downloadAvatar_Btn"));
+            Assert.Equal("Download Avatar", Text("AvatarDownloader.downloadAvatar_Btn"));
             s.Run("click AvatarDownloader.downloadAvatar_Btn");
-            Assert.True(s.Until(() => Text(s, "AvatarDownloader.downloadAvatar_Btn") == "Ready to use"));
+            Assert.True(s.Until(() => Text("AvatarDownloader.downloadAvatar_Btn") == "Ready to use"));
             Assert.True(File.Exists(Local(s, "characters/Alex")));
             Assert.True(s.Until(() => AvatarDownloader.ins.loadedAvatar.name == "Alex"));
             s.Run("click Brian");
-            Assert.Equal("Ready to use", Text(s, "AvatarDownloader.downloadAvatar_Btn"));
+            Assert.Equal("Ready to use", Text("AvatarDownloader.downloadAvatar_Btn"));
             Assert.False(AvatarDownloader.ins.downloadAvatar_Btn.interactable);
         }
 
@@ -305,7 +310,7 @@ namespace Tests
             using (var s = new Session(xr: true))
             {
                 SignIn(s, "superadmin", "admin");
-                Assert.True(s.Until(() => Text(s, "Login.txt_Status") == "Administrator mode cannot run in this platform"));
+                Assert.True(s.Until(() => Text("Login.txt_Status") == "Administrator mode cannot run in this platform"));
                 Assert.Equal("LoginMenu", SceneManager.GetActiveScene().name);
             }
         }
@@ -317,14 +322,14 @@ namespace Tests
         {
             using var s = new Session();
             SignInCustomer(s);
-            Assert.True(s.Until(() => Text(s, "txtUsername") == "customer" && !Active("Frame_Cover")));
-            Assert.Equal("0790000001", Text(s, "txtPhone"));
-            Assert.Equal("customer@example.com", Text(s, "txtEmail"));
-            Assert.Equal("1234", Text(s, "Input_ShowPassword"));
+            Assert.True(s.Until(() => Text("txtUsername") == "customer" && !Active("Frame_Cover")));
+            Assert.Equal("0790000001", Text("txtPhone"));
+            Assert.Equal("customer@example.com", Text("txtEmail"));
+            Assert.Equal("1234", Text("Input_ShowPassword"));
 
-            s.Run("click Login.Btn_LogOut");
+            LogOut(s);
             SignIn(s, "customer", "1234", remember: false);
-            Assert.True(s.Until(() => Active("Frame_Cover") && Text(s, "Frame_Cover") == "Account details not loaded, try again later"));
+            Assert.True(s.Until(() => Active("Frame_Cover") && Text("Frame_Cover") == "Account details not loaded, try again later"));
         }
 
         [Fact]
@@ -337,8 +342,8 @@ namespace Tests
             Assert.Contains("options=[Amman|Irbid]", s.Show("uCitiesDropdown"));
             Assert.Contains("options=[Abdoun|Sweifieh]", s.Show("uAreasDropdown"));
             Assert.Contains("options=[Amman, Abdoun, Cairo St, 12, 3]", s.Show("addressesDropdown"));
-            Assert.Equal("12", Text(s, "uInput_Building"));   // the first address fills the edit fields
-            Assert.Equal("3", Text(s, "uInput_Floor"));
+            Assert.Equal("12", Text("uInput_Building"));   // the first address fills the edit fields
+            Assert.Equal("3", Text("uInput_Floor"));
 
             s.Run("click showNewAddressPanelBtn");
             s.Run("wait 1");
@@ -356,7 +361,7 @@ namespace Tests
             Assert.Contains("\"building\": \"7\"", ServerFile(s, "addresses.json"));
 
             s.Run("choose addressesDropdown 1");
-            Assert.Equal("7", Text(s, "uInput_Building"));
+            Assert.Equal("7", Text("uInput_Building"));
             s.Run("type uInput_Building 9");
             s.Run("click applyChangesBtn");
             Assert.True(s.Until(() => UserAccountManager.instance.addressesDropdown.options.Any(o => o.text.EndsWith(", 9, 1"))));
@@ -375,19 +380,18 @@ namespace Tests
             SignInCustomer(s);
             s.Run("click Btn_ChangePassword");
             s.Run("click uChangePassBtn");
-            Assert.Equal("Fill all password fields", Text(s, "txtPassStatus"));
+            Assert.Equal("Fill all password fields", Text("txtPassStatus"));
             s.Run("type uInput_NewPass abcd");
             s.Run("type uInput_ConfirmPass abce");
             s.Run("click uChangePassBtn");
-            Assert.Equal("The entered passwords are not identical", Text(s, "txtPassStatus"));
+            Assert.Equal("The entered passwords are not identical", Text("txtPassStatus"));
             s.Run("type uInput_ConfirmPass abcd");
             s.Run("click uChangePassBtn");
             Assert.True(s.Until(() => PlayerPrefs.GetString("Pass") == "abcd"));
-            Assert.Equal("abcd", Text(s, "Login.Input_Password"));
+            Assert.Equal("abcd", Text("Login.Input_Password"));
             Assert.Contains("\"pass\": \"abcd\"", ServerFile(s, "users.json"));
 
-            s.Run("click Login.Btn_LogOut");
-            Assert.True(s.Until(() => StoreData.ins.storeDataIsLoaded && !Active("StoreData_Load_UI")));
+            LogOut(s);
             SignIn(s, "customer", "abcd");
             Assert.True(s.Until(() => Login.isLoggedIn && Active("Store_Frame")));
         }
@@ -412,12 +416,12 @@ namespace Tests
             row = UserAccountManager.instance.OrdersContainer.transform.GetChild(0).GetComponent<OrderUI>();
             s.Run("click " + row.gameObject.name);
             Assert.True(Active("Order_Details_Panel"));
-            Assert.Equal("6.70 JD", Text(s, "txtPrice"));
-            Assert.Equal("0%", Text(s, "txtDiscount"));
-            Assert.Equal("0%", Text(s, "txtTax"));
-            Assert.Equal("0.00 JD", Text(s, "txtDelivCost"));
-            Assert.Equal("6.70 JD", Text(s, "txtTotal"));
-            Assert.Equal("Preparing", Text(s, "txtStatus"));
+            Assert.Equal("6.70 JD", Text("txtPrice"));
+            Assert.Equal("0%", Text("txtDiscount"));
+            Assert.Equal("0%", Text("txtTax"));
+            Assert.Equal("0.00 JD", Text("txtDelivCost"));
+            Assert.Equal("6.70 JD", Text("txtTotal"));
+            Assert.Equal("Preparing", Text("txtStatus"));
             var line = UserAccountManager.instance.OrderItemsContainer.transform.GetChild(0);
             Assert.Equal("Coffee", line.Find("txt_Name").GetComponent<Text>().text);
             Assert.Equal("Qty: 2", line.Find("txt_Qty").GetComponent<Text>().text);

@@ -139,16 +139,20 @@ namespace Host
             data.Content_Rect = stores.GetComponent<RectTransform>();
             data.Store_Preview = image("Store_Preview", storeFrame);
             data.Store_Name_Preview = B.Text("Store_Name_Preview", storeFrame);
-            avatars.char_Container = panel("Char_Container", storeFrame);
-            avatars.char_ContainerCover = panel("Char_ContainerCover", storeFrame, false);
-            avatars.Char_Preview = image("Char_Preview", storeFrame);
-            avatars.Char_Name_Preview = B.Text("Char_Name_Preview", storeFrame);
-            avatars.downloadAvatar_Btn = B.Button("downloadAvatar_Btn", storeFrame, "Download Avatar");
+            // The avatar chooser and the start button are awake from the start (behind the login panel):
+            // the default avatar's download writes its progress on both.
+            var avatarFrame = panel("Avatar_Frame", root);
+            avatarFrame.transform.SetSiblingIndex(1);
+            avatars.char_Container = panel("Char_Container", avatarFrame);
+            avatars.char_ContainerCover = panel("Char_ContainerCover", avatarFrame, false);
+            avatars.Char_Preview = image("Char_Preview", avatarFrame);
+            avatars.Char_Name_Preview = B.Text("Char_Name_Preview", avatarFrame);
+            avatars.downloadAvatar_Btn = B.Button("downloadAvatar_Btn", avatarFrame, "Download Avatar");
             avatars.downloadAvatar_Btn.interactable = false;
             avatars.downloadAvatar_Btn.onClick.AddListener(avatars.Download_Avatar);
-            login.Btn_Start_Shopping = B.Button("Btn_Start_Shopping", storeFrame, "Start Shopping");
+            login.Btn_Start_Shopping = B.Button("Btn_Start_Shopping", avatarFrame, "Start Shopping");
             login.Btn_Start_Shopping.interactable = false;
-            var shopping = login.Img_Load_Shopping = image("Img_Load_Shopping", storeFrame, false).gameObject;
+            var shopping = login.Img_Load_Shopping = image("Img_Load_Shopping", avatarFrame, false).gameObject;
             login.Btn_Start_Shopping.onClick.AddListener(() => shopping.SetActive(true));
             login.Btn_Start_Shopping.onClick.AddListener(login.Select_Store);
             login.progressBarShopping = B.UI<Slider>("progressBarShopping", shopping);
