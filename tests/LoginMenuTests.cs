@@ -23,12 +23,11 @@ namespace Tests
         static string Local(Session s, string file) => Path.Combine(s.PlayerData, "vr_store_res", file);
         static string ServerFile(Session s, string file) => File.ReadAllText(Path.Combine(s.ServerData, file));
 
+        static void Do(Session s, params string[] commands) { foreach (string c in commands) s.Run(c); }
+
         static void SignIn(Session s, string user, string pass, bool remember = true)
         {
-            s.Run("type Login.Input_User " + user);
-            s.Run("type Login.Input_Password " + pass);
-            s.Run("toggle Login.tgl_Remember " + (remember ? "on" : "off"));
-            s.Run("click Login.Btn_Login");
+            Do(s, "type Input_User " + user, "type Input_Password " + pass, "toggle tgl_Remember " + (remember ? "on" : "off"), "click Btn_Login");
         }
 
         static void SignInCustomer(Session s)
@@ -40,7 +39,7 @@ namespace Tests
         /// <summary>Logs out and waits until the stores and avatars are loaded again (the loading cover goes).</summary>
         static void LogOut(Session s)
         {
-            s.Run("click Login.Btn_LogOut");
+            s.Run("click Btn_LogOut");
             Assert.True(s.Until(() => StoreData.ins.storeDataIsLoaded && !Active("StoreData_Load_UI") && !Login.isLoggedIn));
         }
 
@@ -51,7 +50,6 @@ namespace Tests
             return new string(mail.Split("code is ")[1].TakeWhile(char.IsDigit).ToArray());
         }
 
-        static GameObject StoreButton(int i) => StoreData.ins.store_BtnList[i];
         static string Child(GameObject go, int i) => go.transform.GetChild(i).GetComponent<Text>().text;
 
         static void ChooseStore(Session s, int i)
@@ -78,9 +76,7 @@ namespace Tests
         public void StartUp_lists_the_active_stores_and_reads_the_cache_when_the_server_is_down()
         {
             using var s = new Session();
-            Assert.Equal(new[] { "Fresh Market", "City Mart" }, StoreData.ins.store_BtnList.Select(b => Child(b, 0)));
-            Assert.Equal(new[] { "1", "2" }, StoreData.ins.store_BtnList.Select(b => Child(b, 2)));
-            Assert.Equal(new[] { "1", "2" }, StoreData.ins.store_BtnList.Select(b => Child(b, 3)));
+            Assert.Equal(new[] { "Fresh Market 1 1", "City Mart 2 2" }, StoreData.ins.store_BtnList.Select(b => $"{Child(b, 0)} {Child(b, 2)} {Child(b, 3)}"));
             Assert.True(s.Until(() => StoreData.ins.store_BtnList.All(b => b.transform.GetChild(1).GetComponent<Image>().sprite != null)));
             Assert.Equal(StoreData.ins.Status, Text("MainMenuUI.txt_Loading_Status"));
             foreach (string f in new[] { "StoresList.json", "items_info.json", "cities.json", "areas.json", "streets.json", "stores/logos/1.jpg" })
@@ -95,7 +91,7 @@ namespace Tests
         public void SignIn_gives_the_store_frame_or_the_right_message()
         {
             using var s = new Session();
-            s.Run("click Login.Btn_Login");
+            s.Run("click Btn_Login");
             Assert.Equal("Please fill all information", Text("Login.txt_Status"));
             SignIn(s, "customer", "wrong");
             Assert.True(s.Until(() => Text("Login.txt_Status") == "Wrong credentials, Check username or password"));
@@ -103,13 +99,12 @@ namespace Tests
             Assert.True(s.Until(() => Active("Activation_Frame")));
             Assert.Equal("Activate your account", Text("Login.txt_Status"));
             s.Run("wait 2");
-            Assert.StartsWith("00:5", Text("Login.txt_ResendTimer"));
+            Assert.StartsWith("00:5", Text("txt_ResendTimer"));
             Assert.False(Login.isLoggedIn);
 
-            s.Run("click Btn_Activation_Back");
-            SignIn(s, "customer", "1234");
+            Do(s, "click Btn_Activation_Back", "type Input_User customer", "type Input_Password 1234", "key Return");
             Assert.True(s.Until(() => Active("Store_Frame")));
-            Assert.Equal("customer", Text("Login.txt_Username"));
+            Assert.Equal("customer", Text("txt_Username"));
             Assert.True(s.Until(() => Text("txtEmail") == "customer@example.com"));
         }
 
@@ -121,7 +116,7 @@ namespace Tests
             Assert.True(s.Until(() => Login.isLoggedIn));
             s.Start();
             Assert.True(s.Until(() => Login.isLoggedIn && Active("Store_Frame")));
-            Assert.Equal("customer", Text("Login.txt_Username"));
+            Assert.Equal("customer", Text("txt_Username"));
 
             LogOut(s);
             SignIn(s, "customer", "1234", remember: false);
@@ -129,27 +124,17 @@ namespace Tests
             s.Start();
             s.Run("wait 1");
             Assert.False(Login.isLoggedIn);
-            Assert.Equal("", Text("Login.Input_User"));
-            Assert.Equal("", Text("Login.Input_Password"));
+            Assert.Equal("|", Text("Input_User") + "|" + Text("Input_Password"));
         }
 
-        static void Register(Session s, string name, string email, string phone = "0791234567")
-        {
-            s.Run("type Login.Input_New_User " + name);
-            s.Run("type Login.Input_New_Password pw1");
-            s.Run("type Login.Input_Phone " + phone);
-            s.Run("type Login.Input_email " + email);
-            s.Run("type Login.Input_Address Main St 1");
-            s.Run("type Login.Input_City Amman");
-            s.Run("click Login.Btn_Register");
-        }
+        static void Register(Session s, string name, string email) =>
+            Do(s, "type Input_New_User " + name, "type Input_New_Password pw1", "type Input_Phone 0791234567", "type Input_email " + email, "type Input_Address Main St 1", "type Input_City Amman", "click Btn_Register");
 
         [Fact]
         public void Register_adds_an_inactive_user_who_activates_and_signs_in()
         {
             using var s = new Session();
-            s.Run("click Btn_SignUp");
-            s.Run("click Btn_Next");
+            Do(s, "click Btn_SignUp", "click Btn_Next");
             Register(s, "dana", "no-at-sign");
             Assert.Equal("Please fill all information correctly", Text("Login.txt_Status"));
             Register(s, "Customer", "dana@example.com");
@@ -160,8 +145,7 @@ namespace Tests
             Assert.Contains("\"name\": \"dana\"", ServerFile(s, "users.json"));
             Assert.Contains(GetUsersData.ins.tableData.rows, r => r.name == "dana" && r.status == 1);
 
-            s.Run("type Login.Input_OTP " + Code(s, "dana@example.com"));
-            s.Run("click Login.Btn_Activate");
+            Do(s, "type Input_OTP " + Code(s, "dana@example.com"), "click Btn_Activate");
             Assert.True(s.Until(() => Active("Login_frame") && !Active("Activation_Frame")));
             SignIn(s, "dana", "pw1");
             Assert.True(s.Until(() => Login.isLoggedIn && Active("Store_Frame")));
@@ -173,20 +157,18 @@ namespace Tests
             using var s = new Session();
             SignIn(s, "newcomer", "1234");
             Assert.True(s.Until(() => Active("Activation_Frame")));
-            s.Run("type Login.Input_OTP 12x");
-            s.Run("click Login.Btn_Activate");
+            Do(s, "type Input_OTP 12x", "click Btn_Activate");
             Assert.True(s.Until(() => Text("Login.txt_Status") == "Wrong activation code, try again"));
             Assert.Contains(GetUsersData.ins.tableData.rows, r => r.name == "newcomer" && r.status == 1);
 
             Assert.False(Login.ins.Btn_ResendCode.interactable);
             s.Run("wait 61");
-            Assert.Equal("00:00", Text("Login.txt_ResendTimer"));
-            s.Run("click Login.Btn_ResendCode");
+            Assert.Equal("00:00", Text("txt_ResendTimer"));
+            s.Run("click Btn_ResendCode");
             Assert.True(s.Until(() => ServerFile(s, "outbox.txt").Split("To: newcomer@").Length == 3));
             Assert.False(Login.ins.Btn_ResendCode.interactable);
 
-            s.Run("type Login.Input_OTP " + Code(s, "newcomer@example.com"));
-            s.Run("click Login.Btn_Activate");
+            Do(s, "type Input_OTP " + Code(s, "newcomer@example.com"), "click Btn_Activate");
             Assert.True(s.Until(() => Active("Login_frame") && !Active("Activation_Frame")));
             Assert.Contains(GetUsersData.ins.tableData.rows, r => r.name == "newcomer" && r.status == 0);
             SignIn(s, "newcomer", "1234");
@@ -205,12 +187,9 @@ namespace Tests
             SignInCustomer(s);
             ChooseStore(s, 1);
             Assert.True(s.Until(() => File.Exists(Local(s, "Basket-2.json")) && File.Exists(Local(s, "Addresses.json"))));
-            s.Run("click Login.Btn_LogOut");
-            Assert.True(s.Until(() => Active("Login_frame") && !Active("Store_Frame") && StoreData.ins.storeDataIsLoaded));
-            Assert.False(PlayerPrefs.HasKey("User"));
-            Assert.False(File.Exists(Local(s, "Basket-2.json")));
-            Assert.False(File.Exists(Local(s, "Addresses.json")));
-            Assert.True(s.Until(() => AvatarDownloader.ins.char_BtnList.Count(b => b != null) == 2 && !Active("StoreData_Load_UI")));
+            LogOut(s);   // the stores and the avatar thumbnails load again
+            Assert.True(Active("Login_frame") && !Active("Store_Frame") && AvatarDownloader.ins.char_BtnList.Count == 2);
+            Assert.False(PlayerPrefs.HasKey("User") || File.Exists(Local(s, "Basket-2.json")) || File.Exists(Local(s, "Addresses.json")));
         }
 
         [Fact]
@@ -218,16 +197,14 @@ namespace Tests
         {
             using var s = new Session();
             Assert.True(s.Until(() => Active("Login_Instructions")));
-            s.Run("click Login.Input_User");
-            s.Run("key Tab");
+            Do(s, "click Input_User", "key Tab");
             Assert.Equal(Login.ins.Input_Password.gameObject, EventSystem.current.currentSelectedGameObject);
             s.Run("key Tab");
             Assert.Equal(Login.ins.Input_User.gameObject, EventSystem.current.currentSelectedGameObject);
-            s.Run("toggle Login.tgl_NeverShow on");
+            s.Run("toggle tgl_NeverShow on");
             s.Start();
             s.Run("wait 1");
-            Assert.False(Active("Login_Instructions"));
-            Assert.True(Login.ins.tgl_NeverShow.isOn);
+            Assert.True(!Active("Login_Instructions") && Login.ins.tgl_NeverShow.isOn);
             s.Run("key Escape");
             Assert.True(Player.QuitRequested);
         }
@@ -244,9 +221,7 @@ namespace Tests
             Assert.Equal("Start Shopping", Text("Login.Btn_Start_Shopping"));
             Assert.NotNull(StoreData.ins.Store_Preview.sprite);
             Assert.True(File.Exists(Local(s, "boards-2.json")) && File.Exists(Local(s, "items-2.json")));
-            Assert.NotEmpty(StoreData.itemsCodeDictionary);
-            Assert.NotEmpty(StoreData.BoardIdDictionary);
-            Assert.NotEmpty(StoreData.ShelfIdDictionary);
+            Assert.True(StoreData.itemsCodeDictionary.Count > 0 && StoreData.BoardIdDictionary.Count > 0 && StoreData.ShelfIdDictionary.Count > 0);
             Assert.Equal(1, BasketManager.ins.GetItemsCount());   // the seed's basket of store 2
             ChooseStore(s, 0);
             Assert.Equal(0, BasketManager.ins.GetItemsCount());
@@ -287,7 +262,7 @@ namespace Tests
             SignInCustomer(s);
             ChooseStore(s, 0);
             var errors = Errors();
-            s.Run("click Login.Btn_Start_Shopping");
+            s.Run("click Btn_Start_Shopping");
             Assert.True(s.Until(() => SceneManager.GetActiveScene().name == "Supermarket"));
             Assert.False(Switch_Mode.isAdmin);
             Assert.Equal("Store_1", Login.ins.Selected_Store);
@@ -345,16 +320,11 @@ namespace Tests
             Assert.Equal("12", Text("uInput_Building"));   // the first address fills the edit fields
             Assert.Equal("3", Text("uInput_Floor"));
 
-            s.Run("click showNewAddressPanelBtn");
-            s.Run("wait 1");
-            s.Run("choose citiesDropdown Irbid");
+            Do(s, "click showNewAddressPanelBtn", "wait 1", "choose citiesDropdown Irbid");
             Assert.Contains("options=[University District]", s.Show("areasDropdown"));
-            s.Run("type Input_Building 7");
-            s.Run("type Input_Floor 1");
-            s.Run("click addNewAddressBtn");
+            Do(s, "type Input_Building 7", "type Input_Floor 1", "click addNewAddressBtn");
             Assert.True(s.Until(() => UserAccountManager.instance.addressesDropdown.options.Count == 2));
-            s.Run("click closeNewAddressPanelBtn");
-            s.Run("wait 1");
+            Do(s, "click closeNewAddressPanelBtn", "wait 1");
             string added = UserAccountManager.instance.addressesDropdown.options[1].text;
             Assert.StartsWith("Irbid, University District, ", added);
             Assert.EndsWith(", 7, 1", added);
@@ -362,13 +332,11 @@ namespace Tests
 
             s.Run("choose addressesDropdown 1");
             Assert.Equal("7", Text("uInput_Building"));
-            s.Run("type uInput_Building 9");
-            s.Run("click applyChangesBtn");
+            Do(s, "type uInput_Building 9", "click applyChangesBtn");
             Assert.True(s.Until(() => UserAccountManager.instance.addressesDropdown.options.Any(o => o.text.EndsWith(", 9, 1"))));
             Assert.Contains("\"building\": \"9\"", ServerFile(s, "addresses.json"));
 
-            s.Run("choose addressesDropdown 1");
-            s.Run("click deleteAddressBtn");
+            Do(s, "choose addressesDropdown 1", "click deleteAddressBtn");
             Assert.True(s.Until(() => UserAccountManager.instance.addressesDropdown.options.Count == 1));
             Assert.DoesNotContain("\"building\": \"9\"", File.ReadAllText(Local(s, "Addresses.json")));
         }
@@ -378,17 +346,13 @@ namespace Tests
         {
             using var s = new Session();
             SignInCustomer(s);
-            s.Run("click Btn_ChangePassword");
-            s.Run("click uChangePassBtn");
+            Do(s, "click Btn_ChangePassword", "click uChangePassBtn");
             Assert.Equal("Fill all password fields", Text("txtPassStatus"));
-            s.Run("type uInput_NewPass abcd");
-            s.Run("type uInput_ConfirmPass abce");
-            s.Run("click uChangePassBtn");
+            Do(s, "type uInput_NewPass abcd", "type uInput_ConfirmPass abce", "click uChangePassBtn");
             Assert.Equal("The entered passwords are not identical", Text("txtPassStatus"));
-            s.Run("type uInput_ConfirmPass abcd");
-            s.Run("click uChangePassBtn");
+            Do(s, "type uInput_ConfirmPass abcd", "click uChangePassBtn");
             Assert.True(s.Until(() => PlayerPrefs.GetString("Pass") == "abcd"));
-            Assert.Equal("abcd", Text("Login.Input_Password"));
+            Assert.Equal("abcd", Text("Input_Password"));
             Assert.Contains("\"pass\": \"abcd\"", ServerFile(s, "users.json"));
 
             LogOut(s);
@@ -416,17 +380,19 @@ namespace Tests
             row = UserAccountManager.instance.OrdersContainer.transform.GetChild(0).GetComponent<OrderUI>();
             s.Run("click " + row.gameObject.name);
             Assert.True(Active("Order_Details_Panel"));
-            Assert.Equal("6.70 JD", Text("txtPrice"));
-            Assert.Equal("0%", Text("txtDiscount"));
-            Assert.Equal("0%", Text("txtTax"));
-            Assert.Equal("0.00 JD", Text("txtDelivCost"));
-            Assert.Equal("6.70 JD", Text("txtTotal"));
-            Assert.Equal("Preparing", Text("txtStatus"));
+            Assert.Equal("6.70 JD|0%|0%|0.00 JD|6.70 JD|2025-01-15 10:00:00|Preparing",
+                string.Join("|", new[] { "txtPrice", "txtDiscount", "txtTax", "txtDelivCost", "txtTotal", "txtOrderTime", "txtStatus" }.Select(Text)));
             var line = UserAccountManager.instance.OrderItemsContainer.transform.GetChild(0);
-            Assert.Equal("Coffee", line.Find("txt_Name").GetComponent<Text>().text);
-            Assert.Equal("Qty: 2", line.Find("txt_Qty").GetComponent<Text>().text);
-            Assert.Equal("Price: 3.35", line.Find("txt_Price").GetComponent<Text>().text);
+            Assert.Equal("Coffee|Qty: 2|Price: 3.35", string.Join("|", new[] { "txt_Name", "txt_Qty", "txt_Price" }.Select(n => line.Find(n).GetComponent<Text>().text)));
             Assert.True(s.Until(() => line.Find("Thumb").GetComponent<RawImage>().texture != null));
+
+            s.Run("click accountDetailsBtn");   // the polling stops with the tab closed, and starts again with it
+            s.Run("wait 6");
+            int stopped = fetches;
+            s.Run("wait 6");
+            Assert.Equal(stopped, fetches);
+            s.Run("click myOrdersBtn");
+            Assert.True(Active("OrdersTab") && fetches > stopped);
         }
 
         // ------------------------------------------------------------------ issue 11.1
@@ -444,7 +410,7 @@ namespace Tests
             Assert.True(Active("Btn_Quit"));
             var logs = new List<string>();
             Player.Logged += (_, text) => logs.Add(text);
-            s.Run("click Login.Btn_OpenWebGL");
+            s.Run("click Btn_OpenWebGL");
             Assert.Contains(logs, l => l.Contains("https://vrshop.example/downloads/VStore(Webgl)"));
         }
     }

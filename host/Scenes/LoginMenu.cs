@@ -7,6 +7,8 @@ using TMPro;
 using Unity.XR.CoreUtils;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using UnityEngine.StandIn;
 using UnityEngine.InputSystem.UI;
 using UnityEngine.UI;
 using UnityEngine.XR.Interaction.Toolkit;
@@ -59,11 +61,14 @@ namespace Host
             GameObject panel(string name, GameObject parent, bool active = true) => B.UI<RectTransform>(name, parent, active).gameObject;
             TMP_InputField input(string name, GameObject parent) => B.UI<TMP_InputField>(name, parent);
             Image image(string name, GameObject parent, bool active = true) => B.UI<Image>(name, parent, active);
-            // A designer's inspector wiring: the button hides some objects and shows one (or none).
+            // The inspector's wiring (persistent listeners: they outlive RemoveAllListeners, as in Unity).
+            void wire(UnityEventBase e, UnityEngine.Object target, string method, object arg = null) => Player.AddPersistentListener(e, target, method, arg);
+            // A button that hides some objects and shows one (or none).
             Button nav(string name, GameObject parent, string label, GameObject show, params GameObject[] hide)
             {
                 var b = B.Button(name, parent, label);
-                b.onClick.AddListener(() => { foreach (var h in hide) h.SetActive(false); show?.SetActive(true); });
+                foreach (var h in hide) wire(b.onClick, h, "SetActive", false);
+                if (show != null) wire(b.onClick, show, "SetActive", true);
                 return b;
             }
 
@@ -117,18 +122,18 @@ namespace Host
             var loading = login.Img_Load = image("Img_Load", loginPanel, false).gameObject;
             login.progressBar = B.UI<Slider>("progressBar", loading);
             login.progressText = B.Text("progressText", loading);
-            login.Btn_Login.onClick.AddListener(() => loading.SetActive(true));
+            wire(login.Btn_Login.onClick, loading, "SetActive", true);
             login.txt_Status = B.Text("txt_Status", loginPanel);
             login.Btn_OpenWebGL = B.Button("Btn_OpenWebGL", loginPanel, "Open WebGL");
-            login.Btn_OpenWebGL.onClick.AddListener(login.OpenWEBGL);
+            wire(login.Btn_OpenWebGL.onClick, login, "OpenWEBGL");
             var quit = B.Button("Btn_Quit", loginPanel, "Quit");
-            quit.onClick.AddListener(login.Quit_App);
+            wire(quit.onClick, login, "Quit_App");
             mode.Btn_Quit = quit.gameObject;
 
             var tutorial = login.Login_Instructions = panel("Login_Instructions", root, false);
             login.tgl_NeverShow = B.UI<Toggle>("tgl_NeverShow", tutorial);
             login.tgl_NeverShow.isOn = false;
-            login.tgl_NeverShow.onValueChanged.AddListener(_ => login.Save_Tutorial_Info());
+            wire(login.tgl_NeverShow.onValueChanged, login, "Save_Tutorial_Info");
             nav("Btn_CloseInstructions", tutorial, "Close", null, tutorial);
 
             // ---- stores, avatars, start shopping
@@ -149,12 +154,12 @@ namespace Host
             avatars.Char_Name_Preview = B.Text("Char_Name_Preview", avatarFrame);
             avatars.downloadAvatar_Btn = B.Button("downloadAvatar_Btn", avatarFrame, "Download Avatar");
             avatars.downloadAvatar_Btn.interactable = false;
-            avatars.downloadAvatar_Btn.onClick.AddListener(avatars.Download_Avatar);
+            wire(avatars.downloadAvatar_Btn.onClick, avatars, "Download_Avatar");
             login.Btn_Start_Shopping = B.Button("Btn_Start_Shopping", avatarFrame, "Start Shopping");
             login.Btn_Start_Shopping.interactable = false;
             var shopping = login.Img_Load_Shopping = image("Img_Load_Shopping", avatarFrame, false).gameObject;
-            login.Btn_Start_Shopping.onClick.AddListener(() => shopping.SetActive(true));
-            login.Btn_Start_Shopping.onClick.AddListener(login.Select_Store);
+            wire(login.Btn_Start_Shopping.onClick, shopping, "SetActive", true);
+            wire(login.Btn_Start_Shopping.onClick, login, "Select_Store");
             login.progressBarShopping = B.UI<Slider>("progressBarShopping", shopping);
             login.progressTextShopping = B.Text("progressTextShopping", shopping);
             login.Btn_LogOut = B.Button("Btn_LogOut", storeFrame, "Log out");
@@ -207,25 +212,25 @@ namespace Host
             account.Frame_Cover = panel("Frame_Cover", acc, false);
             B.Text("Text", account.Frame_Cover, "Please wait ...");
 
-            // ---- prefabs (kept under an inactive holder, so only their copies wake)
-            var prefabs = B.Obj("Prefabs", (Transform)null, false);
-            var storeBtn = data.store_Btn = B.Button("Store_Btn", prefabs).gameObject;   // 0 name
+            // ---- prefabs (assets: only their copies wake)
+            var storeBtn = data.store_Btn = B.Button("Store_Btn", null).gameObject;   // 0 name
             image("Logo", storeBtn);                                                      // 1 logo
             B.Text("Id", storeBtn);                                                       // 2 id
             B.Text("Type", storeBtn);                                                     // 3 type
-            var charBtn = avatars.char_Btn = B.Button("Char_Btn", prefabs).gameObject;   // 0 name
+            var charBtn = avatars.char_Btn = B.Button("Char_Btn", null).gameObject;   // 0 name
             image("Thumb", charBtn);                                                      // 1 thumbnail
             B.Text("Index", charBtn);                                                     // 2 index
             image("Tick", charBtn);                                                       // 3 downloaded tick
-            var row = B.Button("Order_Row", prefabs);
+            var row = B.Button("Order_Row", null);
             var orderUI = row.gameObject.AddComponent<OrderUI>();
             orderUI.orderIdText = B.Text("txt_OrderId", row.gameObject);
             orderUI.createTimeText = B.Text("txt_Time", row.gameObject);
             orderUI.statusText = B.Text("txt_Status", row.gameObject);
             account.OrdersPrefab = row.gameObject;
-            var item = account.OrderItemPrefab = panel("Order_Item", prefabs);
+            var item = account.OrderItemPrefab = panel("Order_Item", null);
             foreach (string t in new[] { "txt_Name", "txt_Qty", "txt_Price" }) B.Text(t, item);
             B.UI<RawImage>("Thumb", item);
+            foreach (var prefab in new[] { storeBtn, charBtn, row.gameObject, item }) Player.Prefab(prefab);
         }
     }
 }

@@ -19,9 +19,11 @@ namespace UnityEngine.Events
     {
         public Object target;
         public string methodName;
+        public object argument;   // the inspector's static argument (a bool for SetActive, ...), used instead of the event's
         internal void Invoke(object[] args)
         {
             if (!Object.Alive(target)) return;
+            if (argument != null) args = new[] { argument };
             var m = Player.FindMethod(target.GetType(), methodName, args.Length) ?? Player.FindMethod(target.GetType(), methodName, 0);
             if (m == null) return;
             try { m.Invoke(target, m.GetParameters().Length == 0 ? null : args); }
@@ -34,7 +36,7 @@ namespace UnityEngine.Events
     {
         [SerializeField] internal List<PersistentCall> persistent = new List<PersistentCall>();
         public abstract void RemoveAllListeners();
-        internal void AddPersistent(Object target, string method) => persistent.Add(new PersistentCall { target = target, methodName = method });
+        internal void AddPersistent(Object target, string method, object argument) => persistent.Add(new PersistentCall { target = target, methodName = method, argument = argument });
     }
 
     [Serializable]

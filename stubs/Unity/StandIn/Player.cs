@@ -86,7 +86,7 @@ namespace UnityEngine.StandIn
         }
 
         /// <summary>Wires a listener the way a scene does (Instantiate keeps it, its target remapped into the copy).</summary>
-        public static void AddPersistentListener(Events.UnityEventBase unityEvent, Object target, string methodName) => unityEvent.AddPersistent(target, methodName);
+        public static void AddPersistentListener(Events.UnityEventBase unityEvent, Object target, string methodName, object argument = null) => unityEvent.AddPersistent(target, methodName, argument);
 
         /// <summary>Stand-in only (for tests): destroys every object, DontDestroyOnLoad ones included, and starts the clock,
         /// frame count, input, pending loads and requests afresh. Options and SceneBuilder are kept.</summary>
