@@ -260,10 +260,13 @@ namespace Tests
         {
             using var s = new Session();
             SignInCustomer(s);
+            s.Start();   // a later start: remembered, and the avatar is on disk but not loaded yet
+            Assert.True(s.Until(() => Login.isLoggedIn));
             ChooseStore(s, 0);
             var errors = Errors();
             s.Run("click Btn_Start_Shopping");
             Assert.True(s.Until(() => SceneManager.GetActiveScene().name == "Supermarket"));
+            Assert.Equal("Brian", AvatarDownloader.ins.loadedAvatar.name);
             Assert.False(Switch_Mode.isAdmin);
             Assert.Equal("Store_1", Login.ins.Selected_Store);
             Assert.Equal("100%", Login.ins.progressTextShopping.text);
@@ -277,10 +280,13 @@ namespace Tests
         {
             using (var s = new Session())
             {
+                var errors = Errors();
                 SignIn(s, "admin1", "admin");
                 Assert.True(s.Until(() => SceneManager.GetActiveScene().name == "ItemsEditor"));
                 Assert.Equal("Store_1", Login.ins.Selected_Store);
                 Assert.Equal(1, Login.ins.AdminOwn);
+                s.Run("wait 2");
+                Assert.Empty(errors);
             }
             using (var s = new Session(xr: true))
             {

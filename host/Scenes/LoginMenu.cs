@@ -148,6 +148,7 @@ namespace Host
             // the default avatar's download writes its progress on both.
             var avatarFrame = panel("Avatar_Frame", root);
             avatarFrame.transform.SetSiblingIndex(1);
+            Player.LeaveEmpty(avatars, "loadedAvatar");   // None until an avatar bundle is loaded
             avatars.char_Container = panel("Char_Container", avatarFrame);
             avatars.char_ContainerCover = panel("Char_ContainerCover", avatarFrame, false);
             avatars.Char_Preview = image("Char_Preview", avatarFrame);

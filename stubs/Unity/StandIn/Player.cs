@@ -85,6 +85,9 @@ namespace UnityEngine.StandIn
             if (!asset && !building) SyncActivity(go);
         }
 
+        /// <summary>A field the scene leaves None in the inspector: the end-of-build fill gives it no fresh object.</summary>
+        public static void LeaveEmpty(Component c, string field) => Serialization.leftEmpty.Add((c, field));
+
         /// <summary>Wires a listener the way a scene does (Instantiate keeps it, its target remapped into the copy).</summary>
         public static void AddPersistentListener(Events.UnityEventBase unityEvent, Object target, string methodName, object argument = null) => unityEvent.AddPersistent(target, methodName, argument);
 

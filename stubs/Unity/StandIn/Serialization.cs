@@ -86,6 +86,7 @@ namespace UnityEngine.StandIn
 
         /// <summary>Serialized-field fill: empty serialized fields get Unity's defaults; at the end of a scene build an unset
         /// field of one of the stand-in's object types also gets a fresh object named after the field.</summary>
+        internal static readonly HashSet<(Component, string)> leftEmpty = new HashSet<(Component, string)>();
         internal static void Fill(Component c, bool runtime = false)
         {
             var type = c.GetType();
@@ -95,7 +96,7 @@ namespace UnityEngine.StandIn
                 var v = f.GetValue(c);
                 if (typeof(Object).IsAssignableFrom(f.FieldType))
                 {
-                    if (!runtime && ReferenceEquals(v, null) && IsEngine(f.FieldType)) { var o = Fresh(f.FieldType, f.Name); if (o != null) f.SetValue(c, o); }
+                    if (!runtime && ReferenceEquals(v, null) && IsEngine(f.FieldType) && !leftEmpty.Remove((c, f.Name))) { var o = Fresh(f.FieldType, f.Name); if (o != null) f.SetValue(c, o); }
                     continue;
                 }
                 if (f.FieldType.IsValueType) continue;
