@@ -41,14 +41,20 @@ namespace Host
                     case "choose": Choose(Target(w[1]), rest(2)); break;
                     case "slide": Select(Target(w[1])).GetComponent<Slider>().value = float.Parse(w[2], Inv); break;
                     case "key":
+                        // key KEYCODE [down|up]: pressed and released, or a press or release alone (a held key)
                         var key = Enum.Parse<KeyCode>(w[1], true);
+                        if (w.Length > 2 && w[2] == "down") { Player.KeyDown(key); break; }
+                        if (w.Length > 2 && w[2] == "up") { Player.KeyUp(key); break; }
                         Player.KeyDown(key); Player.Frame(); Player.Frame(); Player.KeyUp(key);
                         break;
                     case "mouse":
+                        // mouse BUTTON [COUNT|down|up]: COUNT clicks a frame apart (a double click), or a press or release alone
                         int button = int.Parse(w[1]);
-                        Player.MouseDown(button); Player.Frame(); Player.MouseUp(button);
+                        if (w.Length > 2 && w[2] == "down") { Player.MouseDown(button); break; }
+                        if (w.Length > 2 && w[2] == "up") { Player.MouseUp(button); break; }
+                        for (int n = w.Length > 2 ? int.Parse(w[2]) : 1; n > 0; n--) { Player.MouseDown(button); Player.Frame(); Player.MouseUp(button); Player.Frame(); }
                         break;
-                    case "axis": Player.SetAxis(w[1], float.Parse(w[2], Inv)); break;
+                    case "axis": Player.SetAxis(string.Join(" ", w[1..^1]), float.Parse(w[^1], Inv)); break;   // the name may hold a space
                     case "touch":
                         Player.SetTouches(w.Skip(1).Select(p => p.Split(',')).Select(p => new Vector2(float.Parse(p[0], Inv), float.Parse(p[1], Inv))).ToArray());
                         break;

@@ -85,8 +85,11 @@ namespace UnityEngine.StandIn
             if (!asset && !building) SyncActivity(go);
         }
 
+        /// <summary>A field the scene leaves None in the inspector: the end-of-build fill gives it no fresh object.</summary>
+        public static void LeaveEmpty(Component c, string field) => Serialization.leftEmpty.Add((c, field));
+
         /// <summary>Wires a listener the way a scene does (Instantiate keeps it, its target remapped into the copy).</summary>
-        public static void AddPersistentListener(Events.UnityEventBase unityEvent, Object target, string methodName) => unityEvent.AddPersistent(target, methodName);
+        public static void AddPersistentListener(Events.UnityEventBase unityEvent, Object target, string methodName, object argument = null) => unityEvent.AddPersistent(target, methodName, argument);
 
         /// <summary>Stand-in only (for tests): destroys every object, DontDestroyOnLoad ones included, and starts the clock,
         /// frame count, input, pending loads and requests afresh. Options and SceneBuilder are kept.</summary>
@@ -396,8 +399,8 @@ namespace UnityEngine.StandIn
         public static GameObject PointedAt { get; set; }
         /// <summary>Input.mousePosition (screen pixels).</summary>
         public static Vector3 MousePosition { get => Input.mouse; set => Input.mouse = value; }
-        public static void KeyDown(KeyCode key) { Input.held.Add(key); Input.down.Add(key); }
-        public static void KeyUp(KeyCode key) { Input.held.Remove(key); Input.up.Add(key); }
+        public static void KeyDown(KeyCode key) { Input.held.Add(key); Input.down.Add(key); InputSystem.InputAction.Key(key, true); }
+        public static void KeyUp(KeyCode key) { Input.held.Remove(key); Input.up.Add(key); InputSystem.InputAction.Key(key, false); }
         public static void MouseDown(int button) => Input.Press(button, true);
         public static void MouseUp(int button) => Input.Press(button, false);
         public static void SetAxis(string name, float value) => Input.axes[name] = value;
