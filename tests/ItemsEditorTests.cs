@@ -70,6 +70,7 @@ namespace Tests
             Assert.True(s.Until(() => SceneManager.GetActiveScene().name == "Supermarket"));
             Assert.True(Switch_Mode.isAdmin);
             Assert.Equal(store, Login.ins.Selected_Store);
+            Assert.True(s.Until(() => Player.Find(store + "(Clone)") != null), "the store was not built");
         }
 
         [Fact]
