@@ -47,9 +47,10 @@ namespace Tests
 
         static string Server(Session s, string path) => File.ReadAllText(Path.Combine(s.ServerData, path));
 
-        static string Temp(string name, byte[] data)
+        /// <summary>A user's file, in the session's folder (removed with it).</summary>
+        static string Temp(Session s, string name, byte[] data)
         {
-            string path = Path.Combine(Path.GetTempPath(), "editor-test-" + Guid.NewGuid().ToString("N") + "-" + name);
+            string path = Path.Combine(Path.GetDirectoryName(s.PlayerData), name);
             File.WriteAllBytes(path, data);
             return path;
         }
@@ -194,7 +195,7 @@ namespace Tests
         public void UpdateThumbsUploadsTheThumbAndTheBundleOrImageByType()
         {
             using var s = General();
-            string png = Temp("thumb.png", Png), bundle = Temp("milk.bundle", System.Text.Encoding.UTF8.GetBytes(Bundle));
+            string png = Temp(s, "thumb.png", Png), bundle = Temp(s, "milk.bundle", System.Text.Encoding.UTF8.GetBytes(Bundle));
             string serverRes = Path.Combine(s.ServerData, "vr_store_res");
             s.Run("toggle tgl_UpdateThumbs on");
             Pick(s, "Milk", "BtnChangeThumb", png);
@@ -261,7 +262,7 @@ namespace Tests
         public void ServerTestUploadsItsStoreFile()
         {
             using var s = new Session();
-            string file = Temp("store.json", System.Text.Encoding.UTF8.GetBytes("{\"store\":\"test\"}"));
+            string file = Temp(s, "store.json", System.Text.Encoding.UTF8.GetBytes("{\"store\":\"test\"}"));
             var logs = Logs(s, "attach ServerTest storeJson=" + file, "Form upload complete!");
             Assert.Contains("Form upload complete!", logs);
             Assert.Equal("{\"store\":\"test\"}", Server(s, "api/store/TestingStoreFile"));
