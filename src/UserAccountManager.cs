@@ -643,6 +643,7 @@ public class VerificationRequest
     public string Identifier;
 }
 
+[System.Serializable]
 public class OrderEmailRequest
 {
     public string orderID; // The unique OrderID
