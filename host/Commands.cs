@@ -28,7 +28,8 @@ namespace Host
         {
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) return "";
-            string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            // A name with spaces is written in double quotes: click "City Mart".
+            string[] w = System.Text.RegularExpressions.Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
             string rest(int from) => string.Join(" ", w.Skip(from));
             string output = "";
             try
