@@ -73,7 +73,7 @@ namespace Tests
         // ------------------------------------------------------------------ issue 5
 
         [Fact]
-        public void StartUp_lists_the_active_stores_and_reads_the_cache_when_the_server_is_down()
+        public void StartUpListsTheActiveStoresAndReadsTheCacheWhenTheServerIsDown()
         {
             using var s = new Session();
             Assert.Equal(new[] { "Fresh Market 1 1", "City Mart 2 2" }, StoreData.ins.store_BtnList.Select(b => $"{Child(b, 0)} {Child(b, 2)} {Child(b, 3)}"));
@@ -88,7 +88,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SignIn_gives_the_store_frame_or_the_right_message()
+        public void SignInGivesTheStoreFrameOrTheRightMessage()
         {
             using var s = new Session();
             s.Run("click Btn_Login");
@@ -109,7 +109,7 @@ namespace Tests
         }
 
         [Fact]
-        public void RememberMe_signs_in_at_the_next_start_and_off_leaves_the_fields_empty()
+        public void RememberMeSignsInAtTheNextStartAndOffLeavesTheFieldsEmpty()
         {
             using var s = new Session();
             SignIn(s, "customer", "1234", remember: true);
@@ -131,7 +131,7 @@ namespace Tests
             Do(s, "type Input_New_User " + name, "type Input_New_Password pw1", "type Input_Phone 0791234567", "type Input_email " + email, "type Input_Address Main St 1", "type Input_City Amman", "click Btn_Register");
 
         [Fact]
-        public void Register_adds_an_inactive_user_who_activates_and_signs_in()
+        public void RegisterAddsAnInactiveUserWhoActivatesAndSignsIn()
         {
             using var s = new Session();
             Do(s, "click Btn_SignUp", "click Btn_Next");
@@ -152,7 +152,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Activate_with_a_wrong_code_keeps_the_account_inactive_and_resend_waits_for_the_countdown()
+        public void ActivateWithAWrongCodeKeepsTheAccountInactiveAndResendWaitsForTheCountdown()
         {
             using var s = new Session();
             SignIn(s, "newcomer", "1234");
@@ -181,7 +181,7 @@ namespace Tests
         }
 
         [Fact]
-        public void LogOut_forgets_the_user_deletes_baskets_and_addresses_and_reloads()
+        public void LogOutForgetsTheUserDeletesBasketsAndAddressesAndReloads()
         {
             using var s = new Session();
             SignInCustomer(s);
@@ -193,7 +193,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Keyboard_tab_moves_the_focus_escape_quits_and_the_tutorial_choice_is_kept()
+        public void KeyboardTabMovesTheFocusEscapeQuitsAndTheTutorialChoiceIsKept()
         {
             using var s = new Session();
             Assert.True(s.Until(() => Active("Login_Instructions")));
@@ -212,7 +212,7 @@ namespace Tests
         // ------------------------------------------------------------------ issue 6
 
         [Fact]
-        public void ChooseStore_loads_the_store_and_its_own_basket()
+        public void ChooseStoreLoadsTheStoreAndItsOwnBasket()
         {
             using var s = new Session();
             SignInCustomer(s);
@@ -230,7 +230,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Avatars_list_the_thumbnails_and_download_on_demand()
+        public void AvatarsListTheThumbnailsAndDownloadOnDemand()
         {
             using var s = new Session();
             Assert.True(s.Until(() => AvatarDownloader.ins.char_BtnList.Count == 2 && AvatarDownloader.ins.loadedAvatar != null));
@@ -256,7 +256,7 @@ namespace Tests
         }
 
         [Fact]
-        public void StartShopping_loads_the_Supermarket_as_a_customer()
+        public void StartShoppingLoadsTheSupermarketAsACustomer()
         {
             using var s = new Session();
             SignInCustomer(s);
@@ -276,7 +276,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Admin_signs_in_to_the_ItemsEditor_and_not_in_XR()
+        public void AdminSignsInToTheItemsEditorAndNotInXR()
         {
             using (var s = new Session())
             {
@@ -299,7 +299,7 @@ namespace Tests
         // ------------------------------------------------------------------ issue 7
 
         [Fact]
-        public void AccountDetails_show_the_user_or_retry_when_the_remembered_user_is_unknown()
+        public void AccountDetailsShowTheUserOrRetryWhenTheRememberedUserIsUnknown()
         {
             using var s = new Session();
             SignInCustomer(s);
@@ -314,7 +314,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Addresses_list_edit_add_and_delete()
+        public void AddressesListEditAddAndDelete()
         {
             using var s = new Session();
             SignInCustomer(s);
@@ -348,7 +348,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ChangePassword_checks_both_fields_and_the_new_one_signs_in()
+        public void ChangePasswordChecksBothFieldsAndTheNewOneSignsIn()
         {
             using var s = new Session();
             SignInCustomer(s);
@@ -367,7 +367,7 @@ namespace Tests
         }
 
         [Fact]
-        public void MyOrders_lists_the_orders_and_shows_the_details()
+        public void MyOrdersListsTheOrdersAndShowsTheDetails()
         {
             using var s = new Session();
             SignInCustomer(s);
@@ -404,7 +404,7 @@ namespace Tests
         // ------------------------------------------------------------------ issue 11.1
 
         [Fact]
-        public void XR_puts_the_canvas_in_world_space_and_opens_the_WebGL_link()
+        public void XRPutsTheCanvasInWorldSpaceAndOpensTheWebGLLink()
         {
             using var s = new Session(xr: true);
             var canvas = Commands.Target("Canvas").GetComponent<Canvas>();
