@@ -105,7 +105,7 @@ namespace NexusCharacterSystem
         public enum Key { E, C, X, Z, R, V, B }
         public static Key selectedKey = Key.E;
         public bool Controllers_SetActive = true;
-        public float Speed = 2f;
+        const float Speed = 2f;
 
         /// <summary>Moves the input device with the "Horizontal"/"Vertical" axes (no physics).</summary>
         void Update()
@@ -128,14 +128,10 @@ namespace NexusCharacterSystem
         public class VRMap
         {
             public Transform vrTarget;
-            public Transform ikTarget;
-            public Vector3 trackingPositionOffset;
-            public Vector3 trackingRotationOffset;
         }
         public VRMap head = new VRMap();
         public VRMap leftHand = new VRMap();
         public VRMap rightHand = new VRMap();
-        public float turnSmoothness = 0.1f;
     }
 
     /// <summary>An input action with what to call when it is pressed and released.</summary>

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine.StandIn;
 
@@ -16,25 +15,15 @@ namespace UnityEngine
     {
         static string S(object m) => m?.ToString() ?? "Null";
         public static void Log(object message) => Player.Log(LogType.Log, S(message));
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Player.Log(LogType.Warning, S(message));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Player.Log(LogType.Error, S(message));
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogException(Exception exception) => Player.LogException(exception);
     }
 
     /// <summary>Simulated time: every frame lasts Player.FrameTime.</summary>
     public static class Time
     {
         public static float time => (float)Player.Now;
-        public static float deltaTime => Player.FrameCount == 0 ? 0f : Player.FrameTime * timeScale;
-        public static float unscaledDeltaTime => Player.FrameCount == 0 ? 0f : Player.FrameTime;
-        public static float unscaledTime => (float)Player.Now;
-        public static float realtimeSinceStartup => (float)Player.Now;
-        public static float timeSinceLevelLoad => (float)(Player.Now - Player.SceneStart);
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount => Player.FrameCount;
+        public static float deltaTime => Player.FrameCount == 0 ? 0f : Player.FrameTime;
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
@@ -46,8 +35,7 @@ namespace UnityEngine
         public static RuntimePlatform platform => Player.Platform;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
-        public static void Quit() => Quit(0);
-        public static void Quit(int exitCode) { Debug.Log("Application.Quit"); Player.QuitRequested = true; }
+        public static void Quit() { Debug.Log("Application.Quit"); Player.QuitRequested = true; }
     }
 
     /// <summary>Kept in a JSON file (playerprefs.json) under persistentDataPath, written at every change.</summary>
@@ -77,7 +65,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
         public static void DeleteKey(string key) { Remove(key); Save(); }
-        public static void DeleteAll() { store = new Store(); loadedFrom = FilePath; Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(S, Formatting.Indented));
     }
 
@@ -86,16 +73,14 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
     /// <summary>Input as the host feeds it through Player (keys, mouse buttons, axes, touches).</summary>
     public static class Input
     {
-        internal static readonly HashSet<KeyCode> held = new(), down = new(), up = new();
-        internal static readonly bool[] mouseHeld = new bool[7], mouseDown = new bool[7], mouseUp = new bool[7];
+        internal static readonly HashSet<KeyCode> down = new(), up = new();
+        internal static readonly bool[] mouseDown = new bool[7];
         internal static readonly Dictionary<string, float> axes = new();
         internal static Vector3 mouse;
         static readonly List<Touch> fingers = new();
@@ -104,7 +89,7 @@ namespace UnityEngine
 
         internal static void Press(int b, bool isDown)
         {
-            if (isDown) { mouseHeld[b] = true; mouseDown[b] = true; } else { mouseHeld[b] = false; mouseUp[b] = true; }
+            if (isDown) mouseDown[b] = true;
             if (b != 0) return;
             var target = Player.PointedAt;
             if (isDown)
@@ -130,38 +115,33 @@ namespace UnityEngine
             for (int i = 0; i < positions.Length; i++)
             {
                 if (i < fingers.Count && fingers[i].phase != TouchPhase.Ended) fingers[i] = With(fingers[i], TouchPhase.Moved, positions[i]);
-                else { var t = new Touch { fingerId = i, position = positions[i], phase = TouchPhase.Began, tapCount = 1 }; if (i < fingers.Count) fingers[i] = t; else fingers.Add(t); }
+                else { var t = new Touch { fingerId = i, position = positions[i], phase = TouchPhase.Began }; if (i < fingers.Count) fingers[i] = t; else fingers.Add(t); }
             }
             if (fingers.Count > positions.Length) fingers.RemoveRange(positions.Length, fingers.Count - positions.Length);
             mouse = positions[0];
         }
-        static Touch With(Touch t, TouchPhase p, Vector2 pos) { t.deltaPosition = pos - t.position; t.position = pos; t.phase = p; return t; }
+        static Touch With(Touch t, TouchPhase p, Vector2 pos) { t.position = pos; t.phase = p; return t; }
         internal static void Reset()
         {
-            held.Clear(); down.Clear(); up.Clear(); axes.Clear(); fingers.Clear(); mouseMessages.Clear(); pressed = null; mouse = Vector3.zero;
+            down.Clear(); up.Clear(); axes.Clear(); fingers.Clear(); mouseMessages.Clear(); pressed = null; mouse = Vector3.zero;
             InputSystem.InputAction.Reset();
-            Array.Clear(mouseHeld, 0, mouseHeld.Length); Array.Clear(mouseDown, 0, mouseDown.Length); Array.Clear(mouseUp, 0, mouseUp.Length);
+            Array.Clear(mouseDown, 0, mouseDown.Length);
         }
         internal static void EndFrame()
         {
             down.Clear(); up.Clear(); axes.Clear();
-            Array.Clear(mouseDown, 0, mouseDown.Length); Array.Clear(mouseUp, 0, mouseUp.Length);
+            Array.Clear(mouseDown, 0, mouseDown.Length);
             fingers.RemoveAll(t => t.phase == TouchPhase.Ended);
-            for (int i = 0; i < fingers.Count; i++) { var t = fingers[i]; t.phase = TouchPhase.Moved; t.deltaPosition = Vector2.zero; fingers[i] = t; }
+            for (int i = 0; i < fingers.Count; i++) { var t = fingers[i]; t.phase = TouchPhase.Moved; fingers[i] = t; }
         }
 
-        public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => mouseHeld[button];
         public static bool GetMouseButtonDown(int button) => mouseDown[button];
-        public static bool GetMouseButtonUp(int button) => mouseUp[button];
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
         public static Vector3 mousePosition => mouse;
-        public static Vector2 mouseScrollDelta => new Vector2(0, GetAxis("Mouse ScrollWheel"));
         public static int touchCount => fingers.Count;
         public static Touch GetTouch(int index) => fingers[index];
-        public static Touch[] touches => fingers.ToArray();
     }
 
     public enum KeyCode
@@ -204,11 +184,7 @@ namespace UnityEngine
         static LayerMask() { layers[0] = "Default"; layers[1] = "TransparentFX"; layers[2] = "Ignore Raycast"; layers[4] = "Water"; layers[5] = "UI"; }
         /// <summary>Stand-in only: the host names the project's layers (Unity reads them from the project's tag manager).</summary>
         public static void SetLayerName(int layer, string name) => layers[layer] = name;
-        [SerializeField] int m_Mask;
-        public static implicit operator int(LayerMask m) => m.m_Mask;
-        public static implicit operator LayerMask(int v) => new LayerMask { m_Mask = v };
         public static int NameToLayer(string layerName) => Array.IndexOf(layers, layerName);
-        public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(i => i >= 0).Aggregate(0, (m, i) => m | 1 << i);
     }
 
     /// <summary>Quality levels: the host sets names (Unity reads them from the project); each level has its own URP asset.</summary>
@@ -218,8 +194,7 @@ namespace UnityEngine
         static readonly Dictionary<int, Rendering.RenderPipelineAsset> pipelines = new();
         static int level;
         public static string[] names { get => (string[])levelNames.Clone(); set { levelNames = value; level = Math.Min(level, value.Length - 1); } }
-        public static void SetQualityLevel(int index) => SetQualityLevel(index, true);
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { if (index >= 0 && index < levelNames.Length) level = index; }
+        public static void SetQualityLevel(int index) { if (index >= 0 && index < levelNames.Length) level = index; }
         public static int GetQualityLevel() => level;
         public static Rendering.RenderPipelineAsset renderPipeline
         {
@@ -235,21 +210,18 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
     public struct Scene
     {
         readonly string sceneName;
         internal Scene(string name) { sceneName = name; }
         public string name => sceneName ?? "";
-        public bool isLoaded => sceneName != null;
         public bool IsValid() => sceneName != null;
         public override string ToString() => name;
     }

@@ -25,16 +25,12 @@ namespace UnityEngine
         internal byte[] rgba; // top row first, 4 bytes a pixel
         internal Texture2D() : this(2, 2) { }
         public Texture2D(int width, int height) { w = width; h = height; rgba = new byte[Math.Max(0, width * height * 4)]; }
-        public void Apply() { }
-        public Color GetPixel(int x, int y) { int i = ((h - 1 - y) * w + x) * 4; return new Color32(rgba[i], rgba[i + 1], rgba[i + 2], rgba[i + 3]); }
-        public void SetPixel(int x, int y, Color c) { int i = ((h - 1 - y) * w + x) * 4; Color32 p = c; rgba[i] = p.r; rgba[i + 1] = p.g; rgba[i + 2] = p.b; rgba[i + 3] = p.a; }
     }
 
     public static class ImageConversion
     {
         /// <summary>Decodes PNG/JPG bytes; the texture takes the image's size. False (texture unchanged) if they are no image.</summary>
-        public static bool LoadImage(this Texture2D tex, byte[] data) => LoadImage(tex, data, false);
-        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable)
+        public static bool LoadImage(this Texture2D tex, byte[] data)
         {
             if (data == null || data.Length == 0) return false;
             try
@@ -56,11 +52,8 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         internal Sprite() { }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-            => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), name = texture?.name ?? "" };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, name = texture?.name ?? "" };
     }
 
     public sealed class Shader : Object
@@ -72,21 +65,18 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
-        readonly HashSet<string> keywords = new HashSet<string>();
         internal Material() { }
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; name = source.name; props = new Dictionary<string, object>(source.props); keywords = new HashSet<string>(source.keywords); renderQueue = source.renderQueue; }
+        public Material(Material source) { shader = source.shader; name = source.name; props = new Dictionary<string, object>(source.props); renderQueue = source.renderQueue; }
         public Shader shader { get; set; }
         public Color color { get => props.TryGetValue("_Color", out var v) ? (Color)v : Color.white; set => props["_Color"] = value; }
         public Texture mainTexture { get => props.TryGetValue("_MainTex", out var v) ? (Texture)v : null; set => props["_MainTex"] = value; }
         public int renderQueue { get; set; } = 2000;
         public void SetFloat(string n, float v) => props[n] = v;
         public void SetInt(string n, int v) => props[n] = (float)v;
-        public float GetFloat(string n) => props.TryGetValue(n, out var v) && v is float f ? f : 0f;
-        public int GetInt(string n) => (int)GetFloat(n);
-        public void EnableKeyword(string k) => keywords.Add(k);
-        public void DisableKeyword(string k) => keywords.Remove(k);
-        public bool IsKeywordEnabled(string k) => keywords.Contains(k);
+        /// <summary>No shader keywords here.</summary>
+        public void EnableKeyword(string k) { }
+        public void DisableKeyword(string k) { }
     }
 
     public sealed class Mesh : Object { }
@@ -96,7 +86,6 @@ namespace UnityEngine
     {
         Material[] shared = new Material[0];
         [NonSerialized] bool instanced;
-        public bool enabled { get; set; } = true;
         public Material[] sharedMaterials { get => (Material[])shared.Clone(); set { shared = (Material[])(value ?? new Material[0]).Clone(); instanced = false; } }
         public Material sharedMaterial { get => shared.Length > 0 ? shared[0] : null; set { if (shared.Length == 0) shared = new Material[1]; shared[0] = value; } }
         /// <summary>As Unity: first use makes this renderer's own copies ("name (Instance)").</summary>
@@ -117,13 +106,11 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        internal virtual Vector3 Center => transform.position;
     }
     public class BoxCollider : Collider
     {
         public Vector3 size { get; set; } = Vector3.one;
         public Vector3 center { get; set; }
-        internal override Vector3 Center => transform.TransformPoint(center);
     }
     public class MeshCollider : Collider { public bool convex { get; set; } }
     public class CharacterController : Collider { public float radius { get; set; } = 0.5f; }
@@ -147,28 +134,23 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Transform transform { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
-    /// <summary>Raycasts hit the object the host points at (Player.PointedAt) when it is active and in the layer mask;
-    /// the distance is not limited.</summary>
+    /// <summary>Raycasts hit the object the host points at (Player.PointedAt) when it is active and in the default raycast
+    /// layers; the distance is not limited.</summary>
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        internal static bool Hit(Vector3 origin, int layerMask, out RaycastHit hit)
+        internal static bool Hit(out RaycastHit hit)
         {
             hit = default;
             var go = Player.PointedAt;
-            if (go == null || !go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) return false;
-            var col = go.GetComponent<Collider>();
-            var p = col != null ? col.Center : go.transform.position;
-            hit = new RaycastHit { collider = col, transform = go.transform, point = p, distance = Vector3.Distance(origin, p) };
+            if (go == null || !go.activeInHierarchy || (DefaultRaycastLayers & (1 << go.layer)) == 0) return false;
+            hit = new RaycastHit { collider = go.GetComponent<Collider>(), transform = go.transform };
             return true;
         }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Hit(ray.origin, DefaultRaycastLayers, out hitInfo);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Hit(ray.origin, DefaultRaycastLayers, out hitInfo);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) => Hit(ray.origin, layerMask, out hitInfo);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Hit(out hitInfo);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Hit(out hitInfo);
     }
 
     public sealed class Camera : Behaviour
@@ -177,10 +159,9 @@ namespace UnityEngine
         void OnEnable() => enabledCameras.Add(this);
         void OnDisable() => enabledCameras.Remove(this);
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
-        public static Camera main => enabledCameras.FirstOrDefault(c => Alive(c) && c.CompareTag("MainCamera"));
+        public static Camera main => enabledCameras.FirstOrDefault(c => Alive(c) && c.tag == "MainCamera");
         public int cullingMask { get; set; } = -1;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         /// <summary>A ray from the camera along its forward axis (what it hits is Player.PointedAt).</summary>
         public Ray ScreenPointToRay(Vector3 pos) => new Ray(transform.position, transform.forward);
     }
@@ -188,7 +169,6 @@ namespace UnityEngine
     public sealed class Light : Behaviour
     {
         public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
     }
 
     /// <summary>No sound: Play only counts.</summary>
@@ -209,8 +189,6 @@ namespace UnityEngine
     }
     public sealed class CanvasGroup : Behaviour
     {
-        public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
     }
     public sealed class CanvasRenderer : Component { }
@@ -218,8 +196,7 @@ namespace UnityEngine
     /// <summary>true when rect is the object the host points at.</summary>
     public static class RectTransformUtility
     {
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => rect != null && rect.gameObject == Player.PointedAt;
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) => RectangleContainsScreenPoint(rect, screenPoint);
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) => rect != null && rect.gameObject == Player.PointedAt;
     }
 
     public class TextAsset : Object

@@ -73,27 +73,24 @@ namespace UnityEngine.Networking
         public string contentType { get; }
     }
 
-    public class UploadHandler : IDisposable
+    public class UploadHandler
     {
         internal byte[] payload;
         public byte[] data => payload;
         public string contentType { get; set; }
-        public void Dispose() { }
     }
     public sealed class UploadHandlerRaw : UploadHandler
     {
         public UploadHandlerRaw(byte[] data) { payload = data ?? new byte[0]; }
     }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         internal byte[] bytes;
-        public bool isDone { get; internal set; }
         public string error { get; internal set; }
         public byte[] data => bytes;
         public string text => bytes == null ? "" : Encoding.UTF8.GetString(bytes);
-        internal virtual void Receive(byte[] b) { bytes = b; isDone = true; }
-        public void Dispose() { }
+        internal virtual void Receive(byte[] b) { bytes = b; }
     }
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
     public sealed class DownloadHandlerTexture : DownloadHandler
@@ -131,8 +128,6 @@ namespace UnityEngine.Networking
         CancellationTokenSource cts;
         UnityWebRequestAsyncOperation op;
 
-        public UnityWebRequest() : this((string)null, kHttpVerbGET) { }
-        public UnityWebRequest(string url) : this(url, kHttpVerbGET) { }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
         { this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler; }
@@ -142,8 +137,6 @@ namespace UnityEngine.Networking
         public string method { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        /// <summary>Seconds; 0 = none (the frame still waits at most 30 s).</summary>
-        public int timeout { get; set; }
         public long responseCode { get; private set; }
         public bool isDone { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
@@ -193,9 +186,8 @@ namespace UnityEngine.Networking
         internal void Complete()
         {
             if (isDone) return;
-            int seconds = timeout > 0 ? timeout : 30;
-            bool finished;
-            try { finished = task.Wait(TimeSpan.FromSeconds(seconds)); } catch (AggregateException) { finished = true; }
+            bool finished;   // the frame waits at most 30 s
+            try { finished = task.Wait(TimeSpan.FromSeconds(30)); } catch (AggregateException) { finished = true; }
             if (!finished) { cts.Cancel(); Fail(Result.ConnectionError, "Request timeout"); return; }
             if (task.IsFaulted || task.IsCanceled)
             {
@@ -219,7 +211,6 @@ namespace UnityEngine.Networking
         void Done()
         {
             isDone = true;
-            if (downloadHandler != null) downloadHandler.isDone = true;
             op.Finish();
         }
         public void Abort()

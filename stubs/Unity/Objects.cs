@@ -33,10 +33,7 @@ namespace UnityEngine
         public override string ToString() => Alive(this) ? $"{name} ({GetType().FullName})" : "null";
         internal Object ShallowClone() { var c = (Object)MemberwiseClone(); c.instanceId = --lastId; c.destroyed = false; return c; }
 
-        public static void Destroy(Object obj) => Player.Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Player.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Player.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Player.DestroyNow(obj);
+        public static void Destroy(Object obj) => Player.Destroy(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -45,14 +42,12 @@ namespace UnityEngine
             go.transform.root.gameObject.dontDestroy = true;
         }
 
-        public static Object Instantiate(Object original) => Serialization.Instantiate(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Serialization.Instantiate(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Serialization.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Serialization.Instantiate(original, null, false, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Serialization.Instantiate(original, parent, false, position, rotation);
+        public static Object Instantiate(Object original) => Serialization.Instantiate(original, null, null, null);
+        public static Object Instantiate(Object original, Transform parent) => Serialization.Instantiate(original, parent, null, null);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Serialization.Instantiate(original, null, position, rotation);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Serialization.Instantiate(original, parent, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
@@ -97,7 +92,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get => tagName; set => tagName = value ?? "Untagged"; }
-        public bool CompareTag(string t) => tagName == t;
         public Scene scene => isAsset ? default : new Scene(dontDestroy ? "DontDestroyOnLoad" : Player.ActiveSceneName);
         public bool activeSelf => selfActive;
         public bool activeInHierarchy => !destroyed && !isAsset && selfActive && (tr.parentT == null || tr.parentT.go.activeInHierarchy);
@@ -124,8 +118,7 @@ namespace UnityEngine
         internal Component AttachNew(Type type)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var need in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (need != null && GetComponent(need) == null) AddComponent(need);
+                if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             comps.Add(c);
@@ -149,7 +142,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive) => Walk(includeInactive).SelectMany(g => g.comps).Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Walk(includeInactive).SelectMany(g => g.comps).Where(c => !c.destroyed).OfType<T>().ToArray();
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive)
         {
             for (var t = tr; t != null; t = t.parentT)
@@ -203,15 +195,10 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go?.tr;
         public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.CompareTag(t);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive) => go.GetComponentInParent<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -228,10 +215,8 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public static void print(object message) => Debug.Log(message);
-        public Coroutine StartCoroutine(IEnumerator routine) => Player.StartCoroutine(this, routine, null);
+        public Coroutine StartCoroutine(IEnumerator routine) => Player.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => Player.StopCoroutines(this, c => c == routine);
-        public void StopCoroutine(IEnumerator routine) => Player.StopCoroutines(this, c => c.root == routine);
-        public void StopAllCoroutines() => Player.StopCoroutines(this, c => true);
     }
 
     public class ScriptableObject : Object
@@ -276,7 +261,6 @@ namespace UnityEngine
         static float Div(float a, float b) => MathF.Abs(b) < 1e-12f ? a : a / b;
 
         public Vector3 localPosition { get => lp; set => lp = value; }
-        public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 position
@@ -292,8 +276,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -328,10 +310,8 @@ namespace UnityEngine
     {
         public Vector2 anchoredPosition { get => new Vector2(lp.x, lp.y); set => lp = new Vector3(value.x, value.y, lp.z); }
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+        /// <summary>Around the pivot, which is the centre here.</summary>
+        public Rect rect => new Rect(-0.5f * sizeDelta.x, -0.5f * sizeDelta.y, sizeDelta.x, sizeDelta.y);
     }
 
     /// <summary>What StartCoroutine returns; yielding it waits for that coroutine to finish.</summary>
@@ -339,8 +319,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal IEnumerator root;
-        internal string methodName;
         internal object waitingOn;
         internal int yieldFrame;
         internal double resumeAt;
@@ -352,12 +330,9 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
     }
     public sealed class WaitUntil : CustomYieldInstruction
     {
@@ -373,13 +348,7 @@ namespace UnityEngine
         public bool isDone => done;
         public float progress => done ? 1f : prog;
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed
-        {
-            add { if (done) value(this); else onDone += value; }
-            remove => onDone -= value;
-        }
-        Action<AsyncOperation> onDone;
-        internal void Finish() { if (done) return; done = true; prog = 1f; var d = onDone; onDone = null; d?.Invoke(this); }
+        internal void Finish() { done = true; prog = 1f; }
     }
 
     public class UnityException : Exception { public UnityException(string message) : base(message) { } }

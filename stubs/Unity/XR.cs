@@ -9,7 +9,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using UnityEngine.StandIn;
 
 namespace UnityEngine.XR
 {
@@ -22,55 +21,30 @@ namespace UnityEngine.XR
 
 namespace UnityEngine.XR.Interaction.Toolkit
 {
-    public interface IXRInteractor { Transform transform { get; } }
-    public interface IXRSelectInteractor : IXRInteractor
-    {
-        bool hasSelection { get; }
-        List<IXRSelectInteractable> interactablesSelected { get; }
-        Transform GetAttachTransform(IXRInteractable interactable);
-    }
+    public interface IXRSelectInteractor { Transform GetAttachTransform(IXRInteractable interactable); }
     public interface IXRInteractable { Transform transform { get; } }
-    public interface IXRSelectInteractable : IXRInteractable
-    {
-        bool isSelected { get; }
-        List<IXRSelectInteractor> interactorsSelecting { get; }
-    }
+    public interface IXRSelectInteractable : IXRInteractable { }
 
     public abstract class BaseInteractionEventArgs
     {
-        public IXRInteractor interactorObject { get; set; }
-        public IXRInteractable interactableObject { get; set; }
+        public IXRSelectInteractor interactorObject { get; set; }
     }
-    public class SelectEnterEventArgs : BaseInteractionEventArgs
-    {
-        public new IXRSelectInteractor interactorObject { get => (IXRSelectInteractor)base.interactorObject; set => base.interactorObject = value; }
-        public new IXRSelectInteractable interactableObject { get => (IXRSelectInteractable)base.interactableObject; set => base.interactableObject = value; }
-        public XRInteractionManager manager { get; set; }
-    }
-    public class SelectExitEventArgs : BaseInteractionEventArgs
-    {
-        public new IXRSelectInteractor interactorObject { get => (IXRSelectInteractor)base.interactorObject; set => base.interactorObject = value; }
-        public new IXRSelectInteractable interactableObject { get => (IXRSelectInteractable)base.interactableObject; set => base.interactableObject = value; }
-        public XRInteractionManager manager { get; set; }
-        public bool isCanceled { get; set; }
-    }
+    public class SelectEnterEventArgs : BaseInteractionEventArgs { }
+    public class SelectExitEventArgs : BaseInteractionEventArgs { }
     [Serializable] public sealed class SelectEnterEvent : UnityEvent<SelectEnterEventArgs> { }
-    [Serializable] public sealed class SelectExitEvent : UnityEvent<SelectExitEventArgs> { }
 
     /// <summary>Runs select enter/exit between an interactor and an interactable.</summary>
     public class XRInteractionManager : MonoBehaviour
     {
         public virtual void SelectEnter(IXRSelectInteractor interactor, IXRSelectInteractable interactable)
         {
-            var a = new SelectEnterEventArgs { interactorObject = interactor, interactableObject = interactable, manager = this };
             (interactor as XRBaseInteractor)?.SelectEntering(interactable);
-            (interactable as XRBaseInteractable)?.DoSelectEnter(a);
+            (interactable as XRBaseInteractable)?.DoSelectEnter(new SelectEnterEventArgs { interactorObject = interactor });
         }
         public virtual void SelectExit(IXRSelectInteractor interactor, IXRSelectInteractable interactable)
         {
-            var a = new SelectExitEventArgs { interactorObject = interactor, interactableObject = interactable, manager = this };
             (interactor as XRBaseInteractor)?.SelectExiting(interactable);
-            (interactable as XRBaseInteractable)?.DoSelectExit(a);
+            (interactable as XRBaseInteractable)?.DoSelectExit(new SelectExitEventArgs { interactorObject = interactor });
         }
         internal static XRInteractionManager For(Component c) => FindObjectOfType<XRInteractionManager>() ?? new GameObject("XR Interaction Manager").AddComponent<XRInteractionManager>();
     }
@@ -78,11 +52,8 @@ namespace UnityEngine.XR.Interaction.Toolkit
     public abstract class XRBaseInteractable : MonoBehaviour, IXRSelectInteractable
     {
         public enum MovementType { VelocityTracking, Kinematic, Instantaneous }
-        public XRInteractionManager interactionManager { get; set; }
         public SelectEnterEvent selectEntered { get; set; } = new SelectEnterEvent();
-        public SelectExitEvent selectExited { get; set; } = new SelectExitEvent();
         [NonSerialized] readonly List<IXRSelectInteractor> selecting = new List<IXRSelectInteractor>();
-        public List<IXRSelectInteractor> interactorsSelecting => selecting;
         public IXRSelectInteractor firstInteractorSelecting => selecting.FirstOrDefault();
         public bool isSelected => selecting.Count > 0;
         internal void DoSelectEnter(SelectEnterEventArgs a) { OnSelectEntering(a); OnSelectEntered(a); }
@@ -90,10 +61,10 @@ namespace UnityEngine.XR.Interaction.Toolkit
         protected virtual void OnSelectEntering(SelectEnterEventArgs args) { if (!selecting.Contains(args.interactorObject)) selecting.Add(args.interactorObject); }
         protected virtual void OnSelectEntered(SelectEnterEventArgs args) => selectEntered.Invoke(args);
         protected virtual void OnSelectExiting(SelectExitEventArgs args) => selecting.Remove(args.interactorObject);
-        protected virtual void OnSelectExited(SelectExitEventArgs args) => selectExited.Invoke(args);
+        protected virtual void OnSelectExited(SelectExitEventArgs args) { }
         protected virtual void OnDisable()
         {
-            foreach (var i in selecting.ToArray()) (interactionManager ?? XRInteractionManager.For(this)).SelectExit(i, this);
+            foreach (var i in selecting.ToArray()) XRInteractionManager.For(this).SelectExit(i, this);
         }
     }
 
@@ -134,35 +105,24 @@ namespace UnityEngine.XR.Interaction.Toolkit
 
     public abstract class XRBaseInteractor : MonoBehaviour, IXRSelectInteractor
     {
-        public XRInteractionManager interactionManager { get; set; }
-        public Transform attachTransform { get; set; }
-        public SelectEnterEvent selectEntered { get; set; } = new SelectEnterEvent();
-        public SelectExitEvent selectExited { get; set; } = new SelectExitEvent();
         [NonSerialized] readonly List<IXRSelectInteractable> selected = new List<IXRSelectInteractable>();
-        public List<IXRSelectInteractable> interactablesSelected => selected;
-        public IXRSelectInteractable firstInteractableSelected => selected.FirstOrDefault();
         public bool hasSelection => selected.Count > 0;
-        public bool isPerformingManualInteraction { get; private set; }
-        public virtual Transform GetAttachTransform(IXRInteractable interactable) => attachTransform != null ? attachTransform : transform;
-        XRInteractionManager Manager => interactionManager != null ? interactionManager : interactionManager = XRInteractionManager.For(this);
-        internal void SelectEntering(IXRSelectInteractable i) { if (!selected.Contains(i)) selected.Add(i); selectEntered.Invoke(new SelectEnterEventArgs { interactorObject = this, interactableObject = i, manager = Manager }); }
-        internal void SelectExiting(IXRSelectInteractable i) { if (selected.Remove(i)) selectExited.Invoke(new SelectExitEventArgs { interactorObject = this, interactableObject = i, manager = Manager }); }
+        public virtual Transform GetAttachTransform(IXRInteractable interactable) => transform;
+        XRInteractionManager manager;
+        XRInteractionManager Manager => manager != null ? manager : manager = XRInteractionManager.For(this);
+        internal void SelectEntering(IXRSelectInteractable i) { if (!selected.Contains(i)) selected.Add(i); }
+        internal void SelectExiting(IXRSelectInteractable i) => selected.Remove(i);
         /// <summary>Selects the interactable at once (the package does it on the manager's next update).</summary>
-        public virtual void StartManualInteraction(IXRSelectInteractable interactable)
-        {
-            isPerformingManualInteraction = true;
-            Manager.SelectEnter(this, interactable);
-        }
+        public virtual void StartManualInteraction(IXRSelectInteractable interactable) => Manager.SelectEnter(this, interactable);
         public virtual void EndManualInteraction()
         {
-            isPerformingManualInteraction = false;
             foreach (var i in selected.ToArray()) Manager.SelectExit(this, i);
         }
     }
     /// <summary>Its 3D hit is the object the host points at (Player.PointedAt).</summary>
     public class XRRayInteractor : XRBaseInteractor
     {
-        public bool TryGetCurrent3DRaycastHit(out RaycastHit raycastHit) => Physics.Hit(transform.position, Physics.DefaultRaycastLayers, out raycastHit);
+        public bool TryGetCurrent3DRaycastHit(out RaycastHit raycastHit) => Physics.Hit(out raycastHit);
     }
 
 
@@ -206,21 +166,18 @@ namespace UnityEngine.InputSystem
         public InputAction() { }
         public InputAction(string name = null, InputActionType type = default, string binding = null) { m_Name = name; m_Binding = binding; }
         public string name => m_Name;
-        [field: NonSerialized] public bool enabled { get; private set; }
-        public void Enable() { enabled = true; if (!live.Contains(this)) live.Add(this); }
-        public void Disable() { enabled = false; live.Remove(this); }
+        public void Enable() { if (!live.Contains(this)) live.Add(this); }
         internal static void Key(KeyCode key, bool down)
         {
             foreach (var a in live.ToArray())
                 if (string.Equals(a.m_Binding, "<Keyboard>/" + key, StringComparison.OrdinalIgnoreCase))
                 {
-                    var c = new CallbackContext { action = a };
-                    if (down) { a.started?.Invoke(c); a.performed?.Invoke(c); } else a.canceled?.Invoke(c);
+                    if (down) a.started?.Invoke(default); else a.canceled?.Invoke(default);
                 }
         }
         internal static void Reset() => live.Clear();
-        public event Action<CallbackContext> started, performed, canceled;
-        public struct CallbackContext { public InputAction action { get; internal set; } }
+        public event Action<CallbackContext> started, canceled;
+        public struct CallbackContext { }
         public override string ToString() => m_Name;
     }
     public sealed class InputActionReference : ScriptableObject

@@ -25,13 +25,12 @@ namespace UnityEngine.StandIn
         public static string ActiveSceneName { get; private set; } = "";
 
         // ---------- state ----------
-        internal static double Now, SceneStart;
+        internal static double Now;
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static List<Component> pending = new List<Component>(), suspended = new List<Component>();
         static readonly List<Object> toDestroy = new List<Object>();
-        static readonly List<(double at, Object obj)> timedDestroy = new List<(double, Object)>();
         static readonly HashSet<Object> dying = new HashSet<Object>();
         internal static readonly List<IInFlight> inFlight = new List<IInFlight>();
         internal static readonly List<AsyncOperation> sceneOps = new List<AsyncOperation>();
@@ -96,9 +95,9 @@ namespace UnityEngine.StandIn
         public static void Reset()
         {
             foreach (var r in Roots().ToList()) DestroyNow(r);
-            objects.Clear(); behaviours.Clear(); coroutines.Clear(); pending.Clear(); suspended.Clear(); toDestroy.Clear(); timedDestroy.Clear();
+            objects.Clear(); behaviours.Clear(); coroutines.Clear(); pending.Clear(); suspended.Clear(); toDestroy.Clear();
             inFlight.Clear(); sceneOps.Clear(); sceneOpNames.Clear(); AssetBundle.UnloadAll();
-            queuedScene = null; Now = SceneStart = 0; FrameCount = 0; QuitRequested = false; ActiveSceneName = ""; PointedAt = null; dead = 0;
+            queuedScene = null; Now = 0; FrameCount = 0; QuitRequested = false; ActiveSceneName = ""; PointedAt = null; dead = 0;
             Input.Reset();
         }
 
@@ -108,7 +107,7 @@ namespace UnityEngine.StandIn
         {
             foreach (var r in Roots().ToList()) if (!r.dontDestroy) DestroyNow(r);
             Compact();
-            ActiveSceneName = name; SceneStart = Now;
+            ActiveSceneName = name;
             building = true;
             try { SceneBuilder?.Invoke(name); }
             finally { CloseBuild(); }
@@ -175,10 +174,9 @@ namespace UnityEngine.StandIn
         }
 
         // ---------- destroy ----------
-        internal static void Destroy(Object obj, float t)
+        internal static void Destroy(Object obj)
         {
-            if (!Object.Alive(obj)) return;
-            if (t > 0) timedDestroy.Add((Now + t, obj)); else toDestroy.Add(obj);
+            if (Object.Alive(obj)) toDestroy.Add(obj);
         }
         internal static void DestroyNow(Object obj)
         {
@@ -263,7 +261,7 @@ namespace UnityEngine.StandIn
         }
 
         // ---------- coroutines ----------
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
             if (!Object.Alive(owner) || !owner.go.activeInHierarchy)
@@ -271,7 +269,7 @@ namespace UnityEngine.StandIn
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{owner?.go?.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, root = routine, methodName = name };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Step(co);
@@ -350,7 +348,6 @@ namespace UnityEngine.StandIn
             if (inFrame) throw new InvalidOperationException("Player.Frame() called inside a frame");
             while (inFlight.Count > 0) { var l = inFlight.ToArray(); inFlight.Clear(); foreach (var r in l) r.Complete(); }
             FrameCount++; Now += FrameTime;
-            foreach (var d in timedDestroy.Where(d => d.at <= Now + 1e-6).ToList()) { timedDestroy.Remove(d); toDestroy.Add(d.obj); }
             inFrame = true;
             try
             {
@@ -358,7 +355,7 @@ namespace UnityEngine.StandIn
                     if (!mb.destroyed && mb.awoken && mb.enabledCalled && !mb.started)
                     {
                         mb.started = true;
-                        if (Call(mb, "Start") is IEnumerator e && Object.Alive(mb) && mb.go.activeInHierarchy) StartCoroutine(mb, e, "Start");
+                        if (Call(mb, "Start") is IEnumerator e && Object.Alive(mb) && mb.go.activeInHierarchy) StartCoroutine(mb, e);
                     }
                 Input.DispatchMouse();
                 foreach (var mb in behaviours.ToArray()) if (!mb.destroyed && mb.started && mb.enabledCalled) Call(mb, "Update");
@@ -397,10 +394,8 @@ namespace UnityEngine.StandIn
         // ---------- input fed by the host ----------
         /// <summary>What raycasts hit; null = nothing.</summary>
         public static GameObject PointedAt { get; set; }
-        /// <summary>Input.mousePosition (screen pixels).</summary>
-        public static Vector3 MousePosition { get => Input.mouse; set => Input.mouse = value; }
-        public static void KeyDown(KeyCode key) { Input.held.Add(key); Input.down.Add(key); InputSystem.InputAction.Key(key, true); }
-        public static void KeyUp(KeyCode key) { Input.held.Remove(key); Input.up.Add(key); InputSystem.InputAction.Key(key, false); }
+        public static void KeyDown(KeyCode key) { Input.down.Add(key); InputSystem.InputAction.Key(key, true); }
+        public static void KeyUp(KeyCode key) { Input.up.Add(key); InputSystem.InputAction.Key(key, false); }
         public static void MouseDown(int button) => Input.Press(button, true);
         public static void MouseUp(int button) => Input.Press(button, false);
         public static void SetAxis(string name, float value) => Input.axes[name] = value;

@@ -127,7 +127,7 @@ namespace UnityEngine.StandIn
         }
 
         // ---------- Instantiate ----------
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Instantiate(Object original, Transform parent, Vector3? pos, Quaternion? rot)
         {
             if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var src = original as GameObject ?? (original as Component)?.gameObject;
@@ -139,8 +139,8 @@ namespace UnityEngine.StandIn
                 foreach (var kv in map.ToList())
                     if (kv.Key is Component oc && !(oc is Transform)) CopyFields(oc, kv.Value, map);
                 copy.name = src.name + "(Clone)";
-                if (parent == null || worldStays) { copy.tr.lp = src.tr.position; copy.tr.lr = src.tr.rotation; }
-                if (parent != null) copy.tr.SetParent(parent, worldStays);
+                if (parent == null) { copy.tr.lp = src.tr.position; copy.tr.lr = src.tr.rotation; }
+                else copy.tr.SetParent(parent, false);
                 if (pos != null) { copy.tr.position = pos.Value; copy.tr.rotation = rot.Value; }
             });
             return map[original];
@@ -247,26 +247,26 @@ namespace UnityEngine.StandIn
             ContractResolver = new Resolver(), MissingMemberHandling = MissingMemberHandling.Ignore,
             ObjectCreationHandling = ObjectCreationHandling.Replace, ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
         });
-        internal static string ToJson(object obj, bool pretty)
+        internal static string ToJson(object obj)
         {
             if (obj == null) return "";
             var t = obj.GetType();
             if (t.IsPrimitive || obj is string || obj is IEnumerable) return "{}";
             var sw = new StringWriter();
-            using (var w = new JsonTextWriter(sw) { Formatting = pretty ? Formatting.Indented : Formatting.None, Indentation = 4 }) json.Serialize(w, obj);
+            using (var w = new JsonTextWriter(sw)) json.Serialize(w, obj);
             return sw.ToString();
         }
-        internal static object FromJson(string text, Type t, object target)
+        internal static object FromJson(string text, Type t)
         {
-            if (string.IsNullOrWhiteSpace(text)) return target;
-            if (target == null && typeof(Object).IsAssignableFrom(t)) throw new ArgumentException($"Cannot deserialize JSON to new instances of type '{t.Name}.'");
+            if (string.IsNullOrWhiteSpace(text)) return null;
+            if (typeof(Object).IsAssignableFrom(t)) throw new ArgumentException($"Cannot deserialize JSON to new instances of type '{t.Name}.'");
             var first = text.TrimStart()[0];
             if (first != '{') throw new ArgumentException(first == '[' ? "JSON must represent an object type." : "JSON parse error: Invalid value.");
+            object target;
             try
             {
                 using var r = new JsonTextReader(new StringReader(text));
-                if (target == null) target = json.Deserialize(r, t);
-                else json.Populate(r, target);
+                target = json.Deserialize(r, t);
             }
             catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message); }
             FillNested(target);
@@ -279,10 +279,7 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => Serialization.ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint) => Serialization.ToJson(obj, prettyPrint);
-        public static T FromJson<T>(string json) { var r = Serialization.FromJson(json, typeof(T), null); return r == null ? default : (T)r; }
-        public static object FromJson(string json, Type type) => Serialization.FromJson(json, type, null);
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => Serialization.FromJson(json, objectToOverwrite.GetType(), objectToOverwrite);
+        public static string ToJson(object obj) => Serialization.ToJson(obj);
+        public static T FromJson<T>(string json) { var r = Serialization.FromJson(json, typeof(T)); return r == null ? default : (T)r; }
     }
 }
