@@ -35,7 +35,9 @@ namespace Tests
             StoreManeger.Login.isLoggedIn = false;
             Switch_Mode.isAdmin = false;
             VersionChecker.isVersionCheckDone = false;
-            Program.Setup(Options.Parse(new[] { "--server", Server.BaseUrl, "--data", PlayerData, "--platform", platform }.Concat(xr)));
+            var options = Options.Parse(new[] { "--server", Server.BaseUrl, "--data", PlayerData, "--platform", platform });
+            options.Xr = xr;
+            Program.Setup(options);
             Assert.True(Player.RunUntil(() => StoreManeger.StoreData.ins != null && StoreManeger.StoreData.ins.storeDataIsLoaded, 30), "the stores did not load");
         }
 
@@ -51,10 +53,5 @@ namespace Tests
             Server.Dispose();
             try { Directory.Delete(root, true); } catch (IOException) { }
         }
-    }
-
-    static class ArgsExtensions
-    {
-        public static string[] Concat(this string[] args, bool xr) => xr ? [.. args, "--xr"] : args;
     }
 }

@@ -234,7 +234,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();
-            Player.sceneOps.Add(op); Player.sceneOpNames[op] = sceneName;
+            Player.sceneOps.Add((op, sceneName));
             return op;
         }
     }

@@ -33,8 +33,7 @@ namespace UnityEngine.StandIn
         static readonly List<Object> toDestroy = new List<Object>();
         static readonly HashSet<Object> dying = new HashSet<Object>();
         internal static readonly List<IInFlight> inFlight = new List<IInFlight>();
-        internal static readonly List<AsyncOperation> sceneOps = new List<AsyncOperation>();
-        internal static readonly Dictionary<AsyncOperation, string> sceneOpNames = new Dictionary<AsyncOperation, string>();
+        internal static readonly List<(AsyncOperation op, string scene)> sceneOps = new List<(AsyncOperation, string)>();
         static bool building, inFrame;
         static int suspendDepth, lastOrder, dead;
         static string queuedScene;
@@ -96,7 +95,7 @@ namespace UnityEngine.StandIn
         {
             foreach (var r in Roots().ToList()) DestroyNow(r);
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); pending.Clear(); suspended.Clear(); toDestroy.Clear();
-            inFlight.Clear(); sceneOps.Clear(); sceneOpNames.Clear(); AssetBundle.UnloadAll();
+            inFlight.Clear(); sceneOps.Clear(); AssetBundle.UnloadAll();
             queuedScene = null; Now = 0; FrameCount = 0; QuitRequested = false; ActiveSceneName = ""; PointedAt = null; dead = 0;
             Input.Reset();
         }
@@ -367,10 +366,10 @@ namespace UnityEngine.StandIn
             finally { inFrame = false; }
             coroutines.RemoveAll(c => c.done);
             Compact();
-            foreach (var op in sceneOps.ToArray())
+            foreach (var (op, scene) in sceneOps.ToArray())
             {
                 op.prog = 0.9f;
-                if (op.allowSceneActivation) { sceneOps.Remove(op); LoadScene(sceneOpNames[op]); sceneOpNames.Remove(op); op.Finish(); }
+                if (op.allowSceneActivation) { sceneOps.Remove((op, scene)); LoadScene(scene); op.Finish(); }
             }
             if (queuedScene != null) { var s = queuedScene; queuedScene = null; LoadScene(s); }
             Input.EndFrame();
