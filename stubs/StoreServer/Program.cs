@@ -264,8 +264,6 @@ public sealed class Server : IDisposable
 
     Reply StaticFile(string relative)
     {
-        // items_info.json is the catalogue table itself, so downloads always match fetch_items.php.
-        if (relative == "data/items_info.json") return Reply.Json(Load<List<ItemInfo>>("items_info.json"));
         var path = Inside(ResDir, relative);
         if (path == null || !System.IO.File.Exists(path)) return Reply.NotFound();
         string type = Path.GetExtension(path).ToLowerInvariant() switch
