@@ -47,28 +47,25 @@ namespace Host
             return b;
         }
 
-        public static InputField Input(string name, GameObject parent)
-        {
-            return UI<InputField>(name, parent);
-        }
-
         /// <summary>Sets a field the way the inspector does: public or [SerializeField] private, on the class or a base class.</summary>
         public static void Set(object target, string field, object value)
         {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, Fields | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(f.IsStatic ? null : target, value); return; }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
+            FieldInfo f = Field(target, field);
+            f.SetValue(f.IsStatic ? null : target, value);
         }
 
         public static T Get<T>(object target, string field)
         {
+            FieldInfo f = Field(target, field);
+            return (T)f.GetValue(f.IsStatic ? null : target);
+        }
+
+        static FieldInfo Field(object target, string field)
+        {
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
                 FieldInfo f = t.GetField(field, Fields | BindingFlags.DeclaredOnly);
-                if (f != null) return (T)f.GetValue(f.IsStatic ? null : target);
+                if (f != null) return f;
             }
             throw new MissingFieldException(target.GetType().Name, field);
         }
