@@ -348,11 +348,11 @@ public class AddressManager : MonoBehaviour {
     public IEnumerator InsertAddress(StoreManeger.AddressData newAddress, Action<int?> onComplete) {
         string localPath = StoreManeger.StoreDirectory.PhpPath + "insert_address.php";
 
-        // The two fields are defaulted to "0" only when both are empty. The posted body comes from
-        // newAddress, not from these fields.
+        // The two fields are defaulted to "0" only when both are empty, in the fields and in the
+        // posted newAddress.
         if (string.IsNullOrEmpty(Input_Building.text) && string.IsNullOrEmpty(Input_Floor.text)) {
-            Input_Building.text = "0";
-            Input_Floor.text = "0";
+            Input_Building.text = newAddress.building = "0";
+            Input_Floor.text = newAddress.floor = "0";
         }
 
         StoreManeger.AddressData address = newAddress;

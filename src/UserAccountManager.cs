@@ -137,6 +137,15 @@ public class UserAccountManager : AddressManager
         });
 
         StartCoroutine(GetAddresses());
+
+        // Each later sign-in (after a log-out) lists that user's own addresses
+        while (true)
+        {
+            yield return new WaitUntil(() => !Login.isLoggedIn);
+            yield return new WaitUntil(() => Login.isLoggedIn);
+            selectedAddress = new AddressData();
+            StartCoroutine(GetAddresses());
+        }
     }
     #endregion
     #region Account Details
@@ -415,11 +424,7 @@ public class UserAccountManager : AddressManager
     {
         yield return new WaitUntil(() => GetUsersData.ins.isUserDataLoaded);
 
-        string username = PlayerPrefs.GetString("User"); // Get username from PlayerPrefs
-        string password = PlayerPrefs.GetString("Pass"); // Get password from PlayerPrefs
-
-
-        // Find user details by matching username
+        // Find user details by the signed-in user's id (PlayerPrefs keep the name only with "remember me")
         List<RowData> userRows = GetUsersData.ins.tableData.rows;
 
         if (userRows == null || userRows.Count == 0)
@@ -428,10 +433,7 @@ public class UserAccountManager : AddressManager
             yield break;
         }
 
-        RowData userDetails = userRows.FirstOrDefault(row =>
-            row.name.Trim().ToLower() ==
-            username.Trim().ToLower() && row.pass.Trim() == password.Trim()
-        );
+        RowData userDetails = userRows.FirstOrDefault(row => row.id == Login.ins.userID);
 
         if (userDetails != null)
         {

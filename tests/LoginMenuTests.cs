@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Host;
+using Newtonsoft.Json.Linq;
 using StoreManeger;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -134,7 +135,9 @@ namespace Tests
         public void RegisterAddsAnInactiveUserWhoActivatesAndSignsIn()
         {
             using var s = new Session();
-            Do(s, "click Btn_SignUp", "click Btn_Next");
+            SignIn(s, "newcomer", "1234");   // an inactive sign-in first: Activate then goes to the user registered after it
+            Assert.True(s.Until(() => Active("Activation_Frame")));
+            Do(s, "click Btn_Activation_Back", "click Btn_SignUp", "click Btn_Next");
             Register(s, "dana", "no-at-sign");
             Assert.Equal("Please fill all information correctly", Text("Login.txt_Status"));
             Register(s, "Customer", "dana@example.com");
@@ -299,18 +302,14 @@ namespace Tests
         // ------------------------------------------------------------------ issue 7
 
         [Fact]
-        public void AccountDetailsShowTheUserOrRetryWhenTheRememberedUserIsUnknown()
+        public void AccountDetailsShowTheSignedInUserWithOrWithoutRememberMe()
         {
             using var s = new Session();
-            SignInCustomer(s);
+            SignIn(s, "customer", "1234", remember: false);
             Assert.True(s.Until(() => Text("txtUsername") == "customer" && !Active("Frame_Cover")));
             Assert.Equal("0790000001", Text("txtPhone"));
             Assert.Equal("customer@example.com", Text("txtEmail"));
             Assert.Equal("1234", Text("Input_ShowPassword"));
-
-            LogOut(s);
-            SignIn(s, "customer", "1234", remember: false);
-            Assert.True(s.Until(() => Active("Frame_Cover") && Text("Frame_Cover") == "Account details not loaded, try again later"));
         }
 
         [Fact]
@@ -328,23 +327,45 @@ namespace Tests
 
             Do(s, "click showNewAddressPanelBtn", "wait 1", "choose citiesDropdown Irbid");
             Assert.Contains("options=[University District]", s.Show("areasDropdown"));
-            Do(s, "type Input_Building 7", "type Input_Floor 1", "click addNewAddressBtn");
+            s.Run("click addNewAddressBtn");   // building and floor left empty: posted as "0" and "0"
             Assert.True(s.Until(() => UserAccountManager.instance.addressesDropdown.options.Count == 2));
             Do(s, "click closeNewAddressPanelBtn", "wait 1");
             string added = UserAccountManager.instance.addressesDropdown.options[1].text;
             Assert.StartsWith("Irbid, University District, ", added);
-            Assert.EndsWith(", 7, 1", added);
-            Assert.Contains("\"building\": \"7\"", ServerFile(s, "addresses.json"));
+            Assert.EndsWith(", 0, 0", added);
+            var posted = JArray.Parse(ServerFile(s, "addresses.json")).Last;
+            Assert.Equal(("0", "0"), ((string)posted["building"], (string)posted["floor"]));
 
             s.Run("choose addressesDropdown 1");
-            Assert.Equal("7", Text("uInput_Building"));
+            Assert.Equal("0", Text("uInput_Building"));
             Do(s, "type uInput_Building 9", "click applyChangesBtn");
-            Assert.True(s.Until(() => UserAccountManager.instance.addressesDropdown.options.Any(o => o.text.EndsWith(", 9, 1"))));
+            Assert.True(s.Until(() => UserAccountManager.instance.addressesDropdown.options.Any(o => o.text.EndsWith(", 9, 0"))));
             Assert.Contains("\"building\": \"9\"", ServerFile(s, "addresses.json"));
 
             Do(s, "choose addressesDropdown 1", "click deleteAddressBtn");
             Assert.True(s.Until(() => UserAccountManager.instance.addressesDropdown.options.Count == 1));
             Assert.DoesNotContain("\"building\": \"9\"", File.ReadAllText(Local(s, "Addresses.json")));
+        }
+
+        [Fact]
+        public void EachSignInListsThatUsersOwnAddresses()
+        {
+            using var s = new Session();
+            string users = Path.Combine(s.ServerData, "users.json"), addresses = Path.Combine(s.ServerData, "addresses.json");
+            File.WriteAllText(users, File.ReadAllText(users).Replace("\"status\": 1", "\"status\": 0"));   // newcomer active
+            var rows = JArray.Parse(File.ReadAllText(addresses));
+            var own = (JObject)rows[0].DeepClone();
+            own["id"] = 2; own["user_id"] = 2; own["building"] = "5"; own["floor"] = "2";
+            rows.Add(own);
+            File.WriteAllText(addresses, rows.ToString());
+            s.Start();
+            SignInCustomer(s);
+            Assert.True(s.Until(() => UserAccountManager.instance.addressesDropdown.options.Count == 1 && AddressManager.ins.selectedAddress.id == 1));
+
+            LogOut(s);
+            SignIn(s, "newcomer", "1234");
+            Assert.True(s.Until(() => AddressManager.ins.selectedAddress.id == 2));
+            Assert.Contains("options=[Amman, Abdoun, Cairo St, 5, 2]", s.Show("addressesDropdown"));
         }
 
         [Fact]

@@ -220,6 +220,9 @@ namespace Tests
             Assert.True(User_Settings.ins.Btn_Settings.interactable);
         }
 
+        static bool LightsAgree(User_Settings u) =>
+            u.Light_Toggle.isOn == Active("_Lighting") && u.Light_W_RP.isOn == Active("_Lighting_With_RP") && u.Light_Local.isOn == Active("_Lighting_Local");
+
         [Fact]
         public void SettingsApplyAreSavedAndComeBackOnTheNextEntry()
         {
@@ -227,6 +230,7 @@ namespace Tests
             Assert.True(Active("Tutorial_Frame"));
             Run(s, "toggle Img_Toggle on", "click Btn_Settings");
             Assert.True(Active("Settings_Panel"));
+            Assert.True(LightsAgree(User_Settings.ins) && !User_Settings.ins.Light_Toggle.isOn);   // a first entry: the code's defaults, lights off
             foreach (var t in new[] { "Light_Toggle", "Light_W_Temp", "Light_Local" }) s.Run($"toggle {t} on");
             Assert.True(Active("_Lighting") && Active("_Lighting_Local") && !Active("_Lighting_With_RP"));
             Assert.Equal(new Color32(255, 255, 200, 255), (Color32)GameObject.Find("Lamp_1").GetComponent<Light>().color);
@@ -243,6 +247,8 @@ namespace Tests
             Assert.False(Active("Tutorial_Frame"));
             Assert.Equal(0, QualitySettings.GetQualityLevel());
             Assert.True(User_Settings.ins.togglePerformant.isOn && User_Settings.ins.Light_W_Temp.isOn && !User_Settings.ins.Light_W_RP.isOn);
+            Assert.True(LightsAgree(User_Settings.ins) && Active("_Lighting"));
+            Assert.Equal(new Color32(255, 255, 200, 255), (Color32)GameObject.Find("Lamp_1").GetComponent<Light>().color);
             Assert.Equal((2f, NexusCharacterSystem.CharMovement.Key.Z), (User_Settings.ins.renderScaleSlider.value, User_Settings.ins.selectedKey));
         }
 

@@ -213,7 +213,7 @@ namespace Host
                 ("txt_Look_Dropdown", settingsTexts[2]), ("keyDropdown", keyDropdown));
             foreach (string name in lightToggles)
             {
-                var t = Toggle(name, settings, false);
+                var t = Toggle(name, settings, name != "Light_W_Temp");   // as the scene's lights stand: on, lamps white
                 t.onValueChanged.AddListener(_ => user.Change_Settings());
                 B.Set(user, name, t);
             }

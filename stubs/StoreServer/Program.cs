@@ -1,7 +1,7 @@
 // Replaces the store's PHP backend (the scripts under StoreDirectory.PhpPath) and its file host
 // (the files under StoreDirectory.WebAssetsPath) with a small working server: an HttpListener on
 // 127.0.0.1 that keeps its tables as JSON files in a data folder, filled from seed/ when empty.
-// Requests, JSON types and texts: shared/server-contract.md; extra endpoints: notes/player-api.md.
+// Requests, JSON types and texts: as the client's calls in src/ send and read them (README.md).
 //   dotnet run --project stubs/StoreServer -- --port 8080 --data DIR
 using System.Globalization;
 using System.Net;

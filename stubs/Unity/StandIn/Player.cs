@@ -1,5 +1,5 @@
 // Stands in for the Unity player itself: the host-facing API (options, scene builds, frames, input, lookups)
-// and the player loop that runs the life cycle messages and coroutines. Not a Unity API; see notes/player-api.md.
+// and the player loop that runs the life cycle messages and coroutines. Not a Unity API.
 using System;
 using System.Collections;
 using System.Collections.Generic;
