@@ -325,8 +325,8 @@ public class AddressManager : MonoBehaviour {
         }
 
         addressesDropdown.AddOptions(addressLabels);
-        // Each call adds another listener without removing the earlier ones. After repeated
-        // repopulation, OnAddressSelected runs once per call made so far.
+        // The earlier listener is removed first, so OnAddressSelected runs once per change.
+        addressesDropdown.onValueChanged.RemoveListener(OnAddressSelected);
         addressesDropdown.onValueChanged.AddListener(OnAddressSelected);
 
         // If the list is empty, index 0 has no mapping. In that case only a warning is logged, and

@@ -57,5 +57,11 @@ public class TrackProgress : MonoBehaviour
 
             yield return null; // Wait until the next frame
         }
+
+        // The bar is full once the request is done, also when it ends between two frames
+        if (progressBar != null)
+        {
+            progressBar.value = progressBar.maxValue;
+        }
     }
 }

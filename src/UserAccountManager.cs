@@ -158,6 +158,7 @@ public class UserAccountManager : AddressManager
         AddressManager.ins.Input_Floor = uInput_Floor.GetComponent<TMP_InputField>();
 
         yield return StartCoroutine(AddressManager.ins.LoadData());
+        AddressManager.ins.addressesDropdown.onValueChanged.RemoveListener(OnAddressSelection);
         AddressManager.ins.addressesDropdown.onValueChanged.AddListener(OnAddressSelection);
         OnAddressSelection(addressesDropdown.value);
     }
@@ -243,11 +244,9 @@ public class UserAccountManager : AddressManager
             status = "0"
         };
 
-        InsertAddressToLocalFile(updateAddress.user_id, updateAddress.id, updateAddress);
-
         string updateJson = JsonUtility.ToJson(updateAddress);
 
-        UnityWebRequest www = new UnityWebRequest(updateUrl, "POST");
+        using UnityWebRequest www = new UnityWebRequest(updateUrl, "POST");
 
         byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(updateJson);
 
@@ -262,6 +261,8 @@ public class UserAccountManager : AddressManager
         if (www.result == UnityWebRequest.Result.Success)
         {
             Debug.Log("Address updated successfully: " + www.downloadHandler.text);
+            // The local file takes the change only once the server has it
+            InsertAddressToLocalFile(updateAddress.user_id, updateAddress.id, updateAddress);
         }
         else
         {
@@ -559,7 +560,7 @@ public class UserAccountManager : AddressManager
         form.AddField("id", id);
         form.AddField("pass", newPassword);
 
-        UnityWebRequest request = UnityWebRequest.Post(updatePassURL, form);
+        using UnityWebRequest request = UnityWebRequest.Post(updatePassURL, form);
 
         yield return request.SendWebRequest();
 

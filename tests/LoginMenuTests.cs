@@ -128,8 +128,8 @@ namespace Tests
             Assert.Equal("|", Text("Input_User") + "|" + Text("Input_Password"));
         }
 
-        static void Register(Session s, string name, string email) =>
-            Do(s, "type Input_New_User " + name, "type Input_New_Password pw1", "type Input_Phone 0791234567", "type Input_email " + email, "type Input_Address Main St 1", "type Input_City Amman", "click Btn_Register");
+        static void Register(Session s, string name, string email, string phone = "0791234567") =>
+            Do(s, "type Input_New_User " + name, "type Input_New_Password pw1", "type Input_Phone " + phone, "type Input_email " + email, "type Input_Address Main St 1", "type Input_City Amman", "choose dropdown_Country Germany", "click Btn_Register");
 
         [Fact]
         public void RegisterAddsAnInactiveUserWhoActivatesAndSignsIn()
@@ -140,12 +140,19 @@ namespace Tests
             Do(s, "click Btn_Activation_Back", "click Btn_SignUp", "click Btn_Next");
             Register(s, "dana", "no-at-sign");
             Assert.Equal("Please fill all information correctly", Text("Login.txt_Status"));
+            Register(s, "dana", "dana@example.com", "\"+962 79 123 4567\"");   // a phone that is no number: asked again, the form stays usable
+            Assert.Equal("Please fill all information correctly", Text("Login.txt_Status"));
+            Assert.True(Login.ins.Btn_Register.interactable && !Active("Img_Register_load"));
             Register(s, "Customer", "dana@example.com");
             Assert.True(s.Until(() => Text("Login.txt_Status") == "User exists, try another name"));
+            var logged = new List<string>();
+            Player.Logged += (type, text) => logged.Add(text);
             Register(s, "dana", "dana@example.com");
             Assert.True(s.Until(() => Active("Activation_Frame")));
             Assert.Equal("Your account has been created, Activate it", Text("Login.txt_Status"));
-            Assert.Contains("\"name\": \"dana\"", ServerFile(s, "users.json"));
+            var dana = JArray.Parse(ServerFile(s, "users.json")).Single(u => (string)u["name"] == "dana");
+            Assert.Equal("Main St 1|Amman|Germany", $"{dana["address"]}|{dana["city"]}|{dana["country"]}");
+            Assert.DoesNotContain(logged, line => line.Contains("pw1"));   // the password is not logged
             Assert.Contains(GetUsersData.ins.tableData.rows, r => r.name == "dana" && r.status == 1);
 
             Do(s, "type Input_OTP " + Code(s, "dana@example.com"), "click Btn_Activate");

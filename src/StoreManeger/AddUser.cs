@@ -21,8 +21,8 @@ namespace StoreManeger
         {
             string url = StoreDirectory.PhpPath + "AddUser.php";
             string jsonUserData = JsonUtility.ToJson(newUser);
-            Debug.Log("Sending new user data ... " + jsonUserData);
-            UnityWebRequest request = new UnityWebRequest(url, "POST");
+            Debug.Log("Sending new user data ... " + newUser.name);
+            using UnityWebRequest request = new UnityWebRequest(url, "POST");
             byte[] bodyRaw = new System.Text.UTF8Encoding().GetBytes(jsonUserData);
             request.uploadHandler = new UploadHandlerRaw(bodyRaw);
             request.downloadHandler = new DownloadHandlerBuffer();
@@ -56,6 +56,9 @@ namespace StoreManeger
             public string pass;
             public int phone;
             public string email;
+            public string address;
+            public string city;
+            public string country;
             public string own;
             public int status;
         }

@@ -66,7 +66,7 @@ namespace StoreManeger
             // duplicate the list.
             Clear_char_Container();
             // First, get the list of all files in the folder
-            UnityWebRequest listRequest = UnityWebRequest.Get(StoreDirectory.PhpPath + "Char_Thumbs.php");
+            using UnityWebRequest listRequest = UnityWebRequest.Get(StoreDirectory.PhpPath + "Char_Thumbs.php");
             // The thumbnails are fetched one after another, so the button order matches the order
             // of the server list.
             yield return listRequest.SendWebRequest();
@@ -91,7 +91,7 @@ namespace StoreManeger
                 {
                     string url = StoreDirectory.WebAssetsPath + "characters/thumbs/" + fileName;
 
-                    UnityWebRequest imageRequest = UnityWebRequestTexture.GetTexture(url);
+                    using UnityWebRequest imageRequest = UnityWebRequestTexture.GetTexture(url);
                     yield return imageRequest.SendWebRequest();
 
                     if (imageRequest.result == UnityWebRequest.Result.Success)
@@ -181,7 +181,7 @@ namespace StoreManeger
             // change while a download runs.
             string audioUrl = StoreDirectory.webAvatarPath + Char_Name_Preview.text;
             Debug.Log("Avatar web url: " + audioUrl);
-            UnityWebRequest request = UnityWebRequest.Get(audioUrl);
+            using UnityWebRequest request = UnityWebRequest.Get(audioUrl);
             // The request is not yielded here so that the loop below can update the progress text
             // every frame.
             request.SendWebRequest();
@@ -204,6 +204,13 @@ namespace StoreManeger
                 Debug.LogError("Error downloading AssetBundle: " + request.error);
                 downloadAvatar_Btn.interactable = true;
                 downloadAvatar_Btn.GetComponentInChildren<Text>().text = "Download Avatar";
+                // The avatar loaded before stays in use, so shopping is open again as before the download
+                is_Avatar_Downloaded = true;
+                if (StoreData.ins.selected_store_id > 0)
+                {
+                    Login.ins.Btn_Start_Shopping.interactable = true;
+                }
+                Login.ins.Btn_Start_Shopping.GetComponentInChildren<Text>().text = "Start Shopping";
             }
             else
             {

@@ -33,7 +33,7 @@ namespace StoreManeger
 
             string url = StoreDirectory.PhpPath + "GetUsersData.php";
 
-            UnityWebRequest www = UnityWebRequest.Get(url);
+            using UnityWebRequest www = UnityWebRequest.Get(url);
             www.SendWebRequest(); // Start the request
 
             // The result is read after this coroutine returns, so it has to wait until the request

@@ -73,7 +73,7 @@ namespace StoreManeger
 
             string url = StoreDirectory.PhpPath + "GetStores.php"; 
 
-            UnityWebRequest www = UnityWebRequest.Get(url);
+            using UnityWebRequest www = UnityWebRequest.Get(url);
             www.SendWebRequest();
 
             // The request was already started above; this only waits on it while the progress bar
@@ -251,7 +251,7 @@ namespace StoreManeger
         /// BtnNum is the row index into storeButton, not a count of created buttons.
         /// </summary>
         IEnumerator GetTexture(string fileName , int BtnNum) {
-            UnityWebRequest request = UnityWebRequestTexture.GetTexture(StoreDirectory.WebAssetStoresLogosPath + fileName);
+            using UnityWebRequest request = UnityWebRequestTexture.GetTexture(StoreDirectory.WebAssetStoresLogosPath + fileName);
             request.SendWebRequest();
 
             yield return StartCoroutine(TrackProgress.ins.RequestProgress (request, TrackProgress.ins.progressBar));
@@ -306,7 +306,7 @@ namespace StoreManeger
             /// <summary>
             /// Re-applies names, ids and listeners to existing buttons by row index. It assumes
             /// storeButton still matches the current rows, and a non-"0" row there has a null
-            /// button. Each call adds another Choose_Store listener to the same buttons.
+            /// button. Each call replaces the buttons' Choose_Store listener, so a click runs it once.
             /// </summary>
             IEnumerator Refresh_StoreList() {
                 try {
@@ -325,6 +325,7 @@ namespace StoreManeger
                         Status = $"Loading Store : {tableData.rows[i].name}";
                         
                         storeButton[i].tag = "Store_Btn";
+                        storeButton[i].GetComponent<Button>().onClick.RemoveAllListeners();
                         storeButton[i].GetComponent<Button>().onClick.AddListener(() => {
                             Choose_Store();
                         });

@@ -43,7 +43,7 @@ public static class Program
 }
 
 // ---- table rows: field names and JSON types exactly as the client reads them ----
-public class User { public int id; public string name, pass, phone, email; public int own; public int status; }
+public class User { public int id; public string name, pass, phone, email, address, city, country; public int own; public int status; }
 public class StoreRow { public string id, version, name, address, phone, logo, type, status; }
 /// <summary>One store's layout and item list, kept as the JSON texts that were posted.</summary>
 public class StoreTables { public string boards = "[]"; public string items = "[]"; }
@@ -363,6 +363,7 @@ public sealed class Server : IDisposable
             id = users.Select(u => u.id).DefaultIfEmpty(0).Max() + 1,
             name = name, pass = pass,
             phone = Str(j, "phone") ?? "", email = Str(j, "email") ?? "",
+            address = Str(j, "address"), city = Str(j, "city"), country = Str(j, "country"),
             own = Str(j, "own") is { } own ? ToInt(own, "own") : 0,
             status = Str(j, "status") is { } status ? ToInt(status, "status") : 1,
         };

@@ -59,6 +59,7 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         List<UnityAction<T0>> Calls => calls ??= new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => Calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => Calls.Remove(call);
         public void RemoveAllListeners() => Calls.Clear();
         public void Invoke(T0 arg0)
         {
