@@ -196,9 +196,9 @@ public class ItemsEditor : MonoBehaviour
 
         UnityEngine.Debug.Log("Loading Stores List ...");
 
-        // The first store is loaded before any listeners are attached, so this initial load does
-        // not fire onValueChanged.
-        yield return StartCoroutine(HandleDropdownSelection(0));
+        // A store admin starts on its own store, the admin of all stores on the first one. This
+        // initial load runs before any listeners are attached, so it does not fire onValueChanged.
+        yield return StartCoroutine(HandleDropdownSelection(isNormalAdmin ? dropdownIndexToIdMap.FirstOrDefault(p => p.Value == Login.ins.AdminOwn).Key : 0));
 
 
         // Populate dropdown with options
@@ -323,6 +323,8 @@ public class ItemsEditor : MonoBehaviour
             if (request.result == UnityWebRequest.Result.ConnectionError || request.result == UnityWebRequest.Result.ProtocolError)
             {
                 UnityEngine.Debug.LogError("Error fetching data: " + request.error);
+                // The message also takes the cover frame down, so the editor can be used again.
+                StartCoroutine(ErrorMsg("Error loading items, please try later"));
                 yield break;
             }
             else

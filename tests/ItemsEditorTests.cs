@@ -26,9 +26,9 @@ namespace Tests
         static string Type => F<TMP_Dropdown>("dropdownType").options[F<TMP_Dropdown>("dropdownType").value].text;
 
         /// <summary>Signs in through LoginMenu on desktop and waits for the editor to be ready.</summary>
-        static Session SignIn(string user)
+        static Session SignIn(string user, Session s = null)
         {
-            var s = new Session();
+            s ??= new Session();
             s.Run("type Login.Input_User " + user);
             s.Run("type Login.Input_Password admin");
             s.Run("click Login.Btn_Login");
@@ -87,6 +87,25 @@ namespace Tests
             Assert.Equal(1, Login.ins.AdminOwn);
 
             GoesToStore(s, "BtnGotoStore", "Store_1");
+        }
+
+        [Fact]
+        public void AnAdminOfAnotherStoreEditsAndGoesToThatStore()
+        {
+            using var s = new Session();
+            File.WriteAllText(Path.Combine(s.ServerData, "users.json"), Server(s, "users.json").Replace("\"own\": 1,", "\"own\": 2,"));
+            s.Start(); // admin1 now owns store 2
+            SignIn("admin1", s);
+            Assert.Equal(2, Login.ins.AdminOwn);
+            Assert.Equal("2", StoreData.ins.theStore.boards[0].type);
+            Assert.True(s.Until(() => Options("dropdownItemsSort").Length == 4 && !Ed.Frame_Cover.activeSelf));
+            s.Run("choose ItemsEditor.dropdownItemsSort Corn Flakes");
+            s.Run("type ItemsEditor.inputPrice 2.75");
+            Click(s, "BtnUpdate2", "Item updated successfully");
+            Assert.Contains("2.75", Server(s, "store_data/2.json"));
+            Assert.DoesNotContain("2.75", Server(s, "store_data/1.json"));
+
+            GoesToStore(s, "BtnGotoStore", "Store_2");
         }
 
         [Fact]
@@ -178,8 +197,9 @@ namespace Tests
             s.Run("choose ItemsEditor.dropdownItemsSort Milk");
             Assert.Equal(("C002", "1.20", "0"), (Text("inputCode2"), Text("inputPrice"), Type));
 
-            s.Server.Dispose(); // the server gone: the error text shows
+            s.Server.Dispose(); // the server gone: the error texts show, and the cover goes down
             s.Run("click BtnGeneralItems");
+            Assert.True(s.Until(() => Ed.txt_Status.text == "Error loading items, please try later" && !Ed.Frame_Cover.activeSelf));
             Click(s, "BtnUpdate", "Error updating data, please try later");
         }
 
