@@ -309,6 +309,8 @@ namespace Tests
             Assert.Equal(new[] { "C001", "C002" }, Children(Container));
             Assert.NotNull(Container.transform.GetChild(0).GetChild(0).GetComponent<RawImage>().texture);
             Assert.Equal(("Breakfast", "Shelf 1", "2"), (Text("Txt_Board_Name"), Text("Txt_Shelf_Name"), Text("Txt_Shelf_Section_Num")));
+            // the shelf's items are drawn with the first half of their bundle's materials
+            Assert.Equal(new[] { "C001_Main" }, Host.Commands.Target(Coffee).GetComponent<MeshRenderer>().sharedMaterials.Select(m => m.name));
             Assert.False(Player_references.ins.charMovement.enabled);
             s.Run("mouse 1");
             Assert.False(Active("Admin_Panel"));
@@ -333,11 +335,24 @@ namespace Tests
             Assert.Equal(StoreData.itemsCodeDictionary["C004"].info.GetThump(), AdminItemUI.ins.Preview_Img.texture);
             s.Run("click Btn_Apply_Change");
             Assert.Equal(new[] { "C001", "C004", "C003" }, Children(Container));
+            Run(s, "point Container/C004", "drag Container/C001 Container/C004"); // onto the tile right after it: one place on
+            Assert.Equal(new[] { "C004", "C001", "C003" }, Children(Container));
             s.Run("click Container/C001/Btn_Delete");
             Assert.Equal(new[] { "C004", "C003" }, Children(Container));
             Assert.Equal(2, AdminItemUI.ins.Follower_Parent.transform.childCount);
             Run(s, "point Container/C003", "drag Container/C004 Container/C003");
             Assert.Equal(new[] { "C003", "C004" }, Children(Container));
+        }
+
+        [Fact]
+        public void TheAdminAddsMoreThanFifteenItemsAtOnce()
+        {
+            using var s = Admin();
+            OpenShelf(s);
+            s.Run("click Btn_Show_Add");
+            for (int i = 0; i < 16; i++) Assert.Equal("", s.Run("click Btn_Add_Dropdown"));
+            s.Run("click Btn_Apply_Add");
+            Assert.Equal(18, Container.transform.childCount);
         }
 
         [Fact]

@@ -165,6 +165,8 @@ namespace StoreManeger
             int count = 0;
 
             count = uiItemAddContainer.transform.childCount;
+            // The array starts with 15 slots; a further row makes room for itself.
+            if (count >= NewuiItemPrefab.Length) System.Array.Resize(ref NewuiItemPrefab, count + 1);
 
             NewuiItemPrefab[count] = Instantiate(uiItemPrefab, uiItemAddContainer.transform);
             NewuiItemPrefab[count].ClearOptions();
@@ -285,7 +287,8 @@ namespace StoreManeger
             {
                 Destroy(EventSystem.current.currentSelectedGameObject.transform.parent.GetComponent<DraggableElement>().Follower.gameObject.gameObject);
                 Destroy(EventSystem.current.currentSelectedGameObject.transform.parent.gameObject);
-                Content_Rect.sizeDelta = new Vector2(Container.transform.childCount * 150, 0);
+                // Destroy takes effect at the end of the frame, so the count still holds the removed item.
+                Content_Rect.sizeDelta = new Vector2((Container.transform.childCount - 1) * 150, 0);
             }
         }
 

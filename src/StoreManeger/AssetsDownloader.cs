@@ -60,8 +60,8 @@ public class AssetsDownloader : MonoBehaviour
 
     /// <summary>
     /// Looks on disk first and only downloads on a miss. result gets true when the asset is on disk
-    /// or downloaded, and false on a failed request or an unknown type. For a code missing from the
-    /// dictionary, the lookup throws before result is called.
+    /// or downloaded and saved, and false on a failed request or save, or an unknown type. For a
+    /// code missing from the dictionary, the lookup throws before result is called.
     /// </summary>
     public IEnumerator DownloadAsset(string code, System.Action<bool> result = null)
     {
@@ -98,8 +98,8 @@ public class AssetsDownloader : MonoBehaviour
                         // go through the same loader.
                         Save_To_Local("Bundle", www.downloadHandler.data, StoreDirectory.LocalAssetBundlesPath, code);
                         print("Saved To Local : " + code);
-                        Load_From_Local(code);
-                        status = true;
+                        // A failed save leaves nothing to load, and status false.
+                        status = Load_From_Local(code);
                     }
                     yield return new WaitForEndOfFrame();
                 }
@@ -121,8 +121,8 @@ public class AssetsDownloader : MonoBehaviour
                     {
                         Save_To_Local("Image", www_img.downloadHandler.data, StoreDirectory.LocalAssetBundlesImgPath, code);
                         print("Image Saved To Local : " + code);
-                        Load_From_Local(code);
-                        status = true;
+                        // A failed save leaves nothing to load, and status false.
+                        status = Load_From_Local(code);
                     }
                     yield return new WaitForEndOfFrame();
                 }
@@ -323,6 +323,7 @@ public class AssetsDownloader : MonoBehaviour
                                     mats[k].shader = shaderHigh;
                                     assetsHighMats.Add(code + k.ToString(), mats[k + half]);
                                 }
+                                frirstHalf[k] = mats[k];
                             }
                         }
                     }
@@ -334,12 +335,11 @@ public class AssetsDownloader : MonoBehaviour
                 {
                     loadedAssets.Add(code, loaded_Prefab);
                 }
-              
-
-                // false keeps loaded objects alive after the bundle is unloaded, so the stored
-                // prefab and materials still work.
-                myBundle.Unload(false);
             }
+
+            // false keeps loaded objects alive after the bundle is unloaded, so the stored
+            // prefab and materials still work.
+            myBundle.Unload(false);
 
             DelayTime = 0.05f;
             return true;

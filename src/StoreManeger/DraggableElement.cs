@@ -75,14 +75,15 @@ namespace StoreManeger
                     int childIndex = child.GetSiblingIndex();
 
                     // A tile hovered before the placeholder puts it in front of that tile. One
-                    // hovered after puts it behind.
+                    // hovered after puts it behind: SetSiblingIndex takes the placeholder out
+                    // first, which moves that tile one place down, so its old index is behind it.
                     if (childIndex < placeholder.transform.GetSiblingIndex())
                     {
                         placeholder.transform.SetSiblingIndex(childIndex);
                     }
                     else
                     {
-                        placeholder.transform.SetSiblingIndex(childIndex + 1);
+                        placeholder.transform.SetSiblingIndex(childIndex);
                     }
                     break;
                 }

@@ -91,8 +91,8 @@ namespace StoreManeger
             WWWForm itemsForm = CreateJsonForm(Login.ins.AdminOwn.ToString(), "items_json", itemsJsonData);
 
             // Send PHP (boards) with info saved in form
-            UnityWebRequest boardsRequest = UnityWebRequest.Post(boardsUpdateUrl, boardsForm);
-            UnityWebRequest itemsRequest = UnityWebRequest.Post(itemsUpdateUrl, itemsForm);
+            using UnityWebRequest boardsRequest = UnityWebRequest.Post(boardsUpdateUrl, boardsForm);
+            using UnityWebRequest itemsRequest = UnityWebRequest.Post(itemsUpdateUrl, itemsForm);
 
             // Both requests are created before either is sent, and they are then sent one after
             // the other: items are only sent after the boards request finishes.
@@ -111,12 +111,11 @@ namespace StoreManeger
                 status = false;
             }
 
-            // status ends up reflecting the items request alone. A boards failure followed by an
-            // items success leaves it true.
+            // An items success keeps the boards result, so status is true only when both were
+            // stored.
             if (itemsRequest.result == UnityWebRequest.Result.Success)
             {
                 Debug.Log("Items updated successfully: " + itemsRequest.downloadHandler.text);
-                status = true;
             }
             else
             {
