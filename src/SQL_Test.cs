@@ -17,7 +17,7 @@ public class SQL_Test: MonoBehaviour
         // Send the POST request
         string url = StoreManeger.StoreDirectory.PhpPath + "InsertOrder.php";
         print(url);
-        UnityWebRequest request = UnityWebRequest.Post(url, form);
+        using UnityWebRequest request = UnityWebRequest.Post(url, form);
         yield return request.SendWebRequest();
 
         // Check the result

@@ -96,7 +96,7 @@ public class ServerTest : MonoBehaviour
         List<IMultipartFormSection> formData = new List<IMultipartFormSection>();
         formData.Add(new MultipartFormFileSection("storeFile", bytes, "TestingStoreFile", "application/octet-stream"));
         
-        UnityWebRequest www = UnityWebRequest.Post(url, formData);
+        using UnityWebRequest www = UnityWebRequest.Post(url, formData);
         yield return www.SendWebRequest();
 
         if (www.result != UnityWebRequest.Result.Success)
