@@ -116,6 +116,7 @@ namespace StoreManeger
             if (itemsRequest.result == UnityWebRequest.Result.Success)
             {
                 Debug.Log("Items updated successfully: " + itemsRequest.downloadHandler.text);
+                status = boardsRequest.result == UnityWebRequest.Result.Success;
             }
             else
             {
