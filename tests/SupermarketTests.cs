@@ -147,10 +147,13 @@ namespace Tests
             Assert.Equal(new[] { "C001", "C003" }, Children(Basket_Items.ins._Container));
             Assert.Equal(("3", "C001", "50"), (Text("Cart_Items/C001/Qty"), Text("Cart_Items/C001/Code"), Text("Cart_Items/C001/Stock")));
             Assert.Contains("{\"itemCode\":\"C001\",\"ItemQty\":3},{\"itemCode\":\"C003\",\"ItemQty\":1}", Read(s, "Basket-1.json"));
+            foreach (var root in new[] { s.ServerData, s.PlayerData })   // a thumbnail that can no longer be had
+                File.Delete(Path.Combine(root, "vr_store_res/assetthumpsimg/C003.png"));
             s.Start();
             Shop(s: s);
             Assert.Equal(new[] { "C001", "C003" }, Children(Basket_Items.ins._Container));
             Assert.Equal(("3", (3 * 3.35f).ToString()), (Text("Cart_Items/C001/Qty"), Text("Cart_Items/C001/Sub_Total")));
+            Assert.Equal((3 * 3.35f + 2.5f).ToString() + " JD", Text("Txt_All_Total"));
             Assert.True(Basket_Items.ins.Check_Out_btn.interactable);
         }
 

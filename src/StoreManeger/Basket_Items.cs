@@ -143,14 +143,15 @@ namespace StoreManeger
                 tmpImg = Instantiate(Img_Prefab, this.transform.position, Quaternion.identity);
                 tmpImg.transform.SetParent(_Container.transform, false);
 
-                // The thumbnail is loaded once now and again after its png exists. The loop does
-                // not move to the next item until that file appears.
+                // The thumbnail is loaded once now and again after its download. The loop does
+                // not move to the next item until that download ends; a failed one leaves the
+                // no-thumb image (waiting for the file hung the basket on it).
                 StoreData.itemsCodeDictionary[itemCode[i]].info.LoadThumpTexture();
                 Thumb_Img.texture = StoreData.itemsCodeDictionary[itemCode[i]].info.GetThump();
 
                 string thumpLocalPath = StoreDirectory.LocalAssetItemsThumpPath + StoreData.itemsCodeDictionary[itemCode[i]].info.code + ".png";
 
-                yield return new WaitUntil(() => File.Exists(thumpLocalPath));
+                if (!File.Exists(thumpLocalPath)) yield return AssetsDownloader.ins.DownloadThumb(StoreData.itemsCodeDictionary[itemCode[i]].info.code);
                 {
                     StoreData.itemsCodeDictionary[itemCode[i]].info.LoadThumpTexture();
                     Thumb_Img.texture = StoreData.itemsCodeDictionary[itemCode[i]].info.GetThump();
