@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -227,6 +228,31 @@ namespace Tests
             Assert.Equal(new[] { "C001" }, Children(Basket_Items.ins._Container));
             s.Run("wait 2");
             Assert.True(User_Settings.ins.Btn_Settings.interactable);
+        }
+
+        [Fact]
+        public void OnADecimalCommaDeviceTheStoreAndTheCartReadTheDottedNumbers()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using var s = Shop();
+                Assert.Equal(new Vector3(-2, 0, 3), Store().boards[0].transform.position);
+                Assert.Equal(0.9f, Store().boards[0].shelves[0].shelfSections[1].ItemsGroup.transform.localPosition.x, 3);
+                Pick(s, Flakes, add: false);
+                Assert.Equal(0.2f, Customer_Control.ins.Preview_Obj.transform.localScale.x, 3);
+                Run(s, "click Btn_Add", "click Btn_Add_To_Cart");
+                Assert.Equal("5JD", Text("Cart_Items/C003/Sub_Total"));
+                s.Start();
+                Shop(s: s);   // the saved basket's row
+                Cart(s, Coffee);
+                Assert.Equal("8.35 JD", Text("Txt_All_Total"));
+                s.Run("click Btn_Check_Out");
+                Assert.True(s.Until(() => Basket_Items.ins._Container.transform.childCount == 0));
+                Assert.Equal(8.35, (double)Last(s, "orders.json")["total"], 3);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         static bool LightsAgree(User_Settings u) =>

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
+using System.Globalization;
 using UnityEngine.Networking;
 using UnityEngine.XR.Interaction.Toolkit.Transformers;
 using UnityEngine.XR;
@@ -163,9 +164,10 @@ namespace StoreManeger
                 tmpImg.name = itemCode[i];
                 tmpImg.transform.GetChild(0).GetComponent<Text>().text = StoreData.itemsCodeDictionary[itemCode[i]].price;
                 tmpImg.transform.GetChild(1).GetComponent<Text>().text = itemQty[i];
-                // Subtotal is quantity times price, parsed with the current culture. For example,
-                // "3" and "2.5" give "7.5".
-                tmpImg.transform.GetChild(2).GetComponent<Text>().text = (float.Parse(itemQty[i]) * float.Parse(StoreData.itemsCodeDictionary[itemCode[i]].price)).ToString();
+                // Subtotal is quantity times price. Prices are written with a dot, so they are
+                // parsed, and the cart's sums written, in the invariant culture whatever the
+                // device's. For example, "3" and "2.5" give "7.5".
+                tmpImg.transform.GetChild(2).GetComponent<Text>().text = (float.Parse(itemQty[i]) * float.Parse(StoreData.itemsCodeDictionary[itemCode[i]].price, CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture);
                 tmpImg.transform.GetChild(3).GetComponent<Text>().text = StoreData.itemsCodeDictionary[itemCode[i]].info.nam;
                 tmpImg.transform.GetChild(8).GetComponent<Text>().text = itemCode[i];
                 tmpImg.transform.GetChild(10).GetComponent<Text>().text = StoreData.itemsCodeDictionary[itemCode[i]].qty.ToString();
@@ -223,8 +225,8 @@ namespace StoreManeger
                 str = txt_item_Price.text;
                 str = str.Replace(StoreData.ins.LocalCurrency, "");
 
-                Total_Price = float.Parse(str) * Total_Qty;
-                txt_Sub_Total.text = Total_Price.ToString() + StoreData.ins.LocalCurrency;
+                Total_Price = float.Parse(str, CultureInfo.InvariantCulture) * Total_Qty;
+                txt_Sub_Total.text = Total_Price.ToString(CultureInfo.InvariantCulture) + StoreData.ins.LocalCurrency;
             }
         }
 
@@ -248,8 +250,8 @@ namespace StoreManeger
                 str = txt_item_Price.text;
                 str = str.Replace(StoreData.ins.LocalCurrency, "");
 
-                Total_Price = float.Parse(str) * Total_Qty;
-                txt_Sub_Total.text = Total_Price.ToString() + StoreData.ins.LocalCurrency;
+                Total_Price = float.Parse(str, CultureInfo.InvariantCulture) * Total_Qty;
+                txt_Sub_Total.text = Total_Price.ToString(CultureInfo.InvariantCulture) + StoreData.ins.LocalCurrency;
             }
         }
 
@@ -304,7 +306,7 @@ namespace StoreManeger
 
                     itemPrice = _Container.transform.GetChild(i).transform.GetChild(0).GetComponent<Text>().text;
                     itemPrice = itemPrice.Replace(StoreData.ins.LocalCurrency, "");
-                    _Container.transform.GetChild(i).transform.GetChild(2).GetComponent<Text>().text = (float.Parse(itemPrice) * cart_qty).ToString() + StoreData.ins.LocalCurrency;
+                    _Container.transform.GetChild(i).transform.GetChild(2).GetComponent<Text>().text = (float.Parse(itemPrice, CultureInfo.InvariantCulture) * cart_qty).ToString(CultureInfo.InvariantCulture) + StoreData.ins.LocalCurrency;
 
                     if (cart_qty <= 1)
                     {
@@ -417,8 +419,8 @@ namespace StoreManeger
                 itemPrice = itemPrice.Replace(StoreData.ins.LocalCurrency, "");
 
                 // This subtotal has no currency suffix. Calculate_Items_Price accepts either form.
-                UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.transform.parent.transform.GetChild(2).GetComponent<Text>().text = (cart_qty * float.Parse(itemPrice)).ToString();
-                txt_Sub_Total2.text = (cart_qty * float.Parse(itemPrice)).ToString();
+                UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.transform.parent.transform.GetChild(2).GetComponent<Text>().text = (cart_qty * float.Parse(itemPrice, CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture);
+                txt_Sub_Total2.text = (cart_qty * float.Parse(itemPrice, CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture);
                 UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.transform.parent.transform.GetChild(6).GetChild(1).gameObject.SetActive(false);
             }
 
@@ -445,8 +447,8 @@ namespace StoreManeger
                     itemPrice = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.transform.parent.transform.GetChild(0).GetComponent<Text>().text;
                     itemPrice = itemPrice.Replace(StoreData.ins.LocalCurrency, "");
 
-                    UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.transform.parent.transform.GetChild(2).GetComponent<Text>().text = (cart_qty * float.Parse(itemPrice)).ToString();
-                    txt_Sub_Total2.text = (cart_qty * float.Parse(itemPrice)).ToString();
+                    UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.transform.parent.transform.GetChild(2).GetComponent<Text>().text = (cart_qty * float.Parse(itemPrice, CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture);
+                    txt_Sub_Total2.text = (cart_qty * float.Parse(itemPrice, CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture);
                 }
             }
 
@@ -484,9 +486,9 @@ namespace StoreManeger
                 _str = _Container.transform.GetChild(i).transform.GetChild(2).GetComponent<Text>().text;
                 // Trim removes only currency characters at the ends, so "12.5$" becomes "12.5".
                 _str = _str.Trim(StoreData.ins.LocalCurrency.ToCharArray());
-                total_items_price += float.Parse(_str);
+                total_items_price += float.Parse(_str, CultureInfo.InvariantCulture);
             }
-            txt_All_Total.text = total_items_price.ToString() + " " + StoreData.ins.LocalCurrency;
+            txt_All_Total.text = total_items_price.ToString(CultureInfo.InvariantCulture) + " " + StoreData.ins.LocalCurrency;
         }
 
 

@@ -2,6 +2,7 @@ using LitJson;
 using Newtonsoft.Json.Linq;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -60,12 +61,13 @@ namespace StoreManeger
             }
             shelfSections = new ShelfSection[theShelf.itemsids.Length];
 
+            // Sizes are written with a dot, so they are read in the invariant culture.
             // Every section gets an equal share of the shelf width. For example, w "1.2" with 3
             // items gives 0.4 per section. With zero item ids the width becomes infinity, but no
             // section is built.
-            float width = float.Parse(theShelf.w) / theShelf.itemsids.Length;
-            float height = float.Parse(theShelf.h);
-            float depth = float.Parse(theShelf.d);
+            float width = float.Parse(theShelf.w, CultureInfo.InvariantCulture) / theShelf.itemsids.Length;
+            float height = float.Parse(theShelf.h, CultureInfo.InvariantCulture);
+            float depth = float.Parse(theShelf.d, CultureInfo.InvariantCulture);
             for (int i = 0; i < shelfSections.Length; i++)
             {
                 shelfSections[i] = new ShelfSection();
@@ -74,9 +76,9 @@ namespace StoreManeger
                 shelfSections[i].w = width;
                 shelfSections[i].h = height;
                 shelfSections[i].d = depth;
-                shelfSections[i].itemWidth = float.Parse(shelfSections[i].iteminfo.w);
-                shelfSections[i].itemHeight = float.Parse(shelfSections[i].iteminfo.h);
-                shelfSections[i].itemDepth = float.Parse(shelfSections[i].iteminfo.d);
+                shelfSections[i].itemWidth = float.Parse(shelfSections[i].iteminfo.w, CultureInfo.InvariantCulture);
+                shelfSections[i].itemHeight = float.Parse(shelfSections[i].iteminfo.h, CultureInfo.InvariantCulture);
+                shelfSections[i].itemDepth = float.Parse(shelfSections[i].iteminfo.d, CultureInfo.InvariantCulture);
 
                 // Counts are truncated toward zero. For example, 0.4 / 0.15 gives 2; an item
                 // larger than its section gives 0 and places nothing.
@@ -172,9 +174,9 @@ namespace StoreManeger
 
             shelfSections = new ShelfSection[theShelf.itemsids.Length];
 
-            float width = float.Parse(theShelf.w) / theShelf.itemsids.Length;
-            float height = float.Parse(theShelf.h);
-            float depth = float.Parse(theShelf.d);
+            float width = float.Parse(theShelf.w, CultureInfo.InvariantCulture) / theShelf.itemsids.Length;
+            float height = float.Parse(theShelf.h, CultureInfo.InvariantCulture);
+            float depth = float.Parse(theShelf.d, CultureInfo.InvariantCulture);
             for (int i = 0; i < shelfSections.Length; i++)
             {
                 shelfSections[i] = new ShelfSection();
@@ -183,9 +185,9 @@ namespace StoreManeger
                 shelfSections[i].w = width;
                 shelfSections[i].h = height;
                 shelfSections[i].d = depth;
-                shelfSections[i].itemWidth = float.Parse(shelfSections[i].iteminfo.w);
-                shelfSections[i].itemHeight = float.Parse(shelfSections[i].iteminfo.h);
-                shelfSections[i].itemDepth = float.Parse(shelfSections[i].iteminfo.d);
+                shelfSections[i].itemWidth = float.Parse(shelfSections[i].iteminfo.w, CultureInfo.InvariantCulture);
+                shelfSections[i].itemHeight = float.Parse(shelfSections[i].iteminfo.h, CultureInfo.InvariantCulture);
+                shelfSections[i].itemDepth = float.Parse(shelfSections[i].iteminfo.d, CultureInfo.InvariantCulture);
 
                 shelfSections[i].widthNum = (int)(shelfSections[i].w / shelfSections[i].itemWidth);
                 shelfSections[i].heightNum = (int)(shelfSections[i].h / shelfSections[i].itemHeight);

@@ -7,6 +7,8 @@ using System.Collections;
 
 using System.Collections.Generic;
 
+using System.Globalization;
+
 
 using System.Text.RegularExpressions;
 
@@ -359,10 +361,10 @@ namespace StoreManeger
 
                                         item_model = Instantiate(StoreData.itemsCodeDictionary[Item_Code].info.GetModel(), Vector3.zero, Quaternion.identity, Preview_Obj.transform);
 
-                                        // h is parsed as text in the current culture; half the
+                                        // h is written with a dot, so it is parsed in the invariant culture; half the
                                         // height is used to drop the model so its centre, not its
                                         // base, sits at the parent's origin.
-                                        float modelHalfY = float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.h) / 2;
+                                        float modelHalfY = float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.h, CultureInfo.InvariantCulture) / 2;
 
                                         item_model.transform.position=new Vector3(0, -modelHalfY, 0);
 
@@ -451,15 +453,15 @@ namespace StoreManeger
 
                                         Preview_Obj.GetComponent<MeshCollider>().convex=true;
 
-                                        float halfY = float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.h) / 2;
+                                        float halfY = float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.h, CultureInfo.InvariantCulture) / 2;
 
 
 
-                                        float objectWidth = float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.w);
+                                        float objectWidth = float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.w, CultureInfo.InvariantCulture);
 
-                                        float objectHeight = float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.h);
+                                        float objectHeight = float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.h, CultureInfo.InvariantCulture);
 
-                                        float objectDepth = float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.d);
+                                        float objectDepth = float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.d, CultureInfo.InvariantCulture);
 
 
 
@@ -851,11 +853,11 @@ namespace StoreManeger
 
 
 
-                                    float objectWidth_T=float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.w);
+                                    float objectWidth_T=float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.w, CultureInfo.InvariantCulture);
 
-                                    float objectHeight_T=float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.h);
+                                    float objectHeight_T=float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.h, CultureInfo.InvariantCulture);
 
-                                    float objectDepth_T=float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.d);
+                                    float objectDepth_T=float.Parse(StoreData.itemsCodeDictionary[Item_Code].info.d, CultureInfo.InvariantCulture);
 
 
 

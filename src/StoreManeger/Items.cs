@@ -10,6 +10,8 @@ namespace StoreManeger
 
     using System.Collections.Generic;
 
+    using System.Globalization;
+
     using UnityEngine;
 
     using UnityEngine.Networking;
@@ -532,18 +534,18 @@ namespace StoreManeger
             {
 
                 // Strings of 10 characters or fewer are ignored and leave the current position;
-                // otherwise exactly "x, y, z" is expected, in the current culture's number format.
+                // otherwise exactly "x, y, z" is expected, with dots as the getter writes it.
                 if (value.Length > 10)
 
                 {
 
                     string[] tmpPos=value.Split(',');
 
-                    position.x=float.Parse(tmpPos[0]);
+                    position.x=float.Parse(tmpPos[0], CultureInfo.InvariantCulture);
 
-                    position.y=float.Parse(tmpPos[1]);
+                    position.y=float.Parse(tmpPos[1], CultureInfo.InvariantCulture);
 
-                    position.z=float.Parse(tmpPos[2]);
+                    position.z=float.Parse(tmpPos[2], CultureInfo.InvariantCulture);
 
                 }
 
@@ -584,11 +586,11 @@ namespace StoreManeger
 
                     string[] tmpRot=value.Split(',');
 
-                    rotation.x=float.Parse(tmpRot[0]);
+                    rotation.x=float.Parse(tmpRot[0], CultureInfo.InvariantCulture);
 
-                    rotation.y=float.Parse(tmpRot[1]);
+                    rotation.y=float.Parse(tmpRot[1], CultureInfo.InvariantCulture);
 
-                    rotation.z=float.Parse(tmpRot[2]);
+                    rotation.z=float.Parse(tmpRot[2], CultureInfo.InvariantCulture);
 
                 }
 
