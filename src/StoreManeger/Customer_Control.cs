@@ -518,15 +518,16 @@ namespace StoreManeger
 
                                         print ("Unsupported item type: " + itemType);
 
-                                        break;
+                                        // No preview is made for it: what follows the switch would work on a
+                                        // missing or an earlier preview.
+                                        return;
 
                                 }
 
 
 
                                 // Captured after the switch so scaling ratios are relative to the
-                                // size the preview was created at; in the unsupported-type branch
-                                // Preview_Obj keeps its previous value.
+                                // size the preview was created at.
                                 initialScale=Preview_Obj.transform.localScale;
 
                                 Is_Player_Moving=false;
@@ -889,7 +890,9 @@ namespace StoreManeger
 
                                     print ("Unsupported item type: " + itemType);
 
-                                    break;
+                                    // No preview is made for it: what follows the switch would work on a
+                                    // missing or an earlier preview.
+                                    return;
 
                             }
 
