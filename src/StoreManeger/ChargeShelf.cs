@@ -133,16 +133,18 @@ namespace StoreManeger
                 {
                     if (shelfSections[i].ItemsGroup != null)
                     {
+                        // The price tag goes with its group, as in OnEnable.
                         Destroy(shelfSections[i].ItemsGroup);
+                        Destroy(shelfSections[i].PriceTag);
                     }
                 }
             }
 
             shelfSections = new ShelfSection[0];
-            // Enabling the component triggers OnEnable, which rebuilds the sections and starts
-            // FillShelf. InitializeShelf then builds the sections again.
-            this.enabled = true;
+            // InitializeShelf picks the shelf first: enabling the component triggers OnEnable,
+            // which reads it (it threw on the null above), rebuilds the sections and starts FillShelf.
             InitializeShelf();
+            this.enabled = true;
         }
         private void InitializeShelf()
         {
