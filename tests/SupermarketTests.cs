@@ -312,8 +312,12 @@ namespace Tests
             Run(s, "point Customer_Control.item_model", "mouse 0 down", "axis Mouse X 1", "mouse 0 up");
             Assert.NotEqual(0f, Customer_Control.ins.item_model.transform.localEulerAngles.y);
             s.Run("stick Joystick 1 0");
-            Assert.NotEqual(0f, Object.FindObjectOfType<JoystickCameraLooking>().transform.localEulerAngles.y);
+            var look = Object.FindObjectOfType<JoystickCameraLooking>().transform;
+            Assert.NotEqual(0f, look.localEulerAngles.y);
             Assert.True(Customer_Control.ins.Is_Player_Moving);
+            Run(s, "stick Joystick 0 0.7", "wait 2");   // held up: the view stops short of straight up, never upside down
+            Assert.Equal(0f, look.localEulerAngles.z, 1);
+            Assert.Equal(360f - 89f, look.localEulerAngles.x, 1);
             Assert.StartsWith("GC Memory: ", Text("Txt_Memory"));
             s.Run("choose Dd_Category Dairy");
             Assert.Equal("Fresh Milk", Host.Commands.Target("Dd_Subsubcategory").GetComponent<Dropdown>().options.Single().text);

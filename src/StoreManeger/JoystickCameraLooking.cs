@@ -29,6 +29,8 @@ namespace StoreManeger
                 // Apply smooth camera movement using joystick input
                 float horizontalRotation = transform.localEulerAngles.y + joystick.Horizontal * freeLookSensitivity;
                 float verticalRotation = transform.localEulerAngles.x - joystick.Vertical * freeLookSensitivity;
+                // The pitch (read as 0..360) stays short of straight up or down; past it the view turned over.
+                verticalRotation = Mathf.Clamp(verticalRotation > 180 ? verticalRotation - 360 : verticalRotation, -89f, 89f);
 
                 // Apply rotation to the camera
                 transform.localEulerAngles = new Vector3(verticalRotation, horizontalRotation, 0f);
