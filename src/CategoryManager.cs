@@ -71,6 +71,9 @@ public class CategoryManager : MonoBehaviour
         var activeCategories = Categories.Where(c => c.status == "1").ToList();
         categoryDropdown.ClearOptions();
         categoryDropdown.AddOptions(activeCategories.Select(c => c.name).ToList());
+        // The first category is shown chosen, and choosing it again changes no value, so its
+        // subcategories are listed here.
+        OnCategorySelected(categoryDropdown.value);
     }
 
     private void OnCategorySelected(int index)

@@ -60,6 +60,7 @@ namespace Tests
         static ChargeStore Store() => Object.FindObjectOfType<ChargeStore>();
         static string Text(string target) => Host.Commands.TextOf(Host.Commands.Target(target));
         static bool Active(string target) => Host.Commands.Target(target).activeInHierarchy;
+        static string[] Options(string dropdown) => Host.Commands.Target(dropdown).GetComponent<Dropdown>().options.Select(o => o.text).ToArray();
         static string[] Children(GameObject g) => Enumerable.Range(0, g.transform.childCount).Select(i => g.transform.GetChild(i).name).ToArray();
         static string Read(Session s, string file) => File.ReadAllText(Path.Combine(s.PlayerData, "vr_store_res", file));
         static string Served(Session s, string file) => File.ReadAllText(Path.Combine(s.ServerData, file));
@@ -319,8 +320,9 @@ namespace Tests
             Assert.Equal(0f, look.localEulerAngles.z, 1);
             Assert.Equal(360f - 89f, look.localEulerAngles.x, 1);
             Assert.StartsWith("GC Memory: ", Text("Txt_Memory"));
+            Assert.Equal(new[] { "Hot Drinks", "Juices" }, Options("Dd_Subcategory"));   // the first category's, shown chosen
             s.Run("choose Dd_Category Dairy");
-            Assert.Equal("Fresh Milk", Host.Commands.Target("Dd_Subsubcategory").GetComponent<Dropdown>().options.Single().text);
+            Assert.Equal(new[] { "Fresh Milk" }, Options("Dd_Subsubcategory"));
             Assert.False(Object.FindObjectOfType<GetPlatformType>().is_VR);
             s.Run("point " + Shelf1);
             Assert.False(Active(Shelf1 + "/Selection"));   // the selection cube is the admin's
