@@ -87,7 +87,8 @@ public class ItemSearch : MonoBehaviour
             return;
         }
 
-        searchInputField.text = dropdown.options[index].text;
+        // Without notify: the filter it fired showed the dropdown again the next frame.
+        searchInputField.SetTextWithoutNotify(dropdown.options[index].text);
 
         // Hide the dropdown after selection
         dropdown.Hide();

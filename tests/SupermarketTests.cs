@@ -371,6 +371,7 @@ namespace Tests
             Assert.Equal(new[] { "Corn Flakes", "Orange Juice" }, AdminItemUI.ins.Ch_Item_Dropdown.options.Select(o => o.text));
             s.Run("choose Ch_Item_Dropdown Orange Juice");
             Assert.Equal("Orange Juice", Text("Ch_Item_Dropdown/Search"));
+            Assert.False(AdminItemUI.ins.Ch_Item_Dropdown.IsExpanded);   // hidden after the choice
             Assert.Equal(StoreData.itemsCodeDictionary["C004"].info.GetThump(), AdminItemUI.ins.Preview_Img.texture);
             s.Run("click Btn_Apply_Change");
             Assert.Equal(new[] { "C001", "C004", "C003" }, Children(Container));

@@ -310,6 +310,8 @@ namespace UnityEngine.StandIn
                 onValueChanged.Invoke(t);
             }
         }
+        /// <summary>Sets the text without firing onValueChanged.</summary>
+        public void SetTextWithoutNotify(string input) { t = input ?? ""; caretPosition = Math.Min(caretPosition, t.Length); }
         public void ActivateInputField() { if (IsActive() && IsInteractable()) isFocused = true; }
         public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); ActivateInputField(); }
         public override void OnDeselect(BaseEventData eventData) { isFocused = false; base.OnDeselect(eventData); }
@@ -348,8 +350,9 @@ namespace UnityEngine.StandIn
         public void AddOptions(List<OptionData> options) => opts.AddRange(options);
         public void AddOptions(List<string> options) => opts.AddRange(options.Select(o => new OptionData(o)));
         public void ClearOptions() { opts.Clear(); v = 0; }
-        /// <summary>No list is drawn here.</summary>
-        public void Show() { }
-        public void Hide() { }
+        /// <summary>No list is drawn here; IsExpanded tells whether it would be open.</summary>
+        public bool IsExpanded { get; private set; }
+        public void Show() => IsExpanded = true;
+        public void Hide() => IsExpanded = false;
     }
 }
