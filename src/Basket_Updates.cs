@@ -107,7 +107,7 @@ public IEnumerator UpdateOrAddBasket(int storeId)
     form.AddField("favorite", "no");                 // Add other necessary fields
     
     // Create and send the request using UnityWebRequest
-    UnityWebRequest request = UnityWebRequest.Post(url, form);
+    using UnityWebRequest request = UnityWebRequest.Post(url, form);
     
 
     // Wait for the response

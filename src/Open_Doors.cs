@@ -21,7 +21,8 @@ public class Open_Doors : MonoBehaviour
             time += 1 * Time.deltaTime;
             Left_Door.transform.localEulerAngles = new Vector3(Left_Door.transform.localEulerAngles.x, Mathf.Lerp(90, 0, time), Left_Door.transform.localEulerAngles.z);
             Right_Door.transform.localEulerAngles = new Vector3(Right_Door.transform.localEulerAngles.x, Mathf.Lerp(90, 180, time), Right_Door.transform.localEulerAngles.z);
-            if (time > 0.9)
+            // Lerp reaches the open angles at 1 (at 0.9 both doors stayed about 9 degrees short).
+            if (time > 1)
             {
                 Is_Entered = false;
             }
