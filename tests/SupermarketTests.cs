@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -59,6 +60,7 @@ namespace Tests
         static ChargeStore Store() => Object.FindObjectOfType<ChargeStore>();
         static string Text(string target) => Host.Commands.TextOf(Host.Commands.Target(target));
         static bool Active(string target) => Host.Commands.Target(target).activeInHierarchy;
+        static string[] Options(string dropdown) => Host.Commands.Target(dropdown).GetComponent<Dropdown>().options.Select(o => o.text).ToArray();
         static string[] Children(GameObject g) => Enumerable.Range(0, g.transform.childCount).Select(i => g.transform.GetChild(i).name).ToArray();
         static string Read(Session s, string file) => File.ReadAllText(Path.Combine(s.PlayerData, "vr_store_res", file));
         static string Served(Session s, string file) => File.ReadAllText(Path.Combine(s.ServerData, file));
@@ -147,10 +149,13 @@ namespace Tests
             Assert.Equal(new[] { "C001", "C003" }, Children(Basket_Items.ins._Container));
             Assert.Equal(("3", "C001", "50"), (Text("Cart_Items/C001/Qty"), Text("Cart_Items/C001/Code"), Text("Cart_Items/C001/Stock")));
             Assert.Contains("{\"itemCode\":\"C001\",\"ItemQty\":3},{\"itemCode\":\"C003\",\"ItemQty\":1}", Read(s, "Basket-1.json"));
+            foreach (var root in new[] { s.ServerData, s.PlayerData })   // a thumbnail that can no longer be had
+                File.Delete(Path.Combine(root, "vr_store_res/assetthumpsimg/C003.png"));
             s.Start();
             Shop(s: s);
             Assert.Equal(new[] { "C001", "C003" }, Children(Basket_Items.ins._Container));
             Assert.Equal(("3", (3 * 3.35f).ToString()), (Text("Cart_Items/C001/Qty"), Text("Cart_Items/C001/Sub_Total")));
+            Assert.Equal((3 * 3.35f + 2.5f).ToString() + " JD", Text("Txt_All_Total"));
             Assert.True(Basket_Items.ins.Check_Out_btn.interactable);
         }
 
@@ -212,12 +217,43 @@ namespace Tests
         {
             using var s = Shop();
             Cart(s, Coffee);
+            File.WriteAllText(Path.Combine(s.ServerData, "users.json"), "[]");   // meanwhile the account is removed
+            Run(s, "toggle Tgl_New_Address on", "choose Dd_Cities Irbid", "click Btn_Check_Out");
+            Assert.True(s.Until(() => !Basket_Items.ins.Cart_Panel_Cover.activeSelf));
+            Assert.Equal("Error sending order, please try later.", Text("Txt_Cover"));   // its new address refused, no order goes
+            Assert.Equal(1, (int)Last(s, "orders.json")["id"]);   // the seed's order alone
+            s.Run("toggle Tgl_New_Address off");
             s.Server.Dispose();
             s.Run("click Btn_Check_Out");
             Assert.Equal("Error sending order, please try later.", Text("Txt_Cover"));
             Assert.Equal(new[] { "C001" }, Children(Basket_Items.ins._Container));
             s.Run("wait 2");
             Assert.True(User_Settings.ins.Btn_Settings.interactable);
+        }
+
+        [Fact]
+        public void OnADecimalCommaDeviceTheStoreAndTheCartReadTheDottedNumbers()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using var s = Shop();
+                Assert.Equal(new Vector3(-2, 0, 3), Store().boards[0].transform.position);
+                Assert.Equal(0.9f, Store().boards[0].shelves[0].shelfSections[1].ItemsGroup.transform.localPosition.x, 3);
+                Pick(s, Flakes, add: false);
+                Assert.Equal(0.2f, Customer_Control.ins.Preview_Obj.transform.localScale.x, 3);
+                Run(s, "click Btn_Add", "click Btn_Add_To_Cart");
+                Assert.Equal("5JD", Text("Cart_Items/C003/Sub_Total"));
+                s.Start();
+                Shop(s: s);   // the saved basket's row
+                Cart(s, Coffee);
+                Assert.Equal("8.35 JD", Text("Txt_All_Total"));
+                s.Run("click Btn_Check_Out");
+                Assert.True(s.Until(() => Basket_Items.ins._Container.transform.childCount == 0));
+                Assert.Equal(8.35, (double)Last(s, "orders.json")["total"], 3);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         static bool LightsAgree(User_Settings u) =>
@@ -277,11 +313,16 @@ namespace Tests
             Run(s, "point Customer_Control.item_model", "mouse 0 down", "axis Mouse X 1", "mouse 0 up");
             Assert.NotEqual(0f, Customer_Control.ins.item_model.transform.localEulerAngles.y);
             s.Run("stick Joystick 1 0");
-            Assert.NotEqual(0f, Object.FindObjectOfType<JoystickCameraLooking>().transform.localEulerAngles.y);
+            var look = Object.FindObjectOfType<JoystickCameraLooking>().transform;
+            Assert.NotEqual(0f, look.localEulerAngles.y);
             Assert.True(Customer_Control.ins.Is_Player_Moving);
+            Run(s, "stick Joystick 0 0.7", "wait 2");   // held up: the view stops short of straight up, never upside down
+            Assert.Equal(0f, look.localEulerAngles.z, 1);
+            Assert.Equal(360f - 89f, look.localEulerAngles.x, 1);
             Assert.StartsWith("GC Memory: ", Text("Txt_Memory"));
+            Assert.Equal(new[] { "Hot Drinks", "Juices" }, Options("Dd_Subcategory"));   // the first category's, shown chosen
             s.Run("choose Dd_Category Dairy");
-            Assert.Equal("Fresh Milk", Host.Commands.Target("Dd_Subsubcategory").GetComponent<Dropdown>().options.Single().text);
+            Assert.Equal(new[] { "Fresh Milk" }, Options("Dd_Subsubcategory"));
             Assert.False(Object.FindObjectOfType<GetPlatformType>().is_VR);
             s.Run("point " + Shelf1);
             Assert.False(Active(Shelf1 + "/Selection"));   // the selection cube is the admin's
@@ -332,6 +373,7 @@ namespace Tests
             Assert.Equal(new[] { "Corn Flakes", "Orange Juice" }, AdminItemUI.ins.Ch_Item_Dropdown.options.Select(o => o.text));
             s.Run("choose Ch_Item_Dropdown Orange Juice");
             Assert.Equal("Orange Juice", Text("Ch_Item_Dropdown/Search"));
+            Assert.False(AdminItemUI.ins.Ch_Item_Dropdown.IsExpanded);   // hidden after the choice
             Assert.Equal(StoreData.itemsCodeDictionary["C004"].info.GetThump(), AdminItemUI.ins.Preview_Img.texture);
             s.Run("click Btn_Apply_Change");
             Assert.Equal(new[] { "C001", "C004", "C003" }, Children(Container));
