@@ -220,9 +220,9 @@ namespace Tests
             File.WriteAllText(Path.Combine(s.ServerData, "users.json"), "[]");   // meanwhile the account is removed
             Run(s, "toggle Tgl_New_Address on", "choose Dd_Cities Irbid", "click Btn_Check_Out");
             Assert.True(s.Until(() => !Basket_Items.ins.Cart_Panel_Cover.activeSelf));
-            Assert.Equal("Error sending order, please try later.", Text("Txt_Cover"));   // its new address refused, no order goes
-            Assert.Equal(1, (int)Last(s, "orders.json")["id"]);   // the seed's order alone
-            s.Run("toggle Tgl_New_Address off");
+            Assert.Equal(1, (int)Last(s, "orders.json")["id"]);   // its new address refused, no order goes: the seed's order alone
+            Assert.Equal(new[] { "C001" }, Children(Basket_Items.ins._Container));
+            s.Run("toggle Tgl_Saved_Address on");
             s.Server.Dispose();
             s.Run("click Btn_Check_Out");
             Assert.Equal("Error sending order, please try later.", Text("Txt_Cover"));
