@@ -307,7 +307,7 @@ public class ItemsEditor : MonoBehaviour
 
     //General Store Items
 
-    #region Fetch ItemInfo From Items-X.php // 
+    #region Fetch ItemInfo From fetch_items.php
     IEnumerator FetchItems()
     {
         Frame_Cover.SetActive(true);
@@ -631,7 +631,7 @@ public class ItemsEditor : MonoBehaviour
 
     }
 
-    #region Add new item in Generalassets.php Table
+    #region Add new item in add_item.php
 
     IEnumerator AddNewItem()
     {
@@ -702,7 +702,7 @@ public class ItemsEditor : MonoBehaviour
         StartCoroutine(SendDataToServer("delete_item.php", itemToDelete));
     }
 
-    #region Add new item in Items_Data_X.php and from UI to Items-X.php   // 
+    #region Send the item to add_item.php, update_item_info.php or delete_item.php
     private IEnumerator SendDataToServer(string endpoint, ItemInfo itemData)
     {
         txt_Status.text = "Updating data ..Please wait";

@@ -36,7 +36,7 @@ public class TrackProgress : MonoBehaviour
         {
             float progressF = request.downloadProgress;
 
-            // Step 5: Update the progress bar
+            // Update the progress bar
             if (progressBar != null)
             {
                 progressBar.value = progressF;
@@ -46,7 +46,7 @@ public class TrackProgress : MonoBehaviour
                 print("No assigned progress bar");
             }
 
-            // Step 6: Ensure the progress bar reaches 100% on completion
+            // Ensure the progress bar reaches 100% on completion
             if (request.downloadProgress > 0.9f)
             {
                 if (progressBar != null)
