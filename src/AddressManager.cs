@@ -346,7 +346,7 @@ public class AddressManager : MonoBehaviour {
     }
 
     public IEnumerator InsertAddress(StoreManeger.AddressData newAddress, Action<int?> onComplete) {
-        string localPath = StoreManeger.StoreDirectory.PhpPath + "insert_address.php";
+        string url = StoreManeger.StoreDirectory.PhpPath + "insert_address.php";
 
         // The two fields are defaulted to "0" only when both are empty, in the fields and in the
         // posted newAddress.
@@ -355,12 +355,10 @@ public class AddressManager : MonoBehaviour {
             Input_Floor.text = newAddress.floor = "0";
         }
 
-        StoreManeger.AddressData address = newAddress;
-
-        string json = JsonConvert.SerializeObject(address);
+        string json = JsonConvert.SerializeObject(newAddress);
         Debug.Log(json);
 
-        using (UnityWebRequest request = new UnityWebRequest(localPath, "POST")) {
+        using (UnityWebRequest request = new UnityWebRequest(url, "POST")) {
             byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(json);
             request.uploadHandler = new UploadHandlerRaw(bodyRaw);
             request.downloadHandler = new DownloadHandlerBuffer();
@@ -375,7 +373,7 @@ public class AddressManager : MonoBehaviour {
                     // The caller is notified before the local file is updated, so a callback that
                     // reads Addresses.json may see the old contents.
                     onComplete?.Invoke(response.id);
-                    InsertAddressToLocalFile(address.user_id, response.id, address); // 🔹 Update local file
+                    InsertAddressToLocalFile(newAddress.user_id, response.id, newAddress); // 🔹 Update local file
                 }
                 else {
                     Debug.LogError("Error: " + response.error);

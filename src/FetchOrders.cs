@@ -59,7 +59,7 @@ public class FetchOrders : MonoBehaviour
 
         UserAccountManager.instance.rectOrder.sizeDelta = new Vector2(0, UserAccountManager.instance.OrdersContainer.transform.childCount * 85);
 
-        foreach (Order _items in orders)
+        foreach (Order order in orders)
         {
             GameObject newItem = Instantiate(UserAccountManager.instance.OrdersPrefab, UserAccountManager.instance.OrdersContainer.transform);
             newItem.tag = "Order_Item";
@@ -68,7 +68,7 @@ public class FetchOrders : MonoBehaviour
             OrderUI orderUi = newItem.GetComponent<OrderUI>();
             if (orderUi != null)
             {
-                orderUi.SetOrderData(_items);
+                orderUi.SetOrderData(order);
             }
         }
 

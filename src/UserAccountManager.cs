@@ -126,12 +126,12 @@ public class UserAccountManager : AddressManager
             applyChangesBtn.interactable = true;
         });
 
-        uInput_Building.onValueChanged.AddListener((string index) =>
+        uInput_Building.onValueChanged.AddListener((string text) =>
         {
             applyChangesBtn.interactable = true;
         });
 
-        uInput_Floor.onValueChanged.AddListener((string index) =>
+        uInput_Floor.onValueChanged.AddListener((string text) =>
         {
             applyChangesBtn.interactable = true;
         });
@@ -389,18 +389,16 @@ public class UserAccountManager : AddressManager
 
         Frame_Cover.SetActive(true);
         #region Fetch Item Information to Variables
-        string whiteListFileLocalPath = StoreDirectory.LocalAssetsPath + StoreDirectory.itemsInfoJsonFileName + ".json";
-        if (File.Exists(whiteListFileLocalPath))
+        string itemsInfoPath = StoreDirectory.LocalAssetsPath + StoreDirectory.itemsInfoJsonFileName + ".json";
+        if (File.Exists(itemsInfoPath))
         {
-            StoreData.ins.ItemInfoJSON = File.ReadAllText(whiteListFileLocalPath);
+            StoreData.ins.ItemInfoJSON = File.ReadAllText(itemsInfoPath);
         }
 
 
-        string jsonFilePath = StoreDirectory.LocalAssetsPath + StoreDirectory.itemsInfoJsonFileName + ".json";
-
-        if (File.Exists(jsonFilePath))
+        if (File.Exists(itemsInfoPath))
         {
-            string jsonData = File.ReadAllText(jsonFilePath);
+            string jsonData = File.ReadAllText(itemsInfoPath);
 
             items = JsonHelper.FromJson<ItemInfo>(jsonData);
 

@@ -300,19 +300,19 @@ namespace StoreManeger
                 tmp_array[i] = StoreData.itemsCodeDictionary[Container.transform.GetChild(i).name].id.ToString();
             }
 
-            int boardID = Admin_Control.ins.shelf_id - 1;
-            int shelfID = Admin_Control.ins.board_id - 1;
+            int shelfID = Admin_Control.ins.shelf_id - 1;
+            int boardID = Admin_Control.ins.board_id - 1;
             
-            print(shelfID.ToString()+","+ boardID.ToString());
+            print(boardID.ToString()+","+ shelfID.ToString());
 
-            if(boardID > 11) // shelf 12-13....
+            if(shelfID > 11) // shelf 12-13....
             {
-                boardID = boardID -shelfID* 12;
+                shelfID = shelfID -boardID* 12;
             }
 
-            print("new shelf id :"+ boardID.ToString());
+            print("new shelf id :"+ shelfID.ToString());
 
-            StoreData.ins.theStore.boards[shelfID].shelves[boardID].itemsids = tmp_array;
+            StoreData.ins.theStore.boards[boardID].shelves[shelfID].itemsids = tmp_array;
 
             StoreDataUploader.ins.WriteToLocal();
 

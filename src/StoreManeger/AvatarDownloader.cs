@@ -179,9 +179,9 @@ namespace StoreManeger
         {
             // The URL and the save path both come from the preview label, so the label must not
             // change while a download runs.
-            string audioUrl = StoreDirectory.webAvatarPath + Char_Name_Preview.text;
-            Debug.Log("Avatar web url: " + audioUrl);
-            using UnityWebRequest request = UnityWebRequest.Get(audioUrl);
+            string avatarUrl = StoreDirectory.webAvatarPath + Char_Name_Preview.text;
+            Debug.Log("Avatar web url: " + avatarUrl);
+            using UnityWebRequest request = UnityWebRequest.Get(avatarUrl);
             // The request is not yielded here so that the loop below can update the progress text
             // every frame.
             request.SendWebRequest();

@@ -149,10 +149,10 @@ namespace StoreManeger
         private void InitializeShelf()
         {
 
-            int boardUploaded_id = Admin_Control.ins.board_id; // boards start counting from 1
+            int boardId = Admin_Control.ins.board_id; // boards start counting from 1
 
             // Admin_Control board ids start at 1, so 1 is subtracted to get the array index.
-            theShelf = StoreData.ins.theStore.boards[boardUploaded_id - 1].shelves[demoShelfNumber];
+            theShelf = StoreData.ins.theStore.boards[boardId - 1].shelves[demoShelfNumber];
 
             if (string.IsNullOrWhiteSpace(theShelf.w))
             {
