@@ -39,10 +39,10 @@ public class ChargeStore : MonoBehaviour
 
         GameObject Store = Instantiate(FindStorePrefabByName(StoreManeger.Login.ins.Selected_Store), Vector3.zero, Quaternion.identity, StoreGroup);
         
-        StartCoroutine(CreatBoardsInStore(StoreManeger.Login.ins.Selected_Store));
+        StartCoroutine(CreateBoardsInStore(StoreManeger.Login.ins.Selected_Store));
     }
 
-    private IEnumerator CreatBoardsInStore(string StoreName)
+    private IEnumerator CreateBoardsInStore(string StoreName)
     {
         
         yield return true;

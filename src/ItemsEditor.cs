@@ -337,8 +337,8 @@ public class ItemsEditor : MonoBehaviour
         // JsonUtility cannot parse a top-level JSON array, so the server's array is wrapped as
         // {"items": [...]} to match the ItemList field name. If the field is renamed, the list
         // comes back null.
-        ItemList itemList1 = JsonUtility.FromJson<ItemList>("{\"items\":" + items_Info + "}");
-        items = itemList1.items;
+        ItemList itemList = JsonUtility.FromJson<ItemList>("{\"items\":" + items_Info + "}");
+        items = itemList.items;
 
         dropdownItems.options.Clear();
         foreach (var item in items)

@@ -48,8 +48,8 @@ namespace StoreManeger
         public RawImage Preview_Img;
         public RawImage Preview_Img2;
 
-        List<string> m_DropOptions = new List<string>();
-        List<string> m_DropOptions2 = new List<string>();
+        List<string> itemOptions = new List<string>();
+        List<string> sectionOptions = new List<string>();
         int tmpChildIndex;
 
         private string tmpCode = "";
@@ -75,17 +75,17 @@ namespace StoreManeger
             Ch_Type_Dropdown.ClearOptions();
 
             //Adding sec-2 (sections) options to first dropdownlist.
-            m_DropOptions2 = new List<string> { "Pasta, rice, and cereals", "Bread and baked goods", "Household and cleaning",
+            sectionOptions = new List<string> { "Pasta, rice, and cereals", "Bread and baked goods", "Household and cleaning",
                                                 "Meat and fish", "Cans and jars", "Sauces and condiments","Herbs and spices",
                                                 "Frozen foods","Personal care", "Baby products", "Snacks", "Drinks"};
-            Type_Dropdown.AddOptions(m_DropOptions2);
-            Ch_Type_Dropdown.AddOptions(m_DropOptions2);
+            Type_Dropdown.AddOptions(sectionOptions);
+            Ch_Type_Dropdown.AddOptions(sectionOptions);
 
             for (int i = 1; i < StoreData.itemsIdDictionary.Count + 2; i++)
             {
                 if (StoreData.itemsIdDictionary.ContainsKey(i.ToString()))
                 {
-                    m_DropOptions.Add(StoreData.itemsIdDictionary[i.ToString()].info.nam.ToString());
+                    itemOptions.Add(StoreData.itemsIdDictionary[i.ToString()].info.nam.ToString());
                 }
                 else
                 {
@@ -94,9 +94,9 @@ namespace StoreManeger
             }
 
             Ch_Item_Dropdown.ClearOptions();
-            Ch_Item_Dropdown.AddOptions(m_DropOptions);
+            Ch_Item_Dropdown.AddOptions(itemOptions);
 
-            Debug.Log("Change_Item_Dropdown Ready" + m_DropOptions.Count.ToString());
+            Debug.Log("Change_Item_Dropdown Ready" + itemOptions.Count.ToString());
 
             NewuiItemPrefab = new TMP_Dropdown[15];
         }
@@ -170,7 +170,7 @@ namespace StoreManeger
 
             NewuiItemPrefab[count] = Instantiate(uiItemPrefab, uiItemAddContainer.transform);
             NewuiItemPrefab[count].ClearOptions();
-            NewuiItemPrefab[count].AddOptions(m_DropOptions);
+            NewuiItemPrefab[count].AddOptions(itemOptions);
             NewuiItemPrefab[count].enabled = true;
             NewuiItemPrefab[count].image.color = Color.white;
 

@@ -298,7 +298,7 @@ public class AssetsDownloader : MonoBehaviour
                     // 4 materials give half = 2, slots 0 and 1 stay, and slots 2 and 3 are stored.
                     // With an odd count, the last material is not used.
                     int half = mats.Length / 2;
-                    Material[] frirstHalf = new Material[half];
+                    Material[] firstHalf = new Material[half];
                     for (int i = 0; i < mats.Length; i++)
                     {
                         // If a material name contains "low", the first half is switched to Simple
@@ -310,7 +310,7 @@ public class AssetsDownloader : MonoBehaviour
                             for (int k = 0; k < half; k++)
                             {
                                 mats[k].shader = shaderLow;
-                                frirstHalf[k] = mats[k];
+                                firstHalf[k] = mats[k];
                             }
                         }
                         else
@@ -323,12 +323,12 @@ public class AssetsDownloader : MonoBehaviour
                                     mats[k].shader = shaderHigh;
                                     assetsHighMats.Add(code + k.ToString(), mats[k + half]);
                                 }
-                                frirstHalf[k] = mats[k];
+                                firstHalf[k] = mats[k];
                             }
                         }
                     }
                     // Only the first half of the materials stays on the renderer.
-                    renderers[j].sharedMaterials = frirstHalf;
+                    renderers[j].sharedMaterials = firstHalf;
                 } 
 
                 if (!loadedAssets.ContainsKey(code))

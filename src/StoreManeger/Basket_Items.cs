@@ -261,7 +261,7 @@ namespace StoreManeger
         /// </summary>
         public void Add_To_Cart()
         {
-            bool _StopRuning = false;
+            bool isDuplicate = false;
             float cart_qty = 0;
             string itemPrice = "";
 
@@ -297,7 +297,7 @@ namespace StoreManeger
                 {
                     print("Duplicated found , Quantity Added");
 
-                    _StopRuning = true;
+                    isDuplicate = true;
                     // Merging adds quantities. A tile at 2 plus Total_Qty 3 becomes 5, and the
                     // subtotal becomes price × 5.
                     cart_qty = float.Parse(_Container.transform.GetChild(i).transform.GetChild(1).GetComponent<Text>().text);
@@ -329,7 +329,7 @@ namespace StoreManeger
                 print("Basket_Items_Count : " + Basket_Items_Count);
             }
 
-            if (!_StopRuning)
+            if (!isDuplicate)
             {
                 GameObject tmpImg;
                 tmpImg = Instantiate(Img_Prefab, this.transform.position, Quaternion.identity);
@@ -478,15 +478,15 @@ namespace StoreManeger
         public void Calculate_Items_Price()
         {
             float total_items_price = 0;
-            string _str = "";
+            string subtotalText = "";
             txt_All_Total.text = total_items_price.ToString() + " " + StoreData.ins.LocalCurrency;
 
             for (int i = 0; i < _Container.transform.childCount; i++)
             {
-                _str = _Container.transform.GetChild(i).transform.GetChild(2).GetComponent<Text>().text;
+                subtotalText = _Container.transform.GetChild(i).transform.GetChild(2).GetComponent<Text>().text;
                 // Trim removes only currency characters at the ends, so "12.5$" becomes "12.5".
-                _str = _str.Trim(StoreData.ins.LocalCurrency.ToCharArray());
-                total_items_price += float.Parse(_str, CultureInfo.InvariantCulture);
+                subtotalText = subtotalText.Trim(StoreData.ins.LocalCurrency.ToCharArray());
+                total_items_price += float.Parse(subtotalText, CultureInfo.InvariantCulture);
             }
             txt_All_Total.text = total_items_price.ToString(CultureInfo.InvariantCulture) + " " + StoreData.ins.LocalCurrency;
         }

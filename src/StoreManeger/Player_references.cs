@@ -257,11 +257,11 @@ namespace StoreManeger {
             copy.actionEvents = new List<InputActionWithEvents>();
             foreach (var item in original.actionEvents)
             {
-                InputActionWithEvents x = new InputActionWithEvents();
-                x.action = item.action;
-                x.OnPress = item.OnPress;
-                x.OnRelease = item.OnRelease;
-                copy.actionEvents.Add(x);
+                InputActionWithEvents entry = new InputActionWithEvents();
+                entry.action = item.action;
+                entry.OnPress = item.OnPress;
+                entry.OnRelease = item.OnRelease;
+                copy.actionEvents.Add(entry);
             }
         }
 
