@@ -37,7 +37,7 @@ public class ChargeStore : MonoBehaviour
         
         yield return true;
 
-        GameObject Store = Instantiate(FindStorePrefabByName(StoreManeger.Login.ins.Selected_Store), Vector3.zero, Quaternion.identity, StoreGroup);
+        Instantiate(FindStorePrefabByName(StoreManeger.Login.ins.Selected_Store), Vector3.zero, Quaternion.identity, StoreGroup);
         
         StartCoroutine(CreateBoardsInStore(StoreManeger.Login.ins.Selected_Store));
     }

@@ -66,19 +66,17 @@ public class OrderUI : MonoBehaviour
     }
     private void ShowDetailsPanel()
     {
-        OrderUI tmp = transform.GetComponent<OrderUI>();
-
         UserAccountManager.instance.Order_Details_Panel.SetActive(true);
-        UserAccountManager.instance.txtPrice.text = float.Parse(tmp.price).ToString("F2") + " " + StoreManeger.StoreData.ins.LocalCurrency;
-        UserAccountManager.instance.txtDiscount.text = (float.Parse(tmp.discount) * 100).ToString() + "%";
-        UserAccountManager.instance.txtTax.text = (float.Parse(tmp.tax) * 100).ToString() + "%";
-        UserAccountManager.instance.txtDelivCost.text = float.Parse(tmp.deliv_Cost).ToString("F2") + " " + StoreManeger.StoreData.ins.LocalCurrency;
-        UserAccountManager.instance.txtOrderTime.text = tmp.createdAt;
-        UserAccountManager.instance.txtTotal.text = float.Parse(tmp.total).ToString("F2") + " " + StoreManeger.StoreData.ins.LocalCurrency;
+        UserAccountManager.instance.txtPrice.text = float.Parse(price).ToString("F2") + " " + StoreManeger.StoreData.ins.LocalCurrency;
+        UserAccountManager.instance.txtDiscount.text = (float.Parse(discount) * 100).ToString() + "%";
+        UserAccountManager.instance.txtTax.text = (float.Parse(tax) * 100).ToString() + "%";
+        UserAccountManager.instance.txtDelivCost.text = float.Parse(deliv_Cost).ToString("F2") + " " + StoreManeger.StoreData.ins.LocalCurrency;
+        UserAccountManager.instance.txtOrderTime.text = createdAt;
+        UserAccountManager.instance.txtTotal.text = float.Parse(total).ToString("F2") + " " + StoreManeger.StoreData.ins.LocalCurrency;
         UserAccountManager.instance.txtStatus.text = status;
         UserAccountManager.instance.txtStatus.color = ChangeStatusTextColor();
 
-        StartCoroutine(UserAccountManager.instance.DisplayOrderItems(tmp.order_items));
+        StartCoroutine(UserAccountManager.instance.DisplayOrderItems(order_items));
     }
 
     private Color32 ChangeStatusTextColor()

@@ -204,11 +204,7 @@ public class UserAccountManager : AddressManager
 
         yield return StartCoroutine(ins.InsertAddress(item, (id) => result = id));
 
-        if (result != null)
-        {
-            var id = result.Value;
-        }
-        else
+        if (result == null)
         {
             Debug.LogError("Failed to insert address.");
         }

@@ -285,7 +285,7 @@ namespace StoreManeger
         {
             if (EventSystem.current.currentSelectedGameObject.name == "Btn_Delete")
             {
-                Destroy(EventSystem.current.currentSelectedGameObject.transform.parent.GetComponent<DraggableElement>().Follower.gameObject.gameObject);
+                Destroy(EventSystem.current.currentSelectedGameObject.transform.parent.GetComponent<DraggableElement>().Follower.gameObject);
                 Destroy(EventSystem.current.currentSelectedGameObject.transform.parent.gameObject);
                 // Destroy takes effect at the end of the frame, so the count still holds the removed item.
                 Content_Rect.sizeDelta = new Vector2((Container.transform.childCount - 1) * 150, 0);

@@ -133,7 +133,7 @@ namespace StoreManeger
 
                 // Runs on CoroutineRunner because ItemInfo is not a MonoBehaviour and cannot start
                 // coroutines itself.
-                CoroutineRunner.Instance.StartCoroutine(AssetsDownloader.ins.DownloadThumb(code+""));
+                CoroutineRunner.Instance.StartCoroutine(AssetsDownloader.ins.DownloadThumb(code));
 
             }
 

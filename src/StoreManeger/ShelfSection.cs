@@ -76,7 +76,7 @@ namespace StoreManeger
                                 // Positions are set in world space and then reparented under the
                                 // group at its origin, so they act as local offsets. Models sit on
                                 // the shelf at j × itemHeight, with x and z centred in each cell.
-                                GameObject temp = GameObject.Instantiate(iteminfo.GetModel(), new Vector3(itemWidth * (float)(i + 0.5), itemHeight * (float)(j), itemDepth * (float)(k + 0.5)), Quaternion.identity);
+                                GameObject temp = GameObject.Instantiate(iteminfo.GetModel(), new Vector3(itemWidth * (float)(i + 0.5), itemHeight * j, itemDepth * (float)(k + 0.5)), Quaternion.identity);
                                 // Shrinks each copy to 98% so that neighbouring copies do not
                                 // touch.
                                 temp.transform.localScale = temp.transform.localScale * 0.98f;
